@@ -1,0 +1,13 @@
+namespace Caltalia.NET.Helpers.TaskStatus
+{
+    /// <summary>
+    /// Tracks whether a response has been sent to the server yet.
+    /// </summary>
+    public enum TaskResponseReleaseState
+    {
+        Unreleased,
+        Pending,
+        Released,
+        Failed
+    }
+}

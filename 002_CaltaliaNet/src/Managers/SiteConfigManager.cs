@@ -1,0 +1,36 @@
+using System;
+using System.Threading.Tasks;
+
+using Autofac;
+using Newtonsoft.Json;
+using NodaTime;
+using NodaTime.Extensions;
+
+using Caltalia.NET.Repositories;
+using Caltalia.NET.WebHelpers;
+
+namespace Caltalia.NET.Managers
+{
+    public class SiteConfigManager : ISiteConfigManager
+    {
+        private ISiteConfigRepository _repository;
+
+        public SiteConfigManager(ISiteConfigRepository siteConfigRepository)
+        {
+            _repository = siteConfigRepository;
+        }
+
+        public async Task<bool> Enabled(string feature)
+        {
+            var siteConfig = await _repository.FetchAsync();
+
+            // With no stored settings, an empty SiteConfig stands in so the lookup runs on its
+            // defaults instead of a null record.
+            if (siteConfig == null) { siteConfig = new Domain.SiteConfig(); }
+
+            // Matching is an exact string match, so a feature name must equal the server's
+            // capability text.
+            return siteConfig.NativeAppCapabilities.Contains(feature);
+        }
+    }
+}

@@ -1,0 +1,21 @@
+using System.Net.Http;
+using System.Threading.Tasks;
+using Autofac;
+using Caltalia.NET.WebHelpers.DTO;
+using Caltalia.Core.Users;
+using Caltalia.Core.Utilities;
+using Caltalia.Core.Storage;
+using Caltalia.XF.Helpers;
+
+namespace Caltalia.NET.WebHelpers
+{
+    /// <summary>
+    /// Fetches the school's app styles, and separately saves the school logo image to the given
+    /// file path.
+    /// </summary>
+    public interface IAppStylesWebHelper
+    {
+        Task<AppStylesDTO> FetchAsync();
+        Task FetchSchoolLogoImageAsync(string filepath);
+    }
+}

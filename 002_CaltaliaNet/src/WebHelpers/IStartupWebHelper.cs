@@ -1,0 +1,17 @@
+using System.Net.Http;
+using System.Threading.Tasks;
+using Newtonsoft.Json;
+using Autofac;
+using Caltalia.Core.Users;
+using Caltalia.Core.Utilities;
+
+namespace Caltalia.NET.WebHelpers
+{
+    /// <summary>
+    /// Fetches the data the app loads at startup.
+    /// </summary>
+    public interface IStartupWebHelper
+    {
+        Task<StartupData> FetchAsync();
+    }
+}

@@ -1,0 +1,17 @@
+namespace Caltalia.XF.Extensions
+{
+    /// <summary>
+    /// Text styles, listed from most to least prominent.
+    /// </summary>
+    public enum CaltaliaStyle
+    {
+        // Typography Styles
+        Header,
+        SubHeader,
+        Body,
+        Secondary,
+        Tertiary,
+        TertiaryOpaque,
+        Footnote
+    }
+}

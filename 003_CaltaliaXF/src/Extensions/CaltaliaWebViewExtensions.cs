@@ -1,0 +1,10 @@
+using Xamarin.Forms;
+using Caltalia.XF.Views;
+namespace Caltalia.XF.Extensions {
+	/// <summary>
+	/// Chainable OverrideUserAgent flag setter for CaltaliaWebView.
+	/// </summary>
+	public static class CaltaliaWebViewExtensions {
+		public static T OverrideUserAgent<T>(this T d, bool v) where T : CaltaliaWebView { return d.With(a => { ((CaltaliaWebView)a).OverrideUserAgent = v; }); }
+	}
+}
