@@ -23,7 +23,7 @@ namespace Caltalia.XF.Extensions {
 		/// <summary>
 		/// Builds a fresh Keyboard from the flags on each call rather than using a shared instance.
 		/// </summary>
-		public static T Keyboard<T>(this T d, KeyboardFlags v) where T : Entry { return d.With(a => { ((InputView)a).Keyboard = Keyboard.Create(v); }); }
+		public static T Keyboard<T>(this T d, KeyboardFlags v) where T : Entry { return d.With(a => { ((InputView)a).Keyboard = Xamarin.Forms.Keyboard.Create(v); }); }
 		/// <summary>
 		/// TwoWay so user input updates the bound property.
 		/// </summary>

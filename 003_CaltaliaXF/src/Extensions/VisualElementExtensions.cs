@@ -1,4 +1,3 @@
-using Caltalia.Core;
 using Caltalia.XF.Builders;
 using System;
 using System.Threading.Tasks;

@@ -1,4 +1,3 @@
-using Caltalia.Core;
 using Xamarin.Forms;
 
 namespace Caltalia.XF.Extensions
