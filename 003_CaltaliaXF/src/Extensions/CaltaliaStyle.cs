@@ -12,6 +12,24 @@ namespace Caltalia.XF.Extensions
         Secondary,
         Tertiary,
         TertiaryOpaque,
-        Footnote
+        Footnote,
+        Title,
+        TitleBold,
+        SubHeading,
+        SubTitle,
+        PrimaryText,
+        PrimaryTextCentered,
+        SecondaryText,
+        Regular,
+        Normal,
+        TeacherName,
+        DescriptionHeading,
+        Description,
+        DescriptionText,
+        Caption,
+        CaptionBold,
+        CaptionLight,
+        CaptionLabel,
+        ExtraTiny
     }
 }

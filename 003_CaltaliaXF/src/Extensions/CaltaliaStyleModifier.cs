@@ -10,5 +10,13 @@ namespace Caltalia.XF.Extensions
         Error,
         White,
         Emphasised,
+        Bold,
+        Primary,
+        Low,
+        Highlight,
+        Heading,
+        Opacity,
+        Align,
+        TranslateY,
     }
 }

@@ -5,17 +5,17 @@ namespace Caltalia.XF.Extensions {
 	/// Grid builders. Rows and columns are appended, so call order sets their indexes.
 	/// </summary>
 	public static class GridExtensions {
-		public static T AddColumn<T>(this T d, ColumnDefinition v) where T : Grid { return d.With(a => { ((DefinitionCollection<ColumnDefinition>)((Grid)a).ColumnDefinitions).Add(v); }); }
+		public static T AddColumn<T>(this T d, ColumnDefinition v = null) where T : Grid { return d.With(a => { ((DefinitionCollection<ColumnDefinition>)((Grid)a).ColumnDefinitions).Add(v ?? new ColumnDefinition()); }); }
 		public static T AddColumn<T>(this T d, GridLength v) where T : Grid { return d.With(a => { ((DefinitionCollection<ColumnDefinition>)((Grid)a).ColumnDefinitions).Add(new ColumnDefinition { Width = v }); }); }
-		public static T AddRow<T>(this T d, RowDefinition v) where T : Grid { return d.With(a => { ((DefinitionCollection<RowDefinition>)((Grid)a).RowDefinitions).Add(v); }); }
+		public static T AddRow<T>(this T d, RowDefinition v = null) where T : Grid { return d.With(a => { ((DefinitionCollection<RowDefinition>)((Grid)a).RowDefinitions).Add(v ?? new RowDefinition()); }); }
 		public static T AddRow<T>(this T d, GridLength v) where T : Grid { return d.With(a => { ((DefinitionCollection<RowDefinition>)((Grid)a).RowDefinitions).Add(new RowDefinition { Height = v }); }); }
-		public static T RowSpacing<T>(this T d, double v) where T : Grid { return d.With(a => { ((Grid)a).RowSpacing = v; }); }
-		public static T ColumnSpacing<T>(this T d, double v) where T : Grid { return d.With(a => { ((Grid)a).ColumnSpacing = v; }); }
+		public static T RowSpacing<T>(this T d, double v = 0) where T : Grid { return d.With(a => { ((Grid)a).RowSpacing = v; }); }
+		public static T ColumnSpacing<T>(this T d, double v = 0) where T : Grid { return d.With(a => { ((Grid)a).ColumnSpacing = v; }); }
 		/// <summary>
 		/// Span only applies when above 1. The default -1, 0 and 1 all leave the child in one
 		/// column. Span is set after adding and always widens columns, never rows.
 		/// </summary>
-		public static T AddChild<T>(this T d, View view, int left, int top, int span = -1) where T : Grid { d.With(a => ((Grid)a).Children.Add(view, left, top)); if (span > 1) { Grid.SetColumnSpan(view, span); } return d; }
+		public static T AddChild<T>(this T d, View view, int left, int top, int colSpan = -1) where T : Grid { d.With(a => ((Grid)a).Children.Add(view, left, top)); if (colSpan > 1) { Grid.SetColumnSpan(view, colSpan); } return d; }
 		public static T ColumnDefinitionsBinding<T>(this T d, string name, IValueConverter converter = null) where T : Grid { return d.With(a => { BindableObjectExtensions.SetBinding((BindableObject)(object)a, Grid.ColumnDefinitionsProperty, name, Xamarin.Forms.BindingMode.Default, converter, (string)null); }); }
 		public static T RowDefinitionsBinding<T>(this T d, string name, IValueConverter converter = null) where T : Grid { return d.With(a => { BindableObjectExtensions.SetBinding((BindableObject)(object)a, Grid.RowDefinitionsProperty, name, Xamarin.Forms.BindingMode.Default, converter, (string)null); }); }
 		/// <summary>

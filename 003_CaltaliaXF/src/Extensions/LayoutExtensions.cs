@@ -13,15 +13,15 @@ public static class LayoutExtensions {
     /// <summary>
     /// Horizontal sets left and right, vertical sets top and bottom; (10, 4) gives 10,4,10,4.
     /// </summary>
-    public static T Padding<T>(this T d, double horizontalSize, double verticalSize) where T : Layout => d.With(a => a.Padding = new Thickness(horizontalSize, verticalSize));
+    public static T Padding<T>(this T d, double horizontal, double vertical) where T : Layout => d.With(a => a.Padding = new Thickness(horizontal, vertical));
     public static T Padding<T>(this T d, double left, double top, double right, double bottom) where T : Layout => d.With(a => a.Padding = new Thickness(left, top, right, bottom));
     public static T IsClippedToBounds<T>(this T d, bool v) where T : Layout => d.With(a => a.IsClippedToBounds = v);
 
     /// <summary>
-    /// Only layouts whose children are Views qualify; the child is appended after any existing
-    /// ones.
+    /// Only layouts whose children are Views qualify; the children are appended in order after
+    /// any existing ones.
     /// </summary>
-    public static T AddChild<T>(this T d, View v) where T : Layout<View> => d.With(a => a.Children.Add(v));
+    public static T AddChild<T>(this T d, params View[] v) where T : Layout<View> => d.With(a => { foreach (var view in v) a.Children.Add(view); });
 
 }
 }

@@ -37,12 +37,12 @@ public static class ListViewExtensions {
     public static T AddItemSelected<T>(this T d, EventHandler<SelectedItemChangedEventArgs> v) where T : ListView => d.With(a => a.ItemSelected += v);
 
 
-    public static T ItemsSourceBinding<T>(this T d, string name) where T : ListView => d.With(a => a.SetBinding(ListView.ItemsSourceProperty, name));
+    public static T ItemsSourceBinding<T>(this T d, string name, IValueConverter converter = null) where T : ListView => d.With(a => a.SetBinding(ListView.ItemsSourceProperty, name, converter: converter));
     public static T ItemTemplateBinding<T>(this T d, string name) where T : ListView => d.With(a => a.SetBinding(ListView.ItemTemplateProperty, name));
     /// <summary>
     /// Two-way, so a user's selection is written back to the bound source property.
     /// </summary>
-    public static T SelectedItemBinding<T>(this T d, string name) where T : ListView => d.With(a => a.SetBinding(ListView.SelectedItemProperty, name, BindingMode.TwoWay));
+    public static T SelectedItemBinding<T>(this T d, string name, IValueConverter converter = null) where T : ListView => d.With(a => a.SetBinding(ListView.SelectedItemProperty, name, BindingMode.TwoWay, converter));
     public static T RefreshCommandBinding<T>(this T d, string name, IValueConverter converter=null) where T : ListView => d.With(a => a.SetBinding(ListView.RefreshCommandProperty, name, converter: converter));
     public static T IsRefreshingBinding<T>(this T d, string name, IValueConverter converter=null) where T : ListView => d.With(a => a.SetBinding(ListView.IsRefreshingProperty, name, converter: converter));
 

@@ -9,7 +9,7 @@ namespace Caltalia.XF.Extensions
     /// </summary>
     public static class StackLayoutExtensions
     {
-        public static T Spacing<T>(this T d, double v) where T : StackLayout => d.With(a => a.Spacing = v);
+        public static T Spacing<T>(this T d, double v = 0) where T : StackLayout => d.With(a => a.Spacing = v);
         public static T Orientation<T>(this T d, Fx.StackOrientation v) where T : StackLayout => d.With(a => a.Orientation = v);
     }
 }

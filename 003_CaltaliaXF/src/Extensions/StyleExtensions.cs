@@ -48,6 +48,24 @@ namespace Caltalia.XF.Extensions {
             { CaltaliaStyle.Tertiary, new CaltaliaStyleAttributes { Size = Device.RuntimePlatform == Device.UWP ? NamedSize.Micro : NamedSize.Small, Color = StyleExtensions.PrimaryTextColor, Opacity = 0.6 } },
             { CaltaliaStyle.TertiaryOpaque, new CaltaliaStyleAttributes { Size = Device.RuntimePlatform == Device.UWP ? NamedSize.Micro : NamedSize.Small, Color = StyleExtensions.PrimaryTextColor, Opacity = 1.0 } },
             { CaltaliaStyle.Footnote, new CaltaliaStyleAttributes { Size = Device.RuntimePlatform == Device.UWP ? NamedSize.Body : NamedSize.Micro, Color = StyleExtensions.PrimaryTextColor, Opacity = 1.0 } },
+            { CaltaliaStyle.Title, new CaltaliaStyleAttributes { Size = Device.RuntimePlatform == Device.UWP ? NamedSize.Small : NamedSize.Body, Color = StyleExtensions.PrimaryTextColor, Opacity = 1.0 } },
+            { CaltaliaStyle.TitleBold, new CaltaliaStyleAttributes { Size = Device.RuntimePlatform == Device.UWP ? NamedSize.Medium : Device.RuntimePlatform == Device.Android ? NamedSize.Large : NamedSize.Subtitle, Color = StyleExtensions.PrimaryTextColor, Opacity = 1.0 } },
+            { CaltaliaStyle.SubHeading, new CaltaliaStyleAttributes { Size = Device.RuntimePlatform == Device.UWP ? NamedSize.Medium : Device.RuntimePlatform == Device.Android ? NamedSize.Large : NamedSize.Subtitle, Color = StyleExtensions.PrimaryTextColor, Opacity = 1.0 } },
+            { CaltaliaStyle.SubTitle, new CaltaliaStyleAttributes { Size = Device.RuntimePlatform == Device.UWP ? NamedSize.Micro : NamedSize.Small, Color = StyleExtensions.SecondaryTextColor, Opacity = 1.0 } },
+            { CaltaliaStyle.PrimaryText, new CaltaliaStyleAttributes { Size = Device.RuntimePlatform == Device.UWP ? NamedSize.Small : NamedSize.Body, Color = StyleExtensions.PrimaryTextColor, Opacity = 1.0 } },
+            { CaltaliaStyle.PrimaryTextCentered, new CaltaliaStyleAttributes { Size = Device.RuntimePlatform == Device.UWP ? NamedSize.Small : NamedSize.Body, Color = StyleExtensions.PrimaryTextColor, Opacity = 1.0 } },
+            { CaltaliaStyle.SecondaryText, new CaltaliaStyleAttributes { Size = Device.RuntimePlatform == Device.UWP ? NamedSize.Micro : NamedSize.Small, Color = StyleExtensions.SecondaryTextColor, Opacity = 1.0 } },
+            { CaltaliaStyle.Regular, new CaltaliaStyleAttributes { Size = Device.RuntimePlatform == Device.UWP ? NamedSize.Small : NamedSize.Body, Color = StyleExtensions.PrimaryTextColor, Opacity = 1.0 } },
+            { CaltaliaStyle.Normal, new CaltaliaStyleAttributes { Size = Device.RuntimePlatform == Device.UWP ? NamedSize.Small : NamedSize.Body, Color = StyleExtensions.PrimaryTextColor, Opacity = 1.0 } },
+            { CaltaliaStyle.TeacherName, new CaltaliaStyleAttributes { Size = Device.RuntimePlatform == Device.UWP ? NamedSize.Small : NamedSize.Body, Color = StyleExtensions.PrimaryTextColor, Opacity = 1.0 } },
+            { CaltaliaStyle.DescriptionHeading, new CaltaliaStyleAttributes { Size = Device.RuntimePlatform == Device.UWP ? NamedSize.Small : NamedSize.Body, Color = StyleExtensions.PrimaryTextColor, Opacity = 1.0 } },
+            { CaltaliaStyle.Description, new CaltaliaStyleAttributes { Size = Device.RuntimePlatform == Device.UWP ? NamedSize.Micro : NamedSize.Small, Color = StyleExtensions.SecondaryTextColor, Opacity = 1.0 } },
+            { CaltaliaStyle.DescriptionText, new CaltaliaStyleAttributes { Size = Device.RuntimePlatform == Device.UWP ? NamedSize.Small : NamedSize.Body, Color = StyleExtensions.SecondaryTextColor, Opacity = 1.0 } },
+            { CaltaliaStyle.Caption, new CaltaliaStyleAttributes { Size = Device.RuntimePlatform == Device.UWP ? NamedSize.Micro : NamedSize.Small, Color = StyleExtensions.PrimaryTextColor, Opacity = 1.0 } },
+            { CaltaliaStyle.CaptionBold, new CaltaliaStyleAttributes { Size = Device.RuntimePlatform == Device.UWP ? NamedSize.Micro : NamedSize.Small, Color = StyleExtensions.PrimaryTextColor, Opacity = 0.6 } },
+            { CaltaliaStyle.CaptionLight, new CaltaliaStyleAttributes { Size = Device.RuntimePlatform == Device.UWP ? NamedSize.Micro : NamedSize.Small, Color = StyleExtensions.WhiteTextColor, Opacity = 1.0 } },
+            { CaltaliaStyle.CaptionLabel, new CaltaliaStyleAttributes { Size = Device.RuntimePlatform == Device.UWP ? NamedSize.Micro : NamedSize.Small, Color = StyleExtensions.SecondaryTextColor, Opacity = 1.0 } },
+            { CaltaliaStyle.ExtraTiny, new CaltaliaStyleAttributes { Size = NamedSize.Micro, Color = StyleExtensions.PrimaryTextColor, Opacity = 1.0 } },
         };
 
         /// <summary>
@@ -58,11 +76,14 @@ namespace Caltalia.XF.Extensions {
             { CaltaliaStyleModifier.Link, StyleExtensions.LinkTextColor },
             { CaltaliaStyleModifier.Error, StyleExtensions.ErrorTextColor },
             { CaltaliaStyleModifier.White, StyleExtensions.WhiteTextColor },
+            { CaltaliaStyleModifier.Primary, StyleExtensions.PrimaryTextColor },
+            { CaltaliaStyleModifier.Low, StyleExtensions.SecondaryTextColor },
+            { CaltaliaStyleModifier.Highlight, StyleExtensions.LinkTextColor },
         };
 
         private const CaltaliaStyle DefaultStyle = CaltaliaStyle.Body;
 
-        public static Fx.Color ContrastingBlackWhiteColor(string hexColor) => ContrastingBlackWhiteColorIsBlack(hexColor) ? Fx.Color.Black : Fx.Color.White;
+        public static Fx.Color ContrastingBlackWhiteColor(this string hexColor) => ContrastingBlackWhiteColorIsBlack(hexColor) ? Fx.Color.Black : Fx.Color.White;
 
         /// <summary>
         /// Averages the channels on a 0 to 255 scale; a mid grey like #808080 gives about 128.0,
@@ -79,7 +100,7 @@ namespace Caltalia.XF.Extensions {
         /// Adds an implicit Label style using Body attributes; Add throws if the dictionary already
         /// holds a Label style under the same implicit key.
         /// </summary>
-        public static void SetDefaultStyles(Fx.ResourceDictionary resources)
+        public static void SetDefaultStyles(this Fx.ResourceDictionary resources)
         {
             resources.Add(new Fx.Style(typeof(Fx.Label))
             {
@@ -112,7 +133,9 @@ namespace Caltalia.XF.Extensions {
 
         /// <summary>
         /// A null modifier array is accepted and gives the plain style. When several colour
-        /// modifiers are given, the last one in the array wins.
+        /// modifiers are given, the last one in the array wins. Bold sets bold font attributes,
+        /// Heading the SubHeader size, Opacity full opacity and Align centred text; TranslateY
+        /// changes nothing here, the pages set TranslationY themselves.
         /// </summary>
         public static T SetStyle<T>(this T d, CaltaliaStyle s, params CaltaliaStyleModifier[] modifiers) where T : Label => d.With(label =>
         {
@@ -128,6 +151,14 @@ namespace Caltalia.XF.Extensions {
                         fontFamily = StyleExtensions.EmphasisedFontFamily;
                     if (ModifiedColors.ContainsKey(m))
                         color = ModifiedColors[m];
+                    if (m == CaltaliaStyleModifier.Bold)
+                        label.FontAttributes = Fx.FontAttributes.Bold;
+                    if (m == CaltaliaStyleModifier.Heading)
+                        fontSize = Attributes[CaltaliaStyle.SubHeader].Size;
+                    if (m == CaltaliaStyleModifier.Opacity)
+                        opacity = 1.0;
+                    if (m == CaltaliaStyleModifier.Align)
+                        label.HorizontalTextAlignment = label.VerticalTextAlignment = Fx.TextAlignment.Center;
                 }
 
             label
@@ -147,6 +178,7 @@ namespace Caltalia.XF.Extensions {
             // returns to the unmodified style, not to any static modifier.
             var fontFamily = Attributes[s].FontFamily;
             var color = Attributes[s].Color;
+            var opacity = Attributes[s].Opacity;
 
             d.SetStyle(s, modifiers);
 
@@ -162,6 +194,14 @@ namespace Caltalia.XF.Extensions {
                     label.SetBinding(Fx.Label.TextColorProperty, binding.PropertyName, converter: new Caltalia.XF.Helpers.PropertyConverter<object, Fx.Color>(obj => binding.Convert(obj) ? StyleExtensions.WhiteTextColor : color));
                 if (binding.Modifier == CaltaliaStyleModifier.Emphasised)
                     label.SetBinding(Fx.Label.FontFamilyProperty, binding.PropertyName, converter: new Caltalia.XF.Helpers.PropertyConverter<object, string>(obj => binding.Convert(obj) ? StyleExtensions.EmphasisedFontFamily : fontFamily));
+                if (binding.Modifier == CaltaliaStyleModifier.Primary || binding.Modifier == CaltaliaStyleModifier.Low)
+                    label.SetBinding(Fx.Label.TextColorProperty, binding.PropertyName, converter: new Caltalia.XF.Helpers.PropertyConverter<object, Fx.Color>(obj => binding.Convert(obj) ? ModifiedColors[binding.Modifier] : color));
+                if (binding.Modifier == CaltaliaStyleModifier.Bold)
+                    label.SetBinding(Fx.Label.FontAttributesProperty, binding.PropertyName, converter: new Caltalia.XF.Helpers.PropertyConverter<object, Fx.FontAttributes>(obj => binding.Convert(obj) ? Fx.FontAttributes.Bold : Fx.FontAttributes.None));
+                if (binding.Modifier == CaltaliaStyleModifier.Opacity)
+                    label.SetBinding(Fx.Label.OpacityProperty, binding.PropertyName, converter: new Caltalia.XF.Helpers.PropertyConverter<object, double>(obj => binding.Convert(obj) ? 1.0 : opacity));
+                if (binding.Modifier == CaltaliaStyleModifier.Heading)
+                    label.SetBinding(Fx.Label.FontSizeProperty, binding.PropertyName, converter: new Caltalia.XF.Helpers.PropertyConverter<object, double>(obj => Device.GetNamedSize(binding.Convert(obj) ? Attributes[CaltaliaStyle.SubHeader].Size : Attributes[s].Size, label)));
             }
         });
 

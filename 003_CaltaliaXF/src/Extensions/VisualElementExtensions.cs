@@ -209,7 +209,7 @@ namespace Caltalia.XF.Extensions
         /// <summary>
         /// Binding for BackgroundColor.
         /// </summary>
-        public static T BackgroundColorBinding<T>(this T d, string name, IValueConverter converter = null) where T : VisualElement => d.With(a => {
+        public static T BackgroundColorBinding<T>(this T d, string name = nameof(VisualElement.BackgroundColor), IValueConverter converter = null) where T : VisualElement => d.With(a => {
             // A null converter binds the raw source value, so the source must already be a Color.
             a.SetBinding(VisualElement.BackgroundColorProperty, name, BindingMode.Default, converter);
         });

@@ -1,0 +1,12 @@
+namespace Caltalia.Core.Helpers
+{
+    /// <summary>
+    /// The apps built from the shared code.
+    /// </summary>
+    public enum CaltaliaApp
+    {
+        Caltalia,
+        Parent,
+        Staff
+    }
+}

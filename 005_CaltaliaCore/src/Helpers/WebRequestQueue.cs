@@ -1,0 +1,6 @@
+namespace Caltalia.Core.Helpers
+{
+    public class WebRequestQueue : IWebRequestQueue
+    {
+    }
+}

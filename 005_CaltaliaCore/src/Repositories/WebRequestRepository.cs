@@ -1,0 +1,6 @@
+namespace Caltalia.Core.Repositories
+{
+    public class WebRequestRepository : IWebRequestRepository
+    {
+    }
+}
