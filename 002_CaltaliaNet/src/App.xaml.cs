@@ -82,7 +82,7 @@ namespace Caltalia.NET
 
                 await MainPage.Navigation.PopToRootAsync();
                 MainPage = AppContainerPage();
-                MainPage = new NavigationPage(Container.Resolve<ILoginPage>(new TypedParameter(typeof(bool), false)))
+                MainPage = new NavigationPage((Page)Container.Resolve<ILoginPage>(new TypedParameter(typeof(bool), false)))
                 {
                     FlowDirection = Container.Resolve<IResourceHelper>().GetCulture().TextInfo.IsRightToLeft ? FlowDirection.RightToLeft : FlowDirection.LeftToRight,
                 };
@@ -227,7 +227,7 @@ namespace Caltalia.NET
                 if (token == null || String.IsNullOrEmpty(token.Secret))
                     Device.BeginInvokeOnMainThread(() =>
                     {
-                        MainPage = new CaltaliaNavigationPage(Container.Resolve<ISchoolCodePage>());
+                        MainPage = new CaltaliaNavigationPage((Page)Container.Resolve<ISchoolCodePage>());
                     });
                 else
                 {
@@ -245,7 +245,7 @@ namespace Caltalia.NET
 
                     Device.BeginInvokeOnMainThread(() =>
                     {
-                        MainPage = new CaltaliaNavigationPage(Container.Resolve<IDashboardNavigatorPage>())
+                        MainPage = new CaltaliaNavigationPage((Page)Container.Resolve<IDashboardNavigatorPage>())
                         {
                             FlowDirection = Container.Resolve<IResourceHelper>().GetCulture().TextInfo.IsRightToLeft ? FlowDirection.RightToLeft : FlowDirection.LeftToRight,
                         };

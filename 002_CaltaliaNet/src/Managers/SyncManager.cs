@@ -261,7 +261,7 @@ namespace Caltalia.NET.Managers
             await _bookmarksRepository.DeleteAllAsync();
             foreach (var cp in cps)
             {
-                await _bookmarksRepository.SaveAsync(_mapper.Map<Bookmark>(cp));
+                await _bookmarksRepository.SaveAsync(_mapper.Map<Domain.Bookmark>(cp));
             }
             _messagingHelper.Send("BookmarksUpdated");
         }
@@ -275,7 +275,7 @@ namespace Caltalia.NET.Managers
             await _messagesRepository.DeleteAllAsync();
             foreach (var fp in fps)
             {
-                await _messagesRepository.SaveAsync(_mapper.Map<Message>(fp));
+                await _messagesRepository.SaveAsync(_mapper.Map<Domain.Message>(fp));
             }
             _messagingHelper.Send("MessagesUpdated");
         }
@@ -289,7 +289,7 @@ namespace Caltalia.NET.Managers
             await _childrenRepository.DeleteAllAsync();
             foreach (var cp in cps)
             {
-                await _childrenRepository.SaveAsync(_mapper.Map<Child>(cp));
+                await _childrenRepository.SaveAsync(_mapper.Map<Domain.Child>(cp));
             }
 
             // Profile images are fetched only after all the children have been saved.

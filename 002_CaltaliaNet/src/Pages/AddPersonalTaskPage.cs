@@ -191,7 +191,7 @@ namespace Caltalia.NET.Pages
         {
             // The dash pattern is 3 units drawn and 1 unit gap, in multiples of the stroke
             // thickness.
-            var dashedLineStyle = new Rectangle
+            var dashedLineStyle = new Xamarin.Forms.Shapes.Rectangle
             {
                 StrokeDashArray =
             {

@@ -6,7 +6,6 @@ using Caltalia.XF.Cells;
 using Caltalia.XF.Extensions;
 using Caltalia.XF.Helpers;
 using Caltalia.XF.Pages;
-using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
 
 namespace Caltalia.NET.Pages

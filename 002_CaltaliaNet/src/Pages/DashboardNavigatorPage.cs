@@ -12,7 +12,6 @@ using Caltalia.XF.Helpers;
 using Caltalia.XF.Pages;
 using NodaTime;
 using NodaTime.Extensions;
-using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
 
 namespace Caltalia.NET.Pages

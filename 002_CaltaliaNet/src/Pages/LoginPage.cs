@@ -1,13 +1,10 @@
 using Autofac;
 using Caltalia.NET.Resx;
 using Caltalia.NET.ViewModels;
-using Caltalia.XF.AppEvents;
 using Caltalia.XF.Extensions;
 using Caltalia.XF.Helpers;
 using Caltalia.XF.Pages;
 using Caltalia.XF.Views;
-using Xamarin.CommunityToolkit.Behaviors;
-using Xamarin.CommunityToolkit.Helpers;
 using Xamarin.Forms;
 
 namespace Caltalia.NET.Pages

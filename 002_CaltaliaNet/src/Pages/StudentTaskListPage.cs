@@ -1,11 +1,9 @@
 using Autofac;
 using Caltalia.Core.Helpers;
-using Caltalia.Core.Services.ApiService.Views.Tasks;
 using Caltalia.NET.Managers;
 using Caltalia.NET.Resx;
 using Caltalia.NET.ViewModels;
 using Caltalia.NET.ViewModels.Tasks;
-using Caltalia.XF.Behaviors;
 using Caltalia.XF.Cells;
 using Caltalia.XF.Extensions;
 using Caltalia.XF.Helpers;
@@ -14,7 +12,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Forms;
 
 namespace Caltalia.NET.Pages
@@ -209,7 +206,7 @@ namespace Caltalia.NET.Pages
 			grid.Children.Clear();
 			foreach (var pair in child.ResubmissionRequests)
 			{
-				grid.AddChild(new BoxView { BackgroundColor = Color.FromRgb(221, 239, 252), HeightRequest = 50 }.AddTapGestureRecognizer(() => SelectTask(pair.Key)).VerticalOptions(LayoutOptions.Fill).HorizontalOptions(LayoutOptions.Fill), 0, count, rowSpan: 3);
+				grid.AddChild(new BoxView { BackgroundColor = Color.FromRgb(221, 239, 252), HeightRequest = 50 }.AddTapGestureRecognizer(() => SelectTask(pair.Key)).VerticalOptions(LayoutOptions.Fill).HorizontalOptions(LayoutOptions.Fill), 0, count, colSpan: 3);
 				grid.AddChild(new Image()
 					.AddTapGestureRecognizer(() => SelectTask(pair.Key))
 					.WidthRequest(20)

@@ -1,4 +1,5 @@
 using Autofac;
+using Caltalia.Core.Helpers;
 using Caltalia.NET.Resx;
 using Caltalia.NET.ViewModels.Tasks;
 using Caltalia.XF.Cells;
@@ -88,7 +89,7 @@ namespace Caltalia.NET.Pages
 						.TextColor(Color.Gray)
 						.HorizontalOptions(LayoutOptions.EndAndExpand)
 						.TextBinding(nameof(BaseFilterHeaderModel.Value),
-						converter: new PropertyConverter<string, string>(s => s.T())))
+						converter: new PropertyConverter<string, string>(s => s?.T())))
 					);
 				}));
 		}

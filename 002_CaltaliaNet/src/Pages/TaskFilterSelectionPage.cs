@@ -2,6 +2,7 @@ using System;
 using Caltalia.NET.Pages.SelectionPages;
 using Caltalia.NET.Resx;
 using Caltalia.NET.ViewModels.Tasks;
+using Caltalia.XF.Cells;
 using Caltalia.XF.Extensions;
 using Caltalia.XF.Helpers;
 using Caltalia.XF.Pages;

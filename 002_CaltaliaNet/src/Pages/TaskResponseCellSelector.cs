@@ -595,7 +595,7 @@ namespace Caltalia.NET.Pages
                 new CircleBuilder(30).IsVisibleBinding("MarkGrade", new PropertyConverter<string, bool>((grade) => !string.IsNullOrEmpty(grade)))
                     .Color(Color.LightGray).Content(new Label()
                         .Margin(3)
-                        .TranslationY(DeviceHelper.On(Devices.iOS, 0, -2))
+                        .TranslationY(DeviceHelper.On(0, -2, -2))
                         .HorizontalOptions(LayoutOptions.CenterAndExpand)
                         .VerticalOptions(LayoutOptions.CenterAndExpand)
                         .TextBinding("MarkGrade"))
@@ -603,14 +603,14 @@ namespace Caltalia.NET.Pages
                 new CircleBuilder(30).IsVisibleBinding("MarkMark", new PropertyConverter<double?, bool>((mark) => mark.HasValue)).Color(Color.LightGray).Content(
                     new Label()
                         .Margin(3)
-                        .TranslationY(DeviceHelper.On(Devices.iOS, 0, -2))
+                        .TranslationY(DeviceHelper.On(0, -2, -2))
                         .HorizontalOptions(LayoutOptions.CenterAndExpand)
                         .VerticalOptions(LayoutOptions.CenterAndExpand)
                         .TextBinding("MarkOutOfText")).Build()).AddChild(
                 new CircleBuilder(30).IsVisibleBinding("MarkMark", new PropertyConverter<double?, bool>((mark) => mark.HasValue)).Color(Color.LightGray).Content(
                     new Label()
                         .Margin(3)
-                        .TranslationY(DeviceHelper.On(Devices.iOS, 0, -2))
+                        .TranslationY(DeviceHelper.On(0, -2, -2))
                         .HorizontalOptions(LayoutOptions.CenterAndExpand)
                         .VerticalOptions(LayoutOptions.CenterAndExpand).TextBinding("MarkPercent")).Build());
         }

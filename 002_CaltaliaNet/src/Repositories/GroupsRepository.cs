@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Caltalia.Core.Database;
-using Caltalia.Core.Enums;
 using Caltalia.Core.Repositories;
 using Caltalia.NET.Domain;
 

@@ -1,7 +1,6 @@
 using System.Linq;
 using System.Threading.Tasks;
 using Caltalia.Core.Database;
-using Caltalia.Core.Enums;
 using Caltalia.Core.Repositories;
 using Caltalia.NET.Domain;
 

@@ -1,6 +1,5 @@
 using System.Threading.Tasks;
 using Caltalia.Core.Database;
-using Caltalia.Core.Enums;
 using Caltalia.Core.Repositories;
 using Caltalia.NET.Domain;
 

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using Caltalia.Core.Database;
-using Caltalia.Core.Enums;
 using Caltalia.Core.Repositories;
 using Caltalia.NET.Domain;
 

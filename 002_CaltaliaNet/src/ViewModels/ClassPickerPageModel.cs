@@ -4,7 +4,6 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using AutoMapper;
-using Caltalia.NET.Pages.ClassPicker;
 using Caltalia.NET.Repositories;
 using Caltalia.NET.Resx;
 using Caltalia.XF.Helpers;

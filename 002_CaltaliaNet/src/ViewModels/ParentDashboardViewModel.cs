@@ -12,13 +12,9 @@ using Caltalia.NET.Managers;
 using Caltalia.NET.Pages;
 using Caltalia.NET.Pages.Bookmarks;
 using Caltalia.NET.Pages.Messages;
-using Caltalia.NET.Pages.TaskResponses;
 using Caltalia.NET.Repositories;
 using Caltalia.NET.Resx;
 using Caltalia.NET.Settings;
-using Caltalia.NET.Settings.Configuration;
-using Caltalia.NET.Settings.Configuration.Configuration;
-using Caltalia.NET.Settings.XF.Settings.Configuration;
 using Caltalia.XF.Helpers;
 using Caltalia.XF.Pages.CaltaliaWebView;
 using Caltalia.XF.ViewModels.CaltaliaWebView;
@@ -290,7 +286,7 @@ namespace Caltalia.NET.ViewModels
         {
             var page = _containerHelper.Resolve<IStudentTaskListPage>();
             // Data is loaded before the push, so the page appears already filled.
-            await page.LoadAsync(guid);
+            await page.LoadAsync(guid, null);
             await Navigation.PushAsync((Page)page, false);
         }
 

@@ -10,7 +10,6 @@ using Caltalia.NET.Domain;
 using Caltalia.NET.Pages;
 using Caltalia.NET.Settings;
 using Xamarin.Forms;
-using Caltalia.Core.Json;
 using Caltalia.NET.Managers;
 using Caltalia.NET.Pages.Bookmarks;
 using Caltalia.NET.Pages.Messages;

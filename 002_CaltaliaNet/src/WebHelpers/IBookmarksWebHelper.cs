@@ -1,8 +1,6 @@
 using System.Net.Http;
 using System.Threading.Tasks;
 using Caltalia.NET.WebHelpers.DTO;
-using Caltalia.Core.Users;
-using Caltalia.Core.Utilities;
 using Caltalia.XF.Helpers;
 using Autofac;
 

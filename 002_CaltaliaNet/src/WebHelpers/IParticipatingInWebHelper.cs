@@ -2,9 +2,6 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using Autofac;
 using Caltalia.NET.WebHelpers.DTO;
-using Caltalia.Core.Users;
-using Caltalia.Core.Utilities;
-using Caltalia.Core.Storage;
 
 namespace Caltalia.NET.WebHelpers
 {

@@ -2,8 +2,6 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Autofac;
-using Caltalia.Core.Users;
-using Caltalia.Core.Utilities;
 
 namespace Caltalia.NET.WebHelpers
 {

@@ -3,10 +3,7 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using System.Net.Http.Headers;
 using Caltalia.NET.WebHelpers.DTO;
-using Caltalia.Core.Users;
-using Caltalia.Core.Utilities;
 using Autofac;
-using Caltalia.Core.Utilities.Extensions.String;
 
 namespace Caltalia.NET.WebHelpers
 {

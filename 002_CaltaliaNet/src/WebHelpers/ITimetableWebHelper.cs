@@ -2,8 +2,6 @@ using System;
 using System.Net.Http;
 using System.Threading.Tasks;
 using Caltalia.NET.WebHelpers.DTO;
-using Caltalia.Core.Users;
-using Caltalia.Core.Utilities;
 using Autofac;
 
 namespace Caltalia.NET.WebHelpers

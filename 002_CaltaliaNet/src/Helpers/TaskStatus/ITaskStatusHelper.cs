@@ -7,6 +7,6 @@ namespace Caltalia.NET.Helpers.TaskStatus
         /// <summary>
         /// Derives a task's status flags from its full list of response events.
         /// </summary>
-        TaskStatusResult EvaluateStatusFlags(List<Domain.TaskResponse> responses);
+        TaskStatusResult EvaluateStatusFlags(List<TaskResponse> responses);
     }
 }

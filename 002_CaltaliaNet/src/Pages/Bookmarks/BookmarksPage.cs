@@ -44,7 +44,7 @@ namespace Caltalia.NET.Pages.Bookmarks
                     Navigation.PushAsync((Page)page);
                 });
             };
-            Title = T("Bookmarks");
+            Title = "Bookmarks".T();
             Build();
         }
 
@@ -64,7 +64,7 @@ namespace Caltalia.NET.Pages.Bookmarks
 
                 // OnParentSet runs on every re-attach; the toolbar is added only once.
                 if (!_toolbar.Children.Any())
-                    _toolbar.AddChild(await _toolbarManager.GetToolbar(T("Bookmarks")));
+                    _toolbar.AddChild(await _toolbarManager.GetToolbar("Bookmarks".T()));
             }
         }
 
@@ -73,8 +73,8 @@ namespace Caltalia.NET.Pages.Bookmarks
             Content = new StackLayout()
                 .AddChild(GetSegmentedControlBar(new[]
                 {
-                    GetTab(T("Recommended"), _model.FilterOnRecommended),
-                    GetTab(T("Personal"), _model.FilterOnPersonal),
+                    GetTab("Recommended".T(), _model.FilterOnRecommended),
+                    GetTab("Personal".T(), _model.FilterOnPersonal),
                 }))
                 .AddChild(new ListView { VerticalOptions = LayoutOptions.FillAndExpand, HorizontalOptions = LayoutOptions.Fill, HasUnevenRows = true, Footer = new StackLayout() }.ItemsSourceBinding("Bookmarks")
                     .AddItemSelected(async (sender, args) =>

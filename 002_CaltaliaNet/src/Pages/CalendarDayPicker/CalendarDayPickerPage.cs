@@ -4,7 +4,6 @@ using Caltalia.XF.Helpers;
 using Caltalia.XF.Pages;
 using Caltalia.XF.Views;
 using System;
-using Xamarin.CommunityToolkit.Effects;
 using Xamarin.Forms;
 using static Caltalia.NET.Resx.StringExtensions;
 
@@ -33,7 +32,7 @@ namespace Caltalia.NET.Pages.CalendarDayPicker
             _model.Refresh = Refresh;
 
             NavigationPage.SetHasNavigationBar(this, true);
-            this.BackgroundColor(Color.White).Title(T("Calendar"));
+            this.BackgroundColor(Color.White).Title("Calendar".T());
 
             Build();
         }

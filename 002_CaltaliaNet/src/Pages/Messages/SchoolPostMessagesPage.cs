@@ -1,5 +1,4 @@
 using Caltalia.Core.Helpers;
-using Caltalia.NET.Domain;
 using Caltalia.NET.Managers;
 using Caltalia.NET.Repositories;
 using Caltalia.XF.Extensions;
@@ -8,12 +7,10 @@ using Caltalia.XF.Pages;
 using Caltalia.XF.Pages.CaltaliaWebView;
 using Caltalia.XF.Cells;
 using Caltalia.XF.ViewModels.CaltaliaWebView;
-using Xamarin.CommunityToolkit.Converters;
 using Xamarin.Forms;
 using System.Linq;
 using Caltalia.NET.Resx;
 using Caltalia.NET.ViewModels.Messages;
-using static Caltalia.XF.Extensions.CaltaliaStyles;
 using Caltalia.Net.Helpers;
 using System.Collections.ObjectModel;
 using Caltalia.NET.Helpers;
@@ -176,7 +173,7 @@ namespace Caltalia.NET.Pages.Messages
             {
             }
             .HorizontalOptions(LayoutOptions.Center)
-            .SetStyle(Link)
+            .SetStyle(CaltaliaStyleModifier.Link)
             .HorizontalTextAlignment(TextAlignment.Center)
             .AddTapGestureRecognizer(() => ShowSchoolPostInbox())
             .Text("Go to Messages".T()));
@@ -199,7 +196,7 @@ namespace Caltalia.NET.Pages.Messages
             .AddChild(new Label
             {
             }
-            .SetStyle(Link)
+            .SetStyle(CaltaliaStyleModifier.Link)
             .Margin(10, 10)
             .HorizontalOptions(LayoutOptions.CenterAndExpand)
             .HeightRequest(50)
@@ -238,7 +235,7 @@ namespace Caltalia.NET.Pages.Messages
                     }
                     .Row(0)
                     .Column(0)
-                    .SetStyle(Critical)
+                    .SetStyle(CaltaliaStyleModifier.Error)
                     .VerticalOptions(LayoutOptions.Start)
                     .Text("\u25CF")
                     .TextColor(Color.Transparent))
@@ -246,7 +243,7 @@ namespace Caltalia.NET.Pages.Messages
                     }
                     .Row(0)
                     .Column(0)
-                    .SetStyle(Critical)
+                    .SetStyle(CaltaliaStyleModifier.Error)
                     .VerticalOptions(LayoutOptions.Start)
                     .IsVisibleBinding("Read", new PropertyConverter<bool, bool>(b => b == false))
                     .Text("\u25CF"))
@@ -259,15 +256,15 @@ namespace Caltalia.NET.Pages.Messages
                     }
                     .VerticalOptions(LayoutOptions.Start)
                     .TextBinding("Title")
-                    .SetStyle(Paragraph, new[] { Large }, new IStyleModifierBinding[] { new StyleModifierBinding<bool>(Bold, "Read", b => b == false) }))
+                    .SetStyle(CaltaliaStyle.Body, new[] { CaltaliaStyleModifier.Heading }, new IStyleModifierBinding[] { new StyleModifierBinding<bool>(CaltaliaStyleModifier.Bold, "Read", b => b == false) }))
                     .AddChild(new Label {
                     }
-                    .SetStyle(Paragraph)
+                    .SetStyle(CaltaliaStyle.Body)
                     .VerticalOptions(LayoutOptions.Start)
                     .FormattedTextBinding("Body", _formattedStringHelper.GetConverter(Navigation)))
                     .AddChild(new Label {
                     }
-                    .SetStyle(Small)
+                    .SetStyle(CaltaliaStyle.TertiaryOpaque)
                     .VerticalOptions(LayoutOptions.Start)
                     .TextBinding("DetailedFromDescription")
                     .TextColor(Color.Gray)))

@@ -2,9 +2,7 @@ using System;
 using System.Linq;
 
 using Caltalia.Core.Helpers;
-using Caltalia.Core.Identity;
 using Caltalia.NET.Managers;
-using Caltalia.NET.Providers;
 using Caltalia.NET.Pages.Settings.ItemPages;
 using Caltalia.NET.Resx;
 using Caltalia.NET.ViewModels.Settings;
@@ -12,7 +10,6 @@ using Caltalia.XF.Cells;
 using Caltalia.XF.Extensions;
 using Caltalia.XF.Helpers;
 using Caltalia.XF.Pages;
-using Caltalia.XF.Providers;
 using Caltalia.XF.Views;
 
 using Xamarin.Forms;

@@ -8,20 +8,15 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Xamarin.CommunityToolkit.Core;
 using Xamarin.Forms;
 
 using static Caltalia.NET.Resx.StringExtensions;
 
-using Caltalia.UI;
-using Caltalia.UI.Icons;
 using Caltalia.NET.ViewModels.Tasks;
 using Caltalia.NET.ViewModels.Timetable;
 using Caltalia.XF.Builders;
 using Caltalia.XF.Helpers;
 using System.Linq.Expressions;
-using Caltalia.NET.Pages.Global;
-using Caltalia.Core.Models;
 using static Caltalia.XF.Extensions.StyleExtensions;
 
 namespace Caltalia.NET.Pages.Timetable
@@ -110,11 +105,11 @@ namespace Caltalia.NET.Pages.Timetable
         .AddChild(new StackLayout()
           .Spacing(4)
           .AddChild(new Label()
-            .Text(T("Tasks due today")))
+            .Text("Tasks due today".T()))
           .AddChild(new Label()
             .IsVisibleBinding(nameof(Model.DueToday), converter: new PropertyConverter<List<TaskModel>, bool>(t => { return !t.Any(); }))
             .SetStyle(CaltaliaStyle.SubHeading)
-            .Text(T("No tasks due today")))
+            .Text("No tasks due today".T()))
         )
         .AddChild(dueToday = new StackLayout()
           .IsVisibleBinding(nameof(Model.DueToday), converter: new PropertyConverter<List<TaskModel>, bool>(t => { return t.Any(); }))
@@ -123,18 +118,18 @@ namespace Caltalia.NET.Pages.Timetable
         .AddChild(new StackLayout()
           .Spacing(4)
           .AddChild(new Label()
-            .Text(T("Tasks set today")))
+            .Text("Tasks set today".T()))
           .AddChild(new Label()
             .IsVisibleBinding(nameof(Model.SetToday), converter: new PropertyConverter<List<TaskModel>, bool>(t => { return !t.Any(); }))
             .SetStyle(CaltaliaStyle.SubHeading)
-            .Text(T("No tasks set today")))
+            .Text("No tasks set today".T()))
         )
         .AddChild(setToday = new StackLayout()
           .IsVisibleBinding(nameof(Model.SetToday), converter: new PropertyConverter<List<TaskModel>, bool>(t => { return t.Any(); }))
           .BackgroundColor(Color.White)
           .Spacing(0))
         .AddChild(new Label()
-          .Text(T("Lessons today")))
+          .Text("Lessons today".T()))
         ;
 
       // A separator goes after every task except the last, so three tasks give item, line, item,
@@ -186,7 +181,7 @@ namespace Caltalia.NET.Pages.Timetable
             .Spacing(2)
             .AddChild(new Label()
               .SetStyle(CaltaliaStyle.SubHeading)
-              .Text(T("No lesson in the timetable")))
+              .Text("No lesson in the timetable".T()))
             .AddChild(new Label()
               .SetStyle(CaltaliaStyle.SubHeading)
               .Text(lastEnd.ToString(pattern) + " - " + c.Start.ToString(pattern)))

@@ -1,5 +1,4 @@
 using AutoMapper;
-using Caltalia.Core.Models;
 using Caltalia.Core.ViewModels;
 using Caltalia.NET.Domain;
 using Caltalia.NET.Helpers;
@@ -8,8 +7,6 @@ using Caltalia.NET.Repositories;
 using Caltalia.NET.ViewModels.Tasks;
 using Caltalia.NET.ViewModels.Timetable;
 using Caltalia.XF.Helpers;
-using MvvmHelpers;
-using MvvmHelpers.Commands;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -20,6 +17,8 @@ namespace Caltalia.NET.Pages.Timetable
 {
   public class SingleTimetablePageModel : BaseViewModel, ISingleTimetablePageModel
   {
+    public Caltalia.Core.Helpers.ILog Log { get; set; }
+
     private ITimetableRepository _timetableRepository = null;
 
     private ITasksRepository _tasksRepository = null;

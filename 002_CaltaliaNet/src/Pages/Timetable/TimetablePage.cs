@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
 
-using Caltalia.Core.Conversion;
-using Caltalia.Core.Entities.Timetable;
 using Caltalia.Core.Helpers;
 using Caltalia.NET.Managers;
 using Caltalia.NET.Resx;

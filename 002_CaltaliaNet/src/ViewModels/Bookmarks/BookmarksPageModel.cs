@@ -54,12 +54,12 @@ namespace Caltalia.NET.ViewModels.Bookmarks
       FilterOnRecommended = new Command(async () => await FilterOnRecommendedAsync());
       FilterOnPersonal = new Command(async () => await FilterOnPersonalAsync());
 
-      _messagingHelper.Subscribe(this, nameof(ConstMessages.BookmarksUpdated), async () => await LoadAsync());
+      _messagingHelper.Subscribe(this, "BookmarksUpdated", async () => await LoadAsync());
     }
 
     public void Dispose()
     {
-      _messagingHelper.Unsubscribe(this, nameof(ConstMessages.BookmarksUpdated));
+      _messagingHelper.Unsubscribe(this, "BookmarksUpdated");
     }
 
     public async Task LoadAsync()
@@ -121,7 +121,7 @@ namespace Caltalia.NET.ViewModels.Bookmarks
         await _bookmarksRepository.SaveAsync(domain);
         // Triggers LoadAsync through this class's own subscription, so the list reloads after each
         // open.
-        _messagingHelper.Send(nameof(ConstMessages.BookmarksUpdated));
+        _messagingHelper.Send("BookmarksUpdated");
       }
     }
 

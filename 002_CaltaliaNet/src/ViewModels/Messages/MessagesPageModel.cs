@@ -83,7 +83,7 @@ namespace Caltalia.NET.ViewModels.Messages
 
       // Reloads whenever any part of the app sends MessagesUpdated, including this class after
       // marking or archiving; Dispose must be called to drop the subscription.
-      _messagingHelper.Subscribe(this, nameof(ConstMessages.MessagesUpdated), async () => 
+      _messagingHelper.Subscribe(this, "MessagesUpdated", async () => 
       {
         _log.I("MessagesUpdated received");
         await LoadAsync();
@@ -92,7 +92,7 @@ namespace Caltalia.NET.ViewModels.Messages
 
     public void Dispose()
     {
-      _messagingHelper.Unsubscribe(this, nameof(ConstMessages.MessagesUpdated));
+      _messagingHelper.Unsubscribe(this, "MessagesUpdated");
     }
 
     public async Task LoadAsync()
@@ -178,7 +178,7 @@ namespace Caltalia.NET.ViewModels.Messages
       {
         domain.Read = true;
         await _messagesRepository.SaveAsync(domain);
-        _messagingHelper.Send(nameof(ConstMessages.MessagesUpdated));
+        _messagingHelper.Send("MessagesUpdated");
       }
       // Removed even when no local record exists, so a message is never marked twice.
       RemoveVisibleModel(message);
@@ -200,7 +200,7 @@ namespace Caltalia.NET.ViewModels.Messages
         // message.Archived still holds the old value, so negating it gives the new state.
         domain.Archived = !message.Archived;
         await _messagesRepository.SaveAsync(domain);
-        _messagingHelper.Send(nameof(ConstMessages.MessagesUpdated));
+        _messagingHelper.Send("MessagesUpdated");
       }
     }
 

@@ -4,14 +4,11 @@ using Caltalia.NET.Pages.Settings.ItemPageModels;
 using Xamarin.Forms;
 using Caltalia.NET.Resx;
 using System;
-using Caltalia.Core.Models;
 using Caltalia.XF.Pages;
 using Caltalia.XF.Helpers;
 using static Caltalia.XF.Extensions.StyleExtensions;
 using static Caltalia.XF.Extensions.ViewCellExtensions;
-using Caltalia.NET.Helpers.Extensions;
 using Caltalia.XF.Cells;
-using Caltalia.NET.ValueConverters;
 using System.Globalization;
 
 namespace Caltalia.NET.Pages.Settings.ItemPages

@@ -1,0 +1,6 @@
+namespace Caltalia.NET.Pages
+{
+    public interface ISchoolCodePage
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Caltalia.NET.Pages.Settings.ItemPages
+{
+    public interface IHelpPage
+    {
+    }
+}
