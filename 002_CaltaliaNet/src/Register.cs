@@ -161,8 +161,9 @@ namespace Caltalia.NET
 			{
 				// Resolves from the built container, not from the lambda's context, so this only
 				// works after Build. The async config check is blocked on synchronously, so each
-				// resolve of ITasksWebHelper waits for it.
-				if (container.Resolve<ISiteConfigManager>().Enabled("task-listing-mobile-all").ConfigureAwait(false).GetAwaiter().GetResult())
+				// resolve of ITasksWebHelper waits for it. It runs on the pool: resolved on the main
+				// thread, its awaits would wait for the thread this call blocks.
+				if (System.Threading.Tasks.Task.Run(() => container.Resolve<ISiteConfigManager>().Enabled("task-listing-mobile-all")).ConfigureAwait(false).GetAwaiter().GetResult())
 					return container.Resolve<TasksBySourceWebHelper>();
 
 				return container.Resolve<TasksV2ApiWebHelper>();

@@ -59,12 +59,22 @@ namespace Caltalia.Core.Database
             return _connection.InsertOrReplaceAsync(item);
         }
 
+        /// <summary>
+        /// A savepoint, so inside an open BeginTransaction it joins that transaction.
+        /// </summary>
         public Task ReplaceAllAsync<T>(T item) where T : new()
         {
-            return _connection.RunInTransactionAsync(connection =>
+            return Task.Run(() =>
             {
-                connection.DeleteAll<T>();
-                connection.Insert(item);
+                var connection = _connection.GetConnection();
+                using (connection.Lock())
+                {
+                    connection.RunInTransaction(() =>
+                    {
+                        connection.DeleteAll<T>();
+                        connection.Insert(item);
+                    });
+                }
             });
         }
 

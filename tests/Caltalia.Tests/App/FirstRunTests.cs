@@ -1,0 +1,140 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Autofac;
+using Autofac.Core;
+using AndroidDevice;
+using Caltalia.NET.Repositories;
+using Caltalia.NET.ViewModels.Tasks;
+using Caltalia.XF.Helpers;
+using Stubs.School;
+using Xamarin.Forms;
+using Xunit;
+
+namespace Caltalia.Tests.App
+{
+    /// <summary>
+    /// A new user's first run, from the consent screen to the dashboard, through MainActivity.
+    /// </summary>
+    public class FirstRunTests
+    {
+        [Fact]
+        public async Task ConsentScreenDeclinesShowsItsPagesAndAccepts()
+        {
+            await using var phone = await Session.LaunchedAsync();
+            var settings = Path.Combine(phone.DataFolder, "settings.config");
+
+            phone.Screen.Tap("不同意");
+            Assert.Equal("alert", Handset.Dialog.Kind);
+            phone.Screen.Answer("同意");
+            Assert.Contains("[用户协议]", phone.Screen.Text);
+            Assert.False(File.Exists(settings));
+
+            phone.Screen.Tap("Caltalia Learning隐私政策");
+            Assert.True(phone.Screen.WaitFor("CaltaliaChinesePrivacyPolicy.htm"));
+            phone.Screen.Back();
+            phone.Screen.Tap("用户协议");
+            Assert.True(phone.Screen.WaitFor("CaltaliaChineseTermsConditions.htm"));
+            phone.Screen.Back();
+
+            phone.Screen.Tap("同意");
+            Assert.True(phone.Screen.WaitFor("School Code"));
+            Assert.Equal("ChinesePrivacyPolicyAccepted=true", File.ReadAllText(settings));
+        }
+
+        [Fact]
+        public async Task AcceptedAppResolvesEveryRegistrationAndStartsWithoutConsent()
+        {
+            await using var phone = await Session.AtSchoolCodeAsync();
+
+            Handset.Run(() =>
+            {
+                var container = Caltalia.NET.App.Instance.Container;
+                var services = container.ComponentRegistry.Registrations.SelectMany(r => r.Services).OfType<TypedService>();
+                foreach (var service in services)
+                {
+                    // The parameters the app's own resolves pass (ILoginPage, ITaskFilterSelectionPage).
+                    Assert.NotNull(container.Resolve(service.ServiceType, new TypedParameter(typeof(bool), false), new TypedParameter(typeof(BaseFilterHeaderModel), new FilterHeaderModel())));
+                }
+            });
+
+            phone.Quit();
+            phone.Launch();
+            Assert.True(phone.Screen.WaitFor("School Code"));
+            Assert.DoesNotContain("同意", phone.Screen.Text);
+        }
+
+        [Fact]
+        public async Task SchoolCodePageRejectsBadCodesAndSaysWhenOffline()
+        {
+            await using var phone = await Session.AtSchoolCodeAsync();
+
+            phone.Screen.Tap("NEXT");
+            Assert.Contains("Check your school code", phone.Screen.Text);
+            phone.Screen.Type("School Code", "nowhere", submit: true);
+            Assert.True(phone.Screen.WaitFor("Check your school code"));
+            Assert.Contains("<School Code: nowhere>", phone.Screen.Text);
+
+            Handset.Online = false;
+            Assert.True(phone.Screen.WaitFor("You're Offline"));
+            Assert.DoesNotContain("School Code", phone.Screen.Text);
+            Handset.Online = true;
+            Assert.True(phone.Screen.WaitFor("School Code"));
+
+            phone.Screen.Type("School Code", "OAKFIELD", submit: true);
+            Assert.True(phone.Screen.WaitFor("Sign in as Helen Lee"));
+        }
+
+        [Fact]
+        public async Task SigningInSavesTheTokenAndSetsUpTheAppWhileTheFirstSyncRuns()
+        {
+            await using var phone = await Session.AtSchoolCodeAsync();
+            phone.Screen.Type("School Code", "oakfield", submit: true);
+            Assert.True(phone.Screen.WaitFor("(web) https://oakfield.schools.example/Login/api/loginui"));
+
+            string whileSyncing = null;
+            var messaging = new MessagingHelper();
+            // Read after the dashboard's own handler, which this one precedes, has shown its overlay.
+            messaging.Subscribe(this, "SyncStarted", () => Device.BeginInvokeOnMainThread(() => Device.BeginInvokeOnMainThread(() => whileSyncing = phone.Screen.Text)));
+            var synced = Session.SyncFinished();
+            phone.Screen.Tap("Sign in as Helen Lee");
+            await synced.WaitAsync(TimeSpan.FromSeconds(30));
+
+            Assert.Contains("Setting up your app", whileSyncing);
+            var token = await Handset.Run(() => Caltalia.NET.App.Instance.Container.Resolve<ITokenRepository>()).FetchAsync();
+            Assert.Equal(phone.Server.Data.Tokens.Single().Secret, token.Secret);
+            Assert.Equal(("U1001", "oakfield.schools.example"), (token.UserGuid, token.BaseUrl));
+            Assert.True(phone.Screen.WaitFor("Tasks overdue"));
+        }
+
+        [Fact]
+        public async Task DashboardShowsTheServersCountsAndOpensAgainWithoutSigningIn()
+        {
+            await using var phone = await Session.AtSchoolCodeAsync();
+            var data = phone.Server.Data;
+            lock (data)
+            {
+                data.Bookmarks.Add(new Bookmark { Guid = "B9", Title = "New", Type = "Personal", SimpleUrl = "/new", FromGuid = "U1001", Created = DateTime.Now });
+                data.Task("102").DueDate = DateTime.Today.AddDays(-1);
+            }
+            phone.Screen.Type("School Code", "oakfield", submit: true);
+            Assert.True(phone.Screen.WaitFor("Sign in as Helen Lee"));
+            phone.Screen.Tap("Sign in as Helen Lee");
+            Assert.True(phone.Screen.WaitFor("Tasks overdue"));
+            phone.Screen.Settle();
+
+            var dashboard = phone.Screen.Text.Split("[Dashboard]")[0];
+            Assert.Contains("Oakfield School Caltalia Website", dashboard);
+            var expected = new[] { "3", "Bookmarks to read", "1", "Message to read", "Ann Lee", "2", "Tasks overdue", "2", "Tasks due", "Tom Lee", "1", "Tasks overdue", "3", "Tasks due" };
+            Assert.Equal(expected, Lines(dashboard).Where(expected.Contains).ToArray());
+
+            phone.Quit();
+            phone.Launch();
+            Assert.True(phone.Screen.WaitFor("Tasks overdue"));
+            Assert.DoesNotContain("Sign in", phone.Screen.Text);
+        }
+
+        private static string[] Lines(string text) => text.Split('\n').Select(l => l.Trim('[', ']', ' ')).ToArray();
+    }
+}
