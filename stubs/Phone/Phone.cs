@@ -108,6 +108,7 @@ namespace Stubs.Phone
             {
                 Handset.Quit();
             }
+            Handset.SetProxy(null);
             using (var store = new X509Store(StoreName.Root, StoreLocation.CurrentUser))
             {
                 store.Open(OpenFlags.ReadWrite);
