@@ -1,5 +1,8 @@
 using Android.App;
 using Android.OS;
+using Autofac;
+using Caltalia.NET;
+using Caltalia.NET.Pages;
 using Caltalia.XF.Android.Messaging;
 
 namespace Parent.Android
@@ -29,6 +32,10 @@ namespace Parent.Android
                 };
             }
 
+            // The new MainActivity loads a new app over a running one, so the running one's
+            // dashboard stops listening first, as App.RestartApp does; else it too would open
+            // the notification, on pages it already shows.
+            (Xamarin.Forms.Application.Current as App)?.Container.Resolve<IDashboardView>().Unsubscribe();
             StartActivity(typeof(MainActivity));
             Finish();
         }

@@ -43,7 +43,8 @@ namespace AndroidDevice
             IWebViewController controller = webView;
             webView.PropertyChanged += (s, e) =>
             {
-                if (e.PropertyName == WebView.SourceProperty.PropertyName)
+                // A WebView whose page has left the app (popped) has lost its renderer: it loads nothing.
+                if (e.PropertyName == WebView.SourceProperty.PropertyName && InApp(webView))
                 {
                     webView.Source?.Load(this);
                 }
@@ -214,6 +215,15 @@ namespace AndroidDevice
             ((IWebViewController)_webView).CanGoBack = _history.Count > 1;
             Loading = false;
             ((IWebViewController)_webView).SendNavigated(new WebNavigatedEventArgs(kind, new UrlWebViewSource { Url = url }, url, result));
+        }
+
+        private static bool InApp(Element element)
+        {
+            while (element != null && !(element is Application))
+            {
+                element = element.Parent;
+            }
+            return element != null;
         }
 
         private static string Text(string html) => Regex.Replace(WebUtility.HtmlDecode(Regex.Replace(html, "<[^>]*>", " ")), @"\s+", " ").Trim();

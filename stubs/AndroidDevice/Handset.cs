@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Reflection;
@@ -79,6 +80,21 @@ namespace AndroidDevice
         /// The app comes back (OnRestart, OnStart, OnResume).
         /// </summary>
         public static void Resume() => Run(Activities.Resume);
+
+        /// <summary>
+        /// The system sends the app (its assembly) a broadcast: each receiver class whose intent
+        /// filter names the action (and the data scheme, if any) gets it in OnReceive of a new
+        /// instance, on the main thread, with the application context.
+        /// </summary>
+        public static void Broadcast(Assembly app, Intent intent) => Run(() =>
+        {
+            var receivers = app.GetTypes().Where(t => typeof(BroadcastReceiver).IsAssignableFrom(t) && t.GetCustomAttribute<BroadcastReceiverAttribute>() != null
+                && t.GetCustomAttributes<IntentFilterAttribute>().Any(f => f.Actions.Contains(intent.Action) && f.DataScheme == intent.Data?.ToString().Split(':')[0]));
+            foreach (var type in receivers)
+            {
+                ((BroadcastReceiver)Activator.CreateInstance(type)).OnReceive(Android.App.Application.Context, intent);
+            }
+        });
 
         /// <summary>
         /// The back button: cancels an open dialog, else goes to the activity (the page shown
@@ -182,6 +198,12 @@ namespace AndroidDevice
         // The device's state, which tests may set.
 
         /// <summary>
+        /// The screen's size in dp (Device.Info.ScaledScreenSize): 1080 x 2400 px at 2.625 px a dp.
+        /// The pages shown are laid out at it when they change.
+        /// </summary>
+        public static Size ScreenSize { get; set; } = new Size(1080 / 2.625, 2400 / 2.625);
+
+        /// <summary>
         /// The device's Firebase push token.
         /// </summary>
         public static string FirebaseToken { get; set; } = "fake-fcm-token:APA91bHandset0000000000000000";
@@ -233,9 +255,10 @@ namespace AndroidDevice
         public static ConcurrentQueue<string> OpenedFiles { get; } = new ConcurrentQueue<string>();
 
         /// <summary>
-        /// The e-mails handed to the mail app.
+        /// The e-mails handed to the mail app, with the paths of their attachments.
         /// </summary>
-        public static ConcurrentQueue<(IReadOnlyList<string> To, string Subject, string Body)> Emails { get; } = new ConcurrentQueue<(IReadOnlyList<string>, string, string)>();
+        public static ConcurrentQueue<(IReadOnlyList<string> To, string Subject, string Body, IReadOnlyList<string> Attachments)> Emails { get; }
+            = new ConcurrentQueue<(IReadOnlyList<string>, string, string, IReadOnlyList<string>)>();
 
         /// <summary>
         /// The app key given to Pendo.InitSDK.

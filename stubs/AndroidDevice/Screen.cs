@@ -1,4 +1,4 @@
-// Stand-in for the Xamarin.Forms Android renderers' duties: platform-enabled elements, Appearing/Disappearing of the shown pages, WebView renderers.
+// Stand-in for the Xamarin.Forms Android renderers' duties: platform-enabled elements, Appearing/Disappearing and layout of the shown pages, WebView renderers, ListView rows (ListRows).
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
@@ -11,7 +11,7 @@ namespace AndroidDevice
     /// their alerts until then), each WebView gets a browser, and when the pages shown change
     /// (MainPage, a NavigationPage or TabbedPage's CurrentPage, a FlyoutPage's Detail, a modal
     /// push or pop) those that went get SendDisappearing and those that came SendAppearing,
-    /// once per change, on the main thread.
+    /// once per change, on the main thread; then the pages shown are laid out at the screen's size.
     /// </summary>
     internal static class Screen
     {
@@ -116,6 +116,15 @@ namespace AndroidDevice
                 page.IsPlatformEnabled = true;
                 page.SendAppearing();
             }
+            // The pages shown fill the screen; Xamarin.Forms lays out what is inside them.
+            foreach (var page in pages)
+            {
+                page.Layout(new Rectangle(Point.Zero, Device.Info.ScaledScreenSize));
+            }
+            foreach (var list in gone.Concat(come).SelectMany(p => p.Descendants()).OfType<ListView>())
+            {
+                ListRows.Update(list);
+            }
         }
 
         private static void PostUpdate()
@@ -143,6 +152,10 @@ namespace AndroidDevice
             {
                 Browser.For(webView);
             }
+            if (element is ListView listView)
+            {
+                ListRows.Watch(listView);
+            }
         }
 
         private static void EnableTree(Element element)
@@ -162,6 +175,11 @@ namespace AndroidDevice
 
         private static void OnPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
+            // A new MainPage is not announced as a descendant: its tree is enabled here.
+            if (e.PropertyName == "MainPage" && ((Application)sender).MainPage != null)
+            {
+                EnableTree(((Application)sender).MainPage);
+            }
             if (e.PropertyName == "MainPage" || e.PropertyName == "CurrentPage" || e.PropertyName == "Detail")
             {
                 PostUpdate();

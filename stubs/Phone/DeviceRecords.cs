@@ -1,5 +1,6 @@
 // The phone example: what the device was asked to do (toasts, opened addresses and files, e-mails, wake locks, Pendo visitors), shown as it happens.
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using AndroidDevice;
 
@@ -14,7 +15,7 @@ namespace Stubs.Phone
             Take("toast", Handset.Toasts.Select(t => "toast: " + t))
             .Concat(Take("uri", Handset.OpenedUris.Select(u => "opens " + u)))
             .Concat(Take("file", Handset.OpenedFiles.Select(f => "opens the file " + f)))
-            .Concat(Take("mail", Handset.Emails.Select(m => "mail app: to " + string.Join(", ", m.To) + " \"" + m.Subject + "\"")))
+            .Concat(Take("mail", Handset.Emails.Select(m => "mail app: to " + string.Join(", ", m.To) + " \"" + m.Subject + "\", attached: " + string.Join(", ", m.Attachments.Select(Path.GetFileName)))))
             .Concat(Take("wake", Handset.WakeLocks.Select(w => (w.Acquired ? "wake lock taken: " : "wake lock released: ") + w.Tag)))
             .Concat(Take("pendo", Handset.PendoVisitors.Select(v => "Pendo visitor: " + (v.VisitorId ?? "anonymous"))))
             .ToList();

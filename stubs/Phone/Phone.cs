@@ -91,6 +91,9 @@ namespace Stubs.Phone
             Screen.Settle();
         }
 
+        /// <summary>The system sends the installed app a broadcast with the action.</summary>
+        public void Broadcast(string action) => Handset.Broadcast(typeof(MainActivity).Assembly, new Intent(action));
+
         public void Pause() => Handset.Pause();
 
         public void Resume()

@@ -17,6 +17,7 @@ namespace Stubs.Phone
     public sealed class PhoneScreen
     {
         private readonly Dictionary<object, View> _carouselItems = new Dictionary<object, View>();
+        private Cell _held;
 
         private sealed class Item
         {
@@ -25,6 +26,7 @@ namespace Stubs.Phone
             public Entry Entry;
             public Editor Editor;
             public bool Hidden;
+            public Cell Row;
         }
 
         /// <summary>The page now shown, one line per view.</summary>
@@ -64,7 +66,25 @@ namespace Stubs.Phone
                 var item = items.FirstOrDefault(i => Strip(i.Text) == text)
                     ?? items.FirstOrDefault(i => Strip(i.Text).Contains(text, StringComparison.OrdinalIgnoreCase))
                     ?? throw new InvalidOperationException("Nothing to tap shows \"" + text + "\"");
+                _held = null;
                 item.Tap();
+            });
+            Settle();
+        }
+
+        /// <summary>
+        /// Long-presses the list row showing the text (exact, else the first containing it): as on
+        /// Android, the row's context actions show under the page's title until a tap.
+        /// </summary>
+        public void Hold(string text)
+        {
+            Handset.Run(() =>
+            {
+                var rows = Items().Where(i => i.Row != null).ToList();
+                var item = rows.FirstOrDefault(i => Strip(i.Text) == text)
+                    ?? rows.FirstOrDefault(i => Strip(i.Text).Contains(text, StringComparison.OrdinalIgnoreCase))
+                    ?? throw new InvalidOperationException("No list row shows \"" + text + "\"");
+                _held = item.Row;
             });
             Settle();
         }
@@ -102,6 +122,30 @@ namespace Stubs.Phone
             Settle();
         }
 
+        /// <summary>
+        /// Swipes the carousel on the page "left" (to the next item) or "right" (to the previous
+        /// one): as the renderer does, it sets Position and CurrentItem.
+        /// </summary>
+        public void Swipe(string direction)
+        {
+            Handset.Run(() =>
+            {
+                var carousel = Carousels(Handset.VisiblePage as ContentPage).FirstOrDefault()
+                    ?? throw new InvalidOperationException("Nothing to swipe on this page");
+                var list = carousel.ItemsSource?.Cast<object>().ToList() ?? new List<object>();
+                var index = carousel.CurrentItem == null ? carousel.Position : list.IndexOf(carousel.CurrentItem);
+                index = Math.Clamp(index + (direction == "right" ? -1 : 1), 0, list.Count - 1);
+                ((IElementController)carousel).SetValueFromRenderer(CarouselView.PositionProperty, index);
+                ((IElementController)carousel).SetValueFromRenderer(CarouselView.CurrentItemProperty, list[index]);
+            });
+            Settle();
+        }
+
+        private static IEnumerable<CarouselView> Carousels(Element element) =>
+            element == null ? Enumerable.Empty<CarouselView>()
+            : element is CarouselView carousel ? new[] { carousel }
+            : ((IElementController)element).LogicalChildren.SelectMany(Carousels);
+
         public void Back()
         {
             Handset.Back();
@@ -120,11 +164,17 @@ namespace Stubs.Phone
                 foreach (var toolbarItem in page.ToolbarItems)
                 {
                     var menuItem = toolbarItem;
-                    items.Add(new Item { Text = "[" + menuItem.Text + "]", Tap = () => ((IMenuItemController)menuItem).Activate() });
+                    // An item with only an icon shows its icon's file name.
+                    var title = string.IsNullOrEmpty(menuItem.Text) && menuItem.IconImageSource is FileImageSource icon ? icon.File : menuItem.Text;
+                    items.Add(new Item { Text = "[" + title + "]", Tap = () => ((IMenuItemController)menuItem).Activate() });
                 }
                 if (page is ContentPage contentPage)
                 {
                     Walk(contentPage.Content, null, "", items);
+                }
+                if (items.Any(i => i.Row != null && i.Row == _held))
+                {
+                    items.InsertRange(1, _held.ContextActions.Select(m => new Item { Text = "[" + m.Text + "]", Tap = () => ((IMenuItemController)m).Activate() }));
                 }
             }
             foreach (var dialog in Handset.Dialogs)
@@ -165,6 +215,10 @@ namespace Stubs.Phone
                     break;
                 case Editor editor:
                     items.Add(new Item { Text = indent + "<" + editor.Placeholder + ": " + editor.Text + ">", Editor = editor });
+                    break;
+                case Image image when Tapper(image) != null && image.Source is FileImageSource file:
+                    // A tappable image shows its file name, and its turn when it is turned (an arrow).
+                    items.Add(new Item { Text = indent + "[" + file.File + (image.Rotation == 0 ? "" : " turned " + image.Rotation + "°") + "]", Tap = tap });
                     break;
                 case ActivityIndicator indicator:
                     if (indicator.IsRunning)
@@ -215,6 +269,11 @@ namespace Stubs.Phone
 
         private static void AddLabel(Label label, Action tap, string indent, List<Item> items)
         {
+            // Text in a transparent colour only keeps a place; it is not seen.
+            if (label.TextColor == Color.Transparent)
+            {
+                return;
+            }
             if (label.FormattedText != null)
             {
                 var text = new StringBuilder();
@@ -255,6 +314,7 @@ namespace Stubs.Phone
                 var cell = cells[i];
                 var index = i;
                 Action rowTap = () => list.NotifyRowTapped(index, cell);
+                var start = items.Count;
                 switch (cell)
                 {
                     case ViewCell viewCell:
@@ -264,6 +324,7 @@ namespace Stubs.Phone
                         items.Add(new Item { Text = indent + "- [" + textCell.Text + "]" + (string.IsNullOrEmpty(textCell.Detail) ? "" : " " + textCell.Detail), Tap = rowTap });
                         break;
                 }
+                items.Skip(start).ToList().ForEach(item => item.Row = cell);
             }
             if (list.Footer is View footer)
             {

@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.Essentials Email on the device: the message goes to the handset's mail app (Handset.Emails).
+// Stand-in for Xamarin.Essentials Email on the device: the message and its attachments go to the handset's mail app (Handset.Emails).
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -17,7 +17,7 @@ namespace Xamarin.Essentials
             {
                 throw new FeatureNotSupportedException();
             }
-            Handset.Emails.Enqueue((message.To, message.Subject, message.Body));
+            Handset.Emails.Enqueue((message.To, message.Subject, message.Body, message.Attachments.Select(a => a.FullPath).ToList()));
             return Task.CompletedTask;
         }
     }

@@ -84,7 +84,7 @@ namespace Caltalia.NET.Pages
 					.Spacing(2)
 					.AddChild(new Label().TextBinding(
 						nameof(BaseFilterHeaderModel.Title),
-						converter: new PropertyConverter<string, string>(s => s.T())))
+						converter: new PropertyConverter<string, string>(s => s?.T())))
 					.AddChild(new Label()
 						.TextColor(Color.Gray)
 						.HorizontalOptions(LayoutOptions.EndAndExpand)

@@ -955,7 +955,8 @@ namespace Caltalia.NET.Pages
                 var uris = new List<string>();
                 var regx = new Regex(@"\b(?:https?://|www\.)\S+\b", RegexOptions.Compiled | RegexOptions.IgnoreCase);
 
-                foreach (Match match in regx.Matches(s))
+                // An event without a message (an excuse, a confirmation) binds a null description.
+                foreach (Match match in regx.Matches(s ?? ""))
                 {
                     Uri result;
                     if (Uri.TryCreate(match.Value, UriKind.Absolute, out result))

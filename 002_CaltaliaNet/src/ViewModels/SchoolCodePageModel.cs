@@ -129,7 +129,9 @@ namespace Caltalia.NET.ViewModels
                 token.InstallationId = school.InstallationId;
                 await _tokenRepository.SaveAsync(token);
 
-                var page = (Page)_containerHelper.Resolve<ILoginPage>(new TypedParameter(typeof(bool), false));
+                // A ".." staging code is the support path: its sign-in page is the FSL one, with
+                // the private login methods and "Get Token".
+                var page = (Page)_containerHelper.Resolve<ILoginPage>(new TypedParameter(typeof(bool), code.StartsWith("..")));
                 await Navigation.PushAsync(page);
             }
             finally

@@ -23,7 +23,9 @@ namespace Caltalia.Core.Database
         public SQLiteDatabase()
         {
             DatabaseFilePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Caltalia.db");
-            _connection = new SQLiteAsyncConnection(DatabaseFilePath);
+            // Without FullMutex sqlite-net keeps its connection lock, so Lock() below really
+            // excludes the other calls on the shared connection.
+            _connection = new SQLiteAsyncConnection(DatabaseFilePath, SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create);
         }
 
         public string DatabaseFilePath { get; }

@@ -42,11 +42,22 @@ namespace Caltalia.Core.Http
             }
         }
 
+        /// <summary>
+        /// A download that fails gives null, which the callers take as nothing to write; a 401
+        /// still raises UnauthorizedAccessException.
+        /// </summary>
         public async Task<byte[]> FetchByteArray(HttpMethod method, string url)
         {
-            using (var response = await SendAsync(method, url, null, null, null))
+            try
             {
-                return await response.Content.ReadAsByteArrayAsync();
+                using (var response = await SendAsync(method, url, null, null, null))
+                {
+                    return await response.Content.ReadAsByteArrayAsync();
+                }
+            }
+            catch (HttpRequestException)
+            {
+                return null;
             }
         }
 

@@ -4,7 +4,7 @@ using Xamarin.Forms.Internals;
 namespace Xamarin.Forms
 {
     /// <summary>
-    /// A 1080 x 2400 pixel phone at 420 dpi, held upright.
+    /// A phone at 420 dpi, held upright; its screen is Handset.ScreenSize (1080 x 2400 pixels unless set).
     /// </summary>
     internal sealed class PhoneInfo : DeviceInfo
     {
@@ -15,9 +15,9 @@ namespace Xamarin.Forms
             CurrentOrientation = DeviceOrientation.Portrait;
         }
 
-        public override Size PixelScreenSize => new Size(1080, 2400);
+        public override Size PixelScreenSize => new Size(ScaledScreenSize.Width * Scaling, ScaledScreenSize.Height * Scaling);
 
-        public override Size ScaledScreenSize => new Size(1080 / Scaling, 2400 / Scaling);
+        public override Size ScaledScreenSize => AndroidDevice.Handset.ScreenSize;
 
         public override double ScalingFactor => Scaling;
     }

@@ -2,6 +2,7 @@ using System;
 using System.Threading.Tasks;
 using Caltalia.XF.Helpers;
 using Stubs.Phone;
+using Stubs.School;
 using Xunit;
 
 // The app's state (Xamarin.Forms, the data folder) is process-wide: one test at a time.
@@ -32,10 +33,17 @@ namespace Caltalia.Tests.App
             return phone;
         }
 
-        /// <summary>Signed in as the server's parent, with the first sync finished, on the dashboard.</summary>
-        public static async Task<Phone> SignedInAsync()
+        /// <summary>
+        /// Signed in as the server's parent (the school changed first, if asked), with the first
+        /// sync finished, on the dashboard.
+        /// </summary>
+        public static async Task<Phone> SignedInAsync(Action<SchoolData> change = null)
         {
             var phone = await AtSchoolCodeAsync();
+            lock (phone.Server.Data)
+            {
+                change?.Invoke(phone.Server.Data);
+            }
             phone.Screen.Type("School Code", phone.Server.SchoolCode, submit: true);
             Assert.True(phone.Screen.WaitFor("Sign in as " + phone.Server.Data.Parent.Name));
             var synced = SyncFinished();

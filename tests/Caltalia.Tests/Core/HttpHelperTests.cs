@@ -90,7 +90,7 @@ namespace Caltalia.Tests.Core
         }
 
         [Fact]
-        public async Task UnauthorizedRaisesUnauthorizedAccessAndOtherFailuresHttpRequestException()
+        public async Task UnauthorizedRaisesUnauthorizedAccessAndOtherFailuresHttpRequestExceptionOrNoDownload()
         {
             _status = 401;
             await Assert.ThrowsAsync<UnauthorizedAccessException>(() => _helper.Fetch<JsonResult>(HttpMethod.Get, _url + "api/v2/x?ffauth_secret=s"));
@@ -99,6 +99,7 @@ namespace Caltalia.Tests.Core
             _status = 500;
             var error = await Assert.ThrowsAsync<HttpRequestException>(() => _helper.Send(HttpMethod.Get, _url + "x?ffauth_secret=s"));
             Assert.DoesNotContain("ffauth_secret", error.Message);
+            Assert.Null(await _helper.FetchByteArray(HttpMethod.Get, _url + "file"));
 
             _status = 200;
             _reply = "PNG";

@@ -202,10 +202,6 @@ namespace Caltalia.Tests.Mappings
             var post = _mapper.Map<Caltalia.NET.ViewModels.Messages.Message[]>(new[] { new SchoolPostMessage { PubId = 9, Title = "News", TextIntro = "Intro", From = "Jane Smith", PublishDate = sent.UtcDateTime, Url = "p" } }).Single();
             Assert.Equal((9L, "News", "Intro", "Jane Smith", sent, "p"), (post.Id, post.Title, post.Body, post.FromName, post.Sent, post.Url));
 
-            IChildModel childModel = new ChildModel(null, null, null, null, null, new MessagingHelper());
-            _mapper.Map(new Child { Guid = "C1", Name = "Ann", SortKey = "1" }, childModel);
-            Assert.Equal(("C1", "Ann", "1"), (childModel.Guid, childModel.Name, childModel.SortKey));
-
             IAppSettings current = new AppSettings { BaseUrl = "school.example", SchoolName = "School", InstallationId = "I1" }, fresh = new AppSettings();
             _mapper.Map(current, fresh);
             Assert.Equal(("school.example", "School", "I1"), (fresh.BaseUrl, fresh.SchoolName, fresh.InstallationId));

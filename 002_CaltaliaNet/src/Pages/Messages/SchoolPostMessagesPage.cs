@@ -113,7 +113,9 @@ namespace Caltalia.NET.Pages.Messages
 
                 // The culture is appended as the only query string, e.g. SchoolPostUrl + inbox
                 // path + "?culture=en-GB". The inbox path must therefore not carry its own query.
-                model.FullUrl = await _urlBuilder.BuildSessionUrlAsync(config.SchoolPostUrl + _model.SchoolPostInboxUrl + "?culture=" + _resourceHelper.GetCulture().Name);
+                // The path comes from the config read here: the model may not have loaded yet
+                // when a notification opens the inbox straight after the push.
+                model.FullUrl = await _urlBuilder.BuildSessionUrlAsync(config.SchoolPostUrl + config.SchoolPostInboxUrl + "?culture=" + _resourceHelper.GetCulture().Name);
 
                 _webViewPage = _containerHelper.Resolve<ICaltaliaWebViewPage>();
 

@@ -37,7 +37,8 @@ namespace Caltalia.NET.Pages.Settings.ItemPages
         private void Build()
         {
             // Each row binds to the CultureInfo itself; the marker label is shown only when its
-            // NativeName equals that of the model's SelectedLanguage.
+            // NativeName equals that of the model's SelectedLanguage. A row's bindings first run
+            // before its culture is set, with null.
             Content = new ListView
             {
                 VerticalOptions = LayoutOptions.Fill,
@@ -54,6 +55,8 @@ namespace Caltalia.NET.Pages.Settings.ItemPages
                 if (args.SelectedItem != null)
                 {
                     var culture = args.SelectedItem as CultureInfo;
+                    // The page is kept (single instance): cleared so the row can be chosen again.
+                    (sender as ListView).SelectedItem = null;
 
                     if (await DisplayAlert("Change Language".T(),
                                            string.Format("Are you sure you want to change language to {0}?".T(), culture.NativeName),
@@ -77,7 +80,7 @@ namespace Caltalia.NET.Pages.Settings.ItemPages
                     {
                         Spacing = 0,
                     }
-                    .AutomationIdBinding(".", new XF.Helpers.PropertyConverter<CultureInfo, string>(i => i.Name))
+                    .AutomationIdBinding(".", new XF.Helpers.PropertyConverter<CultureInfo, string>(i => i?.Name))
                     .AddChild(new StackLayout
                     {
                         Orientation = StackOrientation.Horizontal,
@@ -105,7 +108,7 @@ namespace Caltalia.NET.Pages.Settings.ItemPages
         /// </summary>
         private string UppercaseFirstLetter(CultureInfo culture)
         {
-            if (string.IsNullOrEmpty(culture.NativeName))
+            if (string.IsNullOrEmpty(culture?.NativeName))
             {
                 return "";
             }
@@ -120,7 +123,7 @@ namespace Caltalia.NET.Pages.Settings.ItemPages
         /// </summary>
         private string GetEnglishName(CultureInfo culture)
         {
-            if (culture.NativeName.Equals(culture.EnglishName))
+            if (culture?.NativeName == culture?.EnglishName)
             {
                 return "";
             }

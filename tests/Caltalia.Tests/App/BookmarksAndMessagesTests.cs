@@ -1,0 +1,195 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Threading;
+using System.Threading.Tasks;
+using Autofac;
+using AndroidDevice;
+using Caltalia.NET.Repositories;
+using Caltalia.XF.Pages.CaltaliaWebView;
+using Stubs.Phone;
+using Stubs.School;
+using Xamarin.Forms;
+using Xunit;
+
+namespace Caltalia.Tests.App
+{
+    /// <summary>
+    /// Bookmarks, the classic messages (no school-post capability) and the school-post messages,
+    /// from the dashboard, against the server stand-in.
+    /// </summary>
+    public class BookmarksAndMessagesTests
+    {
+        private static readonly TimeSpan Wait = TimeSpan.FromSeconds(20);
+
+        [Fact]
+        public async Task BookmarkTabsListNewestFirstUnreadBoldAndOpeningOneSignsInAndMarksItRead()
+        {
+            await using var phone = await Session.SignedInAsync();
+            phone.Screen.Tap("Bookmarks to read");
+
+            Assert.Equal(new[] { "Year 7 reading list", "Science fair form" }, Rows(phone.Screen.Text, "Year 7 reading list", "Science fair form", "Lunch menu"));
+            Assert.Equal((FontAttributes.Bold, FontAttributes.None), (FontOf("Year 7 reading list"), FontOf("Science fair form")));
+            phone.Screen.Tap("Personal");
+            Assert.Equal(new[] { "Lunch menu", "School calendar" }, Rows(phone.Screen.Text, "Lunch menu", "School calendar", "Year 7 reading list"));
+            phone.Screen.Tap("Recommended");
+
+            phone.Screen.Tap("Year 7 reading list");
+            Assert.True(phone.Screen.WaitFor("(web) https://oakfield.schools.example/resources/reading-list \"Year 7 reading list\""));
+            Assert.IsType<CaltaliaWebViewPage>(Handset.VisiblePage);
+            Assert.True(Read(phone, d => d.Bookmarks.Single(b => b.Guid == "B1").Read));
+            Assert.True((await Repository<IBookmarksRepository>().FetchById("B1")).Read);
+
+            phone.Screen.Back();
+            Assert.Equal(FontAttributes.None, FontOf("Year 7 reading list"));
+            phone.Screen.Tap("Dashboard");
+            Assert.True(phone.Screen.WaitFor("Bookmark to read"));
+            Assert.DoesNotContain("Bookmarks to read", phone.Screen.Text);
+        }
+
+        [Fact]
+        public async Task AMessageShownForAWhileIsMarkedReadOnTheServerAndLocallyButNotOneLeftAtOnce()
+        {
+            await using var phone = await Session.SignedInAsync();
+
+            phone.Screen.Tap("Message to read");
+            Assert.Contains("- [By Mr Price on", phone.Screen.Text);
+            phone.Screen.Tap("Dashboard");
+            Thread.Sleep(5000);
+            Assert.False(Read(phone, d => d.Messages.Single(m => m.Id == 501).Read));
+
+            phone.Screen.Tap("Message to read");
+            Assert.True(Handset.WaitUntil(() => Read(phone, d => d.Messages.Single(m => m.Id == 501).Read), Wait));
+            // The dashboard counts the messages stored on the phone.
+            phone.Screen.Tap("Dashboard");
+            Assert.True(phone.Screen.WaitFor("No messages to read"));
+        }
+
+        [Fact]
+        public async Task ArchiveAndUnarchiveMoveAMessageBetweenTheTabsOnTheServerAndLocally()
+        {
+            await using var phone = await Session.SignedInAsync();
+            phone.Screen.Tap("Message to read");
+
+            phone.Screen.Hold("The Maths test is next week.");
+            phone.Screen.Tap("Archive");
+            Assert.DoesNotContain("The Maths test is next week.", phone.Screen.Text);
+            Assert.True(Read(phone, d => d.Messages.Single(m => m.Id == 502).Archived));
+            Assert.True((await Repository<IMessagesRepository>().FetchById(502)).Archived);
+
+            phone.Screen.Tap("Archived");
+            Assert.Equal(new[] { "The Maths test is next week.", "Welcome back to the new term." }, Rows(phone.Screen.Text, "The Maths test is next week.", "Welcome back to the new term.", "Ann read very well"));
+            phone.Screen.Hold("The Maths test is next week.");
+            phone.Screen.Tap("Unarchive");
+            Assert.DoesNotContain("The Maths test is next week.", phone.Screen.Text);
+            Assert.False(Read(phone, d => d.Messages.Single(m => m.Id == 502).Archived));
+            Assert.False((await Repository<IMessagesRepository>().FetchById(502)).Archived);
+            phone.Screen.Tap("Inbox");
+            Assert.True(phone.Screen.WaitFor("The Maths test is next week."));
+        }
+
+        [Fact]
+        public async Task LinksInAMessageOpenInTheBrowserTheSchoolsSignedInAndOthersAsTheyAre()
+        {
+            await using var phone = await Session.SignedInAsync(d => d.Messages.Add(new Message
+            {
+                Id = 504, FromGuid = "U3001", AllRecipients = "Helen Lee", Sent = DateTime.Now.AddDays(-5), Read = true,
+                Body = "News: https://www.example.org/news and the letter: https://oakfield.schools.example/Resource.aspx?id=3"
+            }));
+            Handset.OpenedUris.Clear();
+            var secret = Read(phone, d => d.Tokens.Single().Secret);
+            phone.Screen.Tap("Message to read");
+
+            phone.Screen.Tap("https://oakfield.schools.example/page.aspx?id=7");
+            phone.Screen.Tap("https://www.example.org/news");
+            phone.Screen.Tap("https://oakfield.schools.example/Resource.aspx?id=3");
+
+            Assert.True(Handset.WaitUntil(() => Handset.OpenedUris.Count == 3, Wait));
+            var opened = Handset.OpenedUris.ToArray();
+            Assert.Equal("https://oakfield.schools.example/page.aspx?id=7", SignedInTarget(opened[0], secret));
+            Assert.Equal("https://www.example.org/news", opened[1].AbsoluteUri);
+            Assert.Equal("https://oakfield.schools.example/resource.aspx?id=3&officeint=on", SignedInTarget(opened[2], secret));
+        }
+
+        [Fact]
+        public async Task SchoolPostMessagesShowUnreadDotsOpenSignedInMarkedReadAndViewAllOpensTheInbox()
+        {
+            await using var phone = await Session.SignedInAsync(d => d.SchoolPost = true);
+            phone.Screen.Tap("Messages to read");
+
+            var text = phone.Screen.Text;
+            Assert.Equal(new[] { "Science museum trip", "Term dates", "Parents' evening" }, Rows(text, "Science museum trip", "Term dates", "Parents' evening"));
+            Assert.Equal((true, false, true), (Dotted(text, "Science museum trip"), Dotted(text, "Term dates"), Dotted(text, "Parents' evening")));
+
+            phone.Screen.Tap("Science museum trip");
+            Assert.True(phone.Screen.WaitFor("(web) https://oakfield.schools.example/schoolpost/inbox/9001?culture="));
+            Assert.Contains("\"Science museum trip\"", phone.Screen.Text);
+            Assert.IsType<CaltaliaWebViewPage>(Handset.VisiblePage);
+            Assert.True(Read(phone, d => d.SchoolPostMessages.Single(m => m.PubId == 9001).ViewedAt != null));
+            Assert.True((await Repository<ISchoolPostMessagesRepository>().FetchById(9001)).Read);
+
+            phone.Screen.Back();
+            Assert.False(Dotted(phone.Screen.Text, "Science museum trip"));
+            phone.Screen.Tap("View all messages");
+            Assert.True(phone.Screen.WaitFor("(web) https://oakfield.schools.example/schoolpost/inbox?culture="));
+            Assert.Contains("[Parents' evening]", phone.Screen.Text);
+
+            phone.Screen.Back();
+            phone.Screen.Tap("Dashboard");
+            Assert.True(phone.Screen.WaitFor("Message to read"));
+            Assert.DoesNotContain("Messages to read", phone.Screen.Text);
+        }
+
+        [Fact]
+        public async Task SchoolPostWithoutMessagesSaysSoAndGoToMessagesOpensTheInbox()
+        {
+            await using var phone = await Session.SignedInAsync(d => { d.SchoolPost = true; d.SchoolPostMessages.Clear(); });
+            phone.Screen.Tap("No messages to read");
+
+            Assert.Contains("You have no new messages", phone.Screen.Text);
+            Assert.DoesNotContain("View all messages", phone.Screen.Text);
+            phone.Screen.Tap("Go to Messages");
+            Assert.True(phone.Screen.WaitFor("(web) https://oakfield.schools.example/schoolpost/inbox?culture="));
+            Assert.Contains("\"SchoolPost\"", phone.Screen.Text);
+        }
+
+        /// <summary>The given row titles in the order the page shows them.</summary>
+        private static string[] Rows(string text, params string[] titles) =>
+            text.Split('\n').Select(l => l.Trim('-', ' ', '[', ']')).Where(l => titles.Any(l.StartsWith)).ToArray();
+
+        /// <summary>Whether the school-post row with the title shows its unread dot.</summary>
+        private static bool Dotted(string text, string title)
+        {
+            var lines = text.Split('\n');
+            return lines[Array.IndexOf(lines, "- [" + title + "]") - 1] == "- [●]";
+        }
+
+        /// <summary>The font of the list row label showing the text on the page shown.</summary>
+        private static FontAttributes FontOf(string text) => Handset.Run(() =>
+        {
+            var list = ((StackLayout)((ContentPage)Handset.VisiblePage).Content).Children.OfType<ListView>().Single();
+            var rows = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
+            return Enumerable.Range(0, rows.Count).Select(i => ((ViewCell)rows[i]).View).OfType<Layout<View>>()
+                .SelectMany(v => v.Children).OfType<Label>().Single(l => l.Text == text).FontAttributes;
+        });
+
+        /// <summary>The target of a session URL carrying the app's token, else fails.</summary>
+        private static string SignedInTarget(Uri uri, string secret)
+        {
+            Assert.Equal("https://oakfield.schools.example/login/api/getsession", uri.GetLeftPart(UriPartial.Path));
+            var query = uri.Query.TrimStart('?').Split('&').Select(p => p.Split('=', 2)).ToDictionary(p => p[0], p => WebUtility.UrlDecode(p[1]));
+            Assert.Equal(secret, query["ffauth_secret"]);
+            return query["prelogin"];
+        }
+
+        private static T Read<T>(Phone phone, Func<SchoolData, T> read)
+        {
+            lock (phone.Server.Data)
+            {
+                return read(phone.Server.Data);
+            }
+        }
+
+        private static T Repository<T>() => Handset.Run(() => Caltalia.NET.App.Instance.Container.Resolve<T>());
+    }
+}
