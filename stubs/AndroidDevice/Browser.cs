@@ -59,11 +59,6 @@ namespace AndroidDevice
         public IReadOnlyList<Link> Links { get; private set; } = new Link[0];
 
         /// <summary>
-        /// True from Navigating until Navigated.
-        /// </summary>
-        public bool Loading { get; private set; }
-
-        /// <summary>
         /// Taps the first link whose text is linkText; the page loads in the background.
         /// </summary>
         public void Tap(string linkText)
@@ -127,7 +122,6 @@ namespace AndroidDevice
             {
                 return;
             }
-            Loading = true;
             string html = "";
             var result = WebNavigationResult.Success;
             try
@@ -173,7 +167,6 @@ namespace AndroidDevice
                                     }
                                     if (!Navigating(url, WebNavigationEvent.NewPage))
                                     {
-                                        Loading = false;
                                         return;
                                     }
                                     continue;
@@ -213,7 +206,6 @@ namespace AndroidDevice
                 .ToList();
             _history.Add((url, inlineHtml));
             ((IWebViewController)_webView).CanGoBack = _history.Count > 1;
-            Loading = false;
             ((IWebViewController)_webView).SendNavigated(new WebNavigatedEventArgs(kind, new UrlWebViewSource { Url = url }, url, result));
         }
 

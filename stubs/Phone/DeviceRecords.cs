@@ -17,6 +17,9 @@ namespace Stubs.Phone
             .Concat(Take("file", Handset.OpenedFiles.Select(f => "opens the file " + f)))
             .Concat(Take("mail", Handset.Emails.Select(m => "mail app: to " + string.Join(", ", m.To) + " \"" + m.Subject + "\", attached: " + string.Join(", ", m.Attachments.Select(Path.GetFileName)))))
             .Concat(Take("wake", Handset.WakeLocks.Select(w => (w.Acquired ? "wake lock taken: " : "wake lock released: ") + w.Tag)))
+            .Concat(Take("channel", Handset.NotificationChannels.Values.Select(c => "notification channel: " + c.Id)))
+            .Concat(Take("intent", Handset.ResolvedIntents.Select(i => "asks for an app that opens " + i.Type)))
+            .Concat(Take("pendo key", new[] { Handset.PendoKey }.Where(k => k != null).Select(k => "Pendo started with the app key " + k)))
             .Concat(Take("pendo", Handset.PendoVisitors.Select(v => "Pendo visitor: " + (v.VisitorId ?? "anonymous"))))
             .ToList();
 

@@ -2,11 +2,14 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Http;
 using System.Security.Cryptography.X509Certificates;
 using System.Threading;
 using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
+using Android.Webkit;
 using AndroidDevice;
 using Parent.Android;
 using Stubs.School;
@@ -20,6 +23,9 @@ namespace Stubs.Phone
     public sealed class Phone : IAsyncDisposable
     {
         private X509Certificate2 _trusted;
+        private bool _ownsDataFolder;
+        private string _previousDataHome;
+        private IWebProxy _previousProxy;
 
         private Phone(SchoolServer server, string dataFolder)
         {
@@ -42,8 +48,10 @@ namespace Stubs.Phone
         /// </summary>
         public static async Task<Phone> StartAsync(string dataFolder = null, Uri proxy = null, string certificatePem = null)
         {
+            var ownsDataFolder = dataFolder == null;
             dataFolder ??= Directory.CreateTempSubdirectory("caltalia-phone-").FullName;
             Directory.CreateDirectory(dataFolder);
+            var previousDataHome = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
             // LocalApplicationData is $XDG_DATA_HOME on Linux: settings.config, the database and the log live there.
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", dataFolder);
 
@@ -60,7 +68,9 @@ namespace Stubs.Phone
             {
                 certificate = X509Certificate2.CreateFromPem(File.ReadAllText(certificatePem));
             }
-            var phone = new Phone(server, dataFolder);
+            var phone = new Phone(server, dataFolder) { _ownsDataFolder = ownsDataFolder, _previousDataHome = previousDataHome, _previousProxy = HttpClient.DefaultProxy };
+            // A phone of its own: no cookies from an earlier one.
+            CookieManager.Instance.RemoveAllCookie();
             Handset.SetProxy(proxy);
             Handset.TrustCertificate(certificate);
             phone._trusted = certificate;
@@ -111,7 +121,8 @@ namespace Stubs.Phone
             {
                 Handset.Quit();
             }
-            Handset.SetProxy(null);
+            HttpClient.DefaultProxy = _previousProxy;
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", _previousDataHome);
             using (var store = new X509Store(StoreName.Root, StoreLocation.CurrentUser))
             {
                 store.Open(OpenFlags.ReadWrite);
@@ -120,6 +131,10 @@ namespace Stubs.Phone
             if (Server != null)
             {
                 await Server.StopAsync();
+            }
+            if (_ownsDataFolder)
+            {
+                Directory.Delete(DataFolder, true);
             }
         }
     }

@@ -30,7 +30,7 @@ namespace Stubs.Phone
         }
 
         /// <summary>The page now shown, one line per view.</summary>
-        public string Text => Handset.Run(() => string.Join("\n", Items().Where(i => !i.Hidden).Select(i => i.Text)));
+        public string Text => Handset.Run(Shown);
 
         /// <summary>Waits until the page stops changing (at most timeout, default 20 s).</summary>
         public string Settle(TimeSpan? timeout = null)
@@ -53,7 +53,9 @@ namespace Stubs.Phone
 
         /// <summary>Waits until the page shows the text; false when it does not within the time.</summary>
         public bool WaitFor(string text, TimeSpan? timeout = null) =>
-            Handset.WaitUntil(() => Items().Any(i => i.Text.Contains(text)), timeout ?? TimeSpan.FromSeconds(30));
+            Handset.WaitUntil(() => Shown().Contains(text), timeout ?? TimeSpan.FromSeconds(30));
+
+        private string Shown() => string.Join("\n", Items().Where(i => !i.Hidden).Select(i => i.Text));
 
         /// <summary>
         /// Taps the first tappable text equal to the given text, else the first that contains it.

@@ -49,7 +49,6 @@ namespace Stubs.School
                 ("GET", Path("/login/signin"), false, SignIn),
                 ("GET", Path("/login/api/gettoken"), false, GetToken),
                 ("GET", Path("/login/api/updatetoken"), true, UpdateToken),
-                ("GET", Path("/login/api/verifytoken"), false, (c, b, m, t) => Json(new { valid = t != null })),
                 ("GET", Path("/login/api/deletetoken"), true, DeleteToken),
                 ("GET", Path("/login/api/getsession"), false, GetSession),
                 ("POST", Path("/_api/1\\.0/graphql"), true, GraphQL),

@@ -1,10 +1,10 @@
-// Stand-in for Xamarin.Essentials DeviceDisplay on the device: the phone's one display, 1080x2400 px at 2.625 (as Device.Info), portrait.
+// Stand-in for Xamarin.Essentials DeviceDisplay on the device: the phone's one display, Handset.ScreenSize at 2.625 px a dp (as Device.Info), portrait.
 namespace Xamarin.Essentials
 {
     public static class DeviceDisplay
     {
         public static DisplayInfo MainDisplayInfo =>
-            new DisplayInfo(1080, 2400, 2.625, DisplayOrientation.Portrait, DisplayRotation.Rotation0);
+            new DisplayInfo(AndroidDevice.Handset.ScreenSize.Width * 2.625, AndroidDevice.Handset.ScreenSize.Height * 2.625, 2.625, DisplayOrientation.Portrait, DisplayRotation.Rotation0);
     }
 
     public readonly struct DisplayInfo

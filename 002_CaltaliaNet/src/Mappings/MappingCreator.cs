@@ -102,7 +102,7 @@ namespace Caltalia.NET.Mappings
                     .ForMember(dest => dest.Read, m => m.MapFrom(source => source.Read))
                     .ForMember(dest => dest.Body, m => m.MapFrom(source => source.Body));
 
-                // The domain Id is taken from the service Guid. DisplayOrder copies SortKey as it
+                // The domain Guid is taken from the service Guid. SortKey copies SortKey as it
                 // stands, so the order in which children are shown is exactly the order the
                 // service sends.
                 cfg.CreateMap<ChildDTO, Child>()
@@ -134,7 +134,7 @@ namespace Caltalia.NET.Mappings
                    .ForMember(dest => dest.TaskId, m => m.MapFrom(source => source.Id))
                    .ForMember(dest => dest.Source, m => m.MapFrom(source => source.Source));
 
-                // Only ClassName is set from the addressee's principal. TaskClass.Id and Period
+                // Only Name is set from the addressee's principal. TaskClass.TaskId and Source
                 // come from the TaskDTO map, so a full TaskClass needs both maps applied to the
                 // same object.
                 cfg.CreateMap<Addressee, TaskClass>()
@@ -144,9 +144,9 @@ namespace Caltalia.NET.Mappings
                 cfg.CreateMap<Setter, TaskRecipient>()
                    .ForMember(dest => dest.ChildGuid, m => m.MapFrom(source => source.Guid));
 
-                // Fills only the per-task fields of a TaskRecipient. ChildId comes from the
+                // Fills only the per-task fields of a TaskRecipient. ChildGuid comes from the
                 // separate Setter map and the completion flags from the TaskStatusResult map, so
-                // one recipient is built in several mapping passes. Read is worked out by
+                // one recipient is built in several mapping passes. LatestRead is worked out by
                 // GetLatestRead from the whole DTO rather than from a single field.
                 cfg.CreateMap<TaskDTO, TaskRecipient>()
                    .ForMember(dest => dest.TaskId, m => m.MapFrom(source => source.Id))
@@ -215,7 +215,7 @@ namespace Caltalia.NET.Mappings
 
                 // AssessmentMarkMax reads through TaskAssessmentDetails without a null check,
                 // while the File members test for null, so a response without a file gives a
-                // null AttachmentName and Type and a ResourceId of 0, not an exception.
+                // null Filename and FileType and a FileResourceId of 0, not an exception.
                 cfg.CreateMap<Response, TaskResponse>()
                     .ForMember(nameof(TaskResponse.VersionId), m => m.MapFrom(source => source.VersionId))
                     .ForMember(nameof(TaskResponse.EventType), m => m.MapFrom(source => source.EventType))
@@ -234,8 +234,8 @@ namespace Caltalia.NET.Mappings
                     .ForMember(nameof(TaskResponse.FileResourceId), m => m.MapFrom(source => source.File == null ? 0 : source.File.ResourceId))
                     .ForMember(nameof(TaskResponse.FileType), m => m.MapFrom(source => source.File == null ? null : source.File.FileType));
 
-                // The OutOf condition keeps a task with no TotalMarkOutOf from overwriting an
-                // OutOf already set on the destination, for example one mapped earlier from a
+                // The MarkOutOf condition keeps a task with no TotalMarkOutOf from overwriting an
+                // MarkOutOf already set on the destination, for example one mapped earlier from a
                 // Response; when TotalMarkOutOf is 12 the destination gets 12, when it is null
                 // the existing value stays.
                 cfg.CreateMap<TaskDTO, TaskResponse>()
@@ -268,7 +268,7 @@ namespace Caltalia.NET.Mappings
                     .ForMember(nameof(PageAttachment.TitleShort), m => m.MapFrom(source => source.TitleShort));
 
                 // These two maps only stamp the task Id onto an existing attachment as its
-                // Task_ID foreign key; the remaining fields come from the attachment DTO maps
+                // TaskId foreign key; the remaining fields come from the attachment DTO maps
                 // above.
                 cfg.CreateMap<TaskDTO, FileAttachment>()
                     .ForMember(nameof(FileAttachment.TaskId), m => m.MapFrom(source => source.Id));

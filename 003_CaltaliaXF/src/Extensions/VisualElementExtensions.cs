@@ -1,3 +1,4 @@
+using Caltalia.Core;
 using Caltalia.XF.Builders;
 using System;
 using System.Threading.Tasks;

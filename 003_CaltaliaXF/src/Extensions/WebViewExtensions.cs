@@ -1,3 +1,4 @@
+using Caltalia.Core;
 using Xamarin.Forms;
 
 namespace Caltalia.XF.Extensions

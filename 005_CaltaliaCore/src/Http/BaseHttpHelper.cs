@@ -43,8 +43,7 @@ namespace Caltalia.Core.Http
         }
 
         /// <summary>
-        /// A download that fails gives null, which the callers take as nothing to write; a 401
-        /// still raises UnauthorizedAccessException.
+        /// A download that fails gives null, which the callers take as nothing to write.
         /// </summary>
         public async Task<byte[]> FetchByteArray(HttpMethod method, string url)
         {

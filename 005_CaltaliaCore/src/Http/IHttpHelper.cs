@@ -19,6 +19,9 @@ namespace Caltalia.Core.Http
         /// As Fetch, with the reply body left unread.
         /// </summary>
         Task Send(HttpMethod method, string url, Dictionary<string, string> cookies = null, Dictionary<string, string> body = null, object json = null);
+        /// <summary>
+        /// The reply's bytes; null when the download fails (other than a 401).
+        /// </summary>
         Task<byte[]> FetchByteArray(HttpMethod method, string url);
         /// <summary>
         /// The cookies the platform's web view holds for the url.

@@ -97,8 +97,6 @@ namespace Android.Content
             return this;
         }
 
-        public string GetStringExtra(string name) => _extras.GetString(name);
-
         /// <summary>
         /// Recorded in Handset.ResolvedIntents. An intent naming its activity resolves to it; any
         /// other resolves only when an app on the handset opens its MIME type.

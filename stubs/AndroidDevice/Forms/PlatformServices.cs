@@ -15,7 +15,7 @@ namespace Xamarin.Forms
 {
     internal sealed class PlatformServices : IPlatformServices
     {
-        private static readonly HttpClient s_http = new HttpClient();
+        private readonly HttpClient _http = new HttpClient();
         private readonly MainLooper _looper;
 
         public PlatformServices(MainLooper looper)
@@ -68,7 +68,7 @@ namespace Xamarin.Forms
 
         public async Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken)
         {
-            var response = await s_http.GetAsync(uri, cancellationToken);
+            var response = await _http.GetAsync(uri, cancellationToken);
             return response.IsSuccessStatusCode ? await response.Content.ReadAsStreamAsync() : null;
         }
 

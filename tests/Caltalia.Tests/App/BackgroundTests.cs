@@ -1,4 +1,5 @@
 using System;
+using Caltalia.Core.Database;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -11,6 +12,8 @@ using Stubs.Phone;
 using Stubs.School;
 using Xamarin.Forms;
 using Xunit;
+
+using static Caltalia.Tests.App.Session;
 
 namespace Caltalia.Tests.App
 {
@@ -97,11 +100,11 @@ namespace Caltalia.Tests.App
         public async Task TokenSavesAtTheSameMomentKeepItsOneRow()
         {
             await using var phone = await Session.AtSchoolCodeAsync();
-            var tokens = Handset.Run(() => Caltalia.NET.App.Instance.Container.Resolve<ITokenRepository>());
+            var tokens = Resolve<ITokenRepository>();
 
             await Task.WhenAll(Enumerable.Range(0, 20).Select(i => Task.Run(() => tokens.SaveAsync(new Caltalia.NET.Domain.Token { Secret = "s" + i }))));
 
-            Assert.StartsWith("s", (await tokens.FetchAsync()).Secret);
+            Assert.Single(await Resolve<ILocalDatabase>().FetchAllAsync<Caltalia.NET.Domain.Token>());
         }
 
         [Fact]
@@ -199,7 +202,5 @@ namespace Caltalia.Tests.App
         private static View[] ShownViews(Element element) =>
             ((IElementController)element).LogicalChildren.OfType<VisualElement>().Where(v => v.IsVisible)
                 .SelectMany(v => (v is View view ? new[] { view } : new View[0]).Concat(ShownViews(v))).ToArray();
-
-        private static string[] Lines(string text) => text.Split('\n').Select(l => l.Trim('[', ']', ' ')).ToArray();
     }
 }

@@ -12,6 +12,8 @@ using Stubs.School;
 using Xamarin.Forms;
 using Xunit;
 
+using static Caltalia.Tests.App.Session;
+
 namespace Caltalia.Tests.App
 {
     /// <summary>
@@ -38,7 +40,7 @@ namespace Caltalia.Tests.App
             Assert.True(phone.Screen.WaitFor("(web) https://oakfield.schools.example/resources/reading-list \"Year 7 reading list\""));
             Assert.IsType<CaltaliaWebViewPage>(Handset.VisiblePage);
             Assert.True(Read(phone, d => d.Bookmarks.Single(b => b.Guid == "B1").Read));
-            Assert.True((await Repository<IBookmarksRepository>().FetchById("B1")).Read);
+            Assert.True((await Resolve<IBookmarksRepository>().FetchById("B1")).Read);
 
             phone.Screen.Back();
             Assert.Equal(FontAttributes.None, FontOf("Year 7 reading list"));
@@ -75,7 +77,7 @@ namespace Caltalia.Tests.App
             phone.Screen.Tap("Archive");
             Assert.DoesNotContain("The Maths test is next week.", phone.Screen.Text);
             Assert.True(Read(phone, d => d.Messages.Single(m => m.Id == 502).Archived));
-            Assert.True((await Repository<IMessagesRepository>().FetchById(502)).Archived);
+            Assert.True((await Resolve<IMessagesRepository>().FetchById(502)).Archived);
 
             phone.Screen.Tap("Archived");
             Assert.Equal(new[] { "The Maths test is next week.", "Welcome back to the new term." }, Rows(phone.Screen.Text, "The Maths test is next week.", "Welcome back to the new term.", "Ann read very well"));
@@ -83,7 +85,7 @@ namespace Caltalia.Tests.App
             phone.Screen.Tap("Unarchive");
             Assert.DoesNotContain("The Maths test is next week.", phone.Screen.Text);
             Assert.False(Read(phone, d => d.Messages.Single(m => m.Id == 502).Archived));
-            Assert.False((await Repository<IMessagesRepository>().FetchById(502)).Archived);
+            Assert.False((await Resolve<IMessagesRepository>().FetchById(502)).Archived);
             phone.Screen.Tap("Inbox");
             Assert.True(phone.Screen.WaitFor("The Maths test is next week."));
         }
@@ -126,7 +128,7 @@ namespace Caltalia.Tests.App
             Assert.Contains("\"Science museum trip\"", phone.Screen.Text);
             Assert.IsType<CaltaliaWebViewPage>(Handset.VisiblePage);
             Assert.True(Read(phone, d => d.SchoolPostMessages.Single(m => m.PubId == 9001).ViewedAt != null));
-            Assert.True((await Repository<ISchoolPostMessagesRepository>().FetchById(9001)).Read);
+            Assert.True((await Resolve<ISchoolPostMessagesRepository>().FetchById(9001)).Read);
 
             phone.Screen.Back();
             Assert.False(Dotted(phone.Screen.Text, "Science museum trip"));
@@ -190,6 +192,5 @@ namespace Caltalia.Tests.App
             }
         }
 
-        private static T Repository<T>() => Handset.Run(() => Caltalia.NET.App.Instance.Container.Resolve<T>());
     }
 }

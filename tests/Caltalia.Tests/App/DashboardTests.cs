@@ -8,6 +8,8 @@ using Stubs.Phone;
 using Xamarin.Forms;
 using Xunit;
 
+using static Caltalia.Tests.App.Session;
+
 namespace Caltalia.Tests.App
 {
     /// <summary>
@@ -108,7 +110,5 @@ namespace Caltalia.Tests.App
 
         /// <summary>The bottom toolbar: the lines from its first item on.</summary>
         private static string[] Toolbar(Phone phone) => Lines("[Dashboard]" + phone.Screen.Settle().Split("[Dashboard]").Last());
-
-        private static string[] Lines(string text) => text.Split('\n').Select(l => l.Trim('[', ']', ' ')).ToArray();
     }
 }

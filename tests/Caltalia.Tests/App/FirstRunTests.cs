@@ -8,9 +8,10 @@ using AndroidDevice;
 using Caltalia.NET.Repositories;
 using Caltalia.NET.ViewModels.Tasks;
 using Caltalia.XF.Helpers;
-using Stubs.School;
 using Xamarin.Forms;
 using Xunit;
+
+using static Caltalia.Tests.App.Session;
 
 namespace Caltalia.Tests.App
 {
@@ -102,39 +103,21 @@ namespace Caltalia.Tests.App
             await synced.WaitAsync(TimeSpan.FromSeconds(30));
 
             Assert.Contains("Setting up your app", whileSyncing);
-            var token = await Handset.Run(() => Caltalia.NET.App.Instance.Container.Resolve<ITokenRepository>()).FetchAsync();
+            var token = await Resolve<ITokenRepository>().FetchAsync();
             Assert.Equal(phone.Server.Data.Tokens.Single().Secret, token.Secret);
             Assert.Equal(("U1001", "oakfield.schools.example"), (token.UserGuid, token.BaseUrl));
             Assert.True(phone.Screen.WaitFor("Tasks overdue"));
         }
 
         [Fact]
-        public async Task DashboardShowsTheServersCountsAndOpensAgainWithoutSigningIn()
+        public async Task QuittingAndStartingAgainOpensTheDashboardWithoutSigningIn()
         {
-            await using var phone = await Session.AtSchoolCodeAsync();
-            var data = phone.Server.Data;
-            lock (data)
-            {
-                data.Bookmarks.Add(new Bookmark { Guid = "B9", Title = "New", Type = "Personal", SimpleUrl = "/new", FromGuid = "U1001", Created = DateTime.Now });
-                data.Task("102").DueDate = DateTime.Today.AddDays(-1);
-            }
-            phone.Screen.Type("School Code", "oakfield", submit: true);
-            Assert.True(phone.Screen.WaitFor("Sign in as Helen Lee"));
-            phone.Screen.Tap("Sign in as Helen Lee");
-            Assert.True(phone.Screen.WaitFor("Tasks overdue"));
-            phone.Screen.Settle();
-
-            var dashboard = phone.Screen.Text.Split("[Dashboard]")[0];
-            Assert.Contains("Oakfield School Caltalia Website", dashboard);
-            var expected = new[] { "3", "Bookmarks to read", "1", "Message to read", "Ann Lee", "2", "Tasks overdue", "2", "Tasks due", "Tom Lee", "1", "Tasks overdue", "3", "Tasks due" };
-            Assert.Equal(expected, Lines(dashboard).Where(expected.Contains).ToArray());
+            await using var phone = await Session.SignedInAsync();
 
             phone.Quit();
             phone.Launch();
             Assert.True(phone.Screen.WaitFor("Tasks overdue"));
             Assert.DoesNotContain("Sign in", phone.Screen.Text);
         }
-
-        private static string[] Lines(string text) => text.Split('\n').Select(l => l.Trim('[', ']', ' ')).ToArray();
     }
 }

@@ -39,13 +39,13 @@ namespace Caltalia.Tests.App
             OpenPlanner(phone);
 
             phone.Screen.Tap("NavRight.png");
-            Assert.Contains("Tomorrow\n[NavRight.png]\nTasks due today\nNo tasks due today", phone.Screen.Text);
+            Assert.True(phone.Screen.WaitFor("Tomorrow\n[NavRight.png]\nTasks due today\nNo tasks due today"));
             phone.Screen.Swipe("right");
             phone.Screen.Swipe("right");
-            Assert.Contains("Yesterday\n[NavRight.png]\nTasks due today\nPlant cell diagram", phone.Screen.Text);
-            Assert.Contains("Tasks set today\nScience quiz", phone.Screen.Text);
+            Assert.True(phone.Screen.WaitFor("Yesterday\n[NavRight.png]\nTasks due today\nPlant cell diagram"));
+            Assert.True(phone.Screen.WaitFor("Tasks set today\nScience quiz"));
             phone.Screen.Tap("NavRight.png turned 180°");
-            Assert.Contains(Friendly(DateTime.Today.AddDays(-2)) + "\n[NavRight.png]\nTasks due today\nPersuasive letter", phone.Screen.Text);
+            Assert.True(phone.Screen.WaitFor(Friendly(DateTime.Today.AddDays(-2)) + "\n[NavRight.png]\nTasks due today\nPersuasive letter"));
 
             // A lesson the first sync did not bring: the day is empty here, so it syncs itself.
             var day = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 15).AddMonths(1);
@@ -59,9 +59,9 @@ namespace Caltalia.Tests.App
             phone.Screen.Tap("15");
             Assert.True(phone.Screen.WaitFor("Drama"));
             Assert.Contains(Friendly(day) + "\n[NavRight.png]\nTasks due today\nNo tasks due today", phone.Screen.Settle());
-            Assert.Contains("Lessons today\nDrama\n09:00 - 10:00\nJo Head\nHall", phone.Screen.Text);
+            Assert.True(phone.Screen.WaitFor("Lessons today\nDrama\n09:00 - 10:00\nJo Head\nHall"));
             phone.Screen.Tap("NavRight.png");
-            Assert.Contains(Friendly(day.AddDays(1)) + "\n[NavRight.png]\n" + EmptyDay, phone.Screen.Text);
+            Assert.True(phone.Screen.WaitFor(Friendly(day.AddDays(1)) + "\n[NavRight.png]\n" + EmptyDay));
         }
 
         private static string Friendly(DateTime day) => new AppHelper().DateTimeFriendly(day);

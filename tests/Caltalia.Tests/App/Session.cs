@@ -1,4 +1,7 @@
 using System;
+using AndroidDevice;
+using Autofac;
+using System.Linq;
 using System.Threading.Tasks;
 using Caltalia.XF.Helpers;
 using Stubs.Phone;
@@ -53,6 +56,12 @@ namespace Caltalia.Tests.App
             phone.Screen.Settle();
             return phone;
         }
+
+        /// <summary>The lines of a screen's text without brackets, row marks and blank lines.</summary>
+        public static string[] Lines(string text) => text.Split('\n').Select(l => l.Trim().TrimStart('-', ' ').Trim('[', ']')).Where(l => l != "").ToArray();
+
+        /// <summary>A service of the app now running.</summary>
+        public static T Resolve<T>() => Handset.Run(() => Caltalia.NET.App.Instance.Container.Resolve<T>());
 
         /// <summary>Completes when the app's next sync finishes.</summary>
         public static Task SyncFinished()

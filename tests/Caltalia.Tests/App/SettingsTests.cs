@@ -10,6 +10,8 @@ using Stubs.Phone;
 using Xamarin.Essentials;
 using Xunit;
 
+using static Caltalia.Tests.App.Session;
+
 namespace Caltalia.Tests.App
 {
     /// <summary>
@@ -135,7 +137,7 @@ namespace Caltalia.Tests.App
             Assert.True(Handset.WaitUntil(() => { lock (phone.Server.Data) { return phone.Server.Data.Tokens.Count == 0; } }, TimeSpan.FromSeconds(10)));
             phone.Screen.Tap("同意");
             Assert.True(phone.Screen.WaitFor("School Code"));
-            Assert.Null(await Handset.Run(() => Caltalia.NET.App.Instance.Container.Resolve<ITokenRepository>()).FetchAsync());
+            Assert.Null(await Resolve<ITokenRepository>().FetchAsync());
         }
     }
 }

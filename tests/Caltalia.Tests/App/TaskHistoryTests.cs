@@ -10,6 +10,8 @@ using Stubs.Phone;
 using Xamarin.Forms;
 using Xunit;
 
+using static Caltalia.Tests.App.Session;
+
 namespace Caltalia.Tests.App
 {
     /// <summary>
@@ -150,8 +152,9 @@ namespace Caltalia.Tests.App
                 "Mr Price reverted this task to To Do", "Mr Price requested resubmission:",
             }, headers);
 
+            var opened = Handset.OpenedUris.Count;
             phone.Screen.Tap("https://oakfield.schools.example/page.aspx?id=7");
-            Assert.Contains(new Uri("https://oakfield.schools.example/page.aspx?id=7"), Handset.OpenedUris);
+            Assert.Equal(new[] { new Uri("https://oakfield.schools.example/page.aspx?id=7") }, Handset.OpenedUris.Skip(opened));
         }
 
         /// <summary>
@@ -179,7 +182,5 @@ namespace Caltalia.Tests.App
             });
             phone.Screen.Settle();
         }
-
-        private static string[] Lines(string text) => text.Split('\n').Select(l => l.Trim().TrimStart('-', ' ').Trim('[', ']')).Where(l => l != "").ToArray();
     }
 }

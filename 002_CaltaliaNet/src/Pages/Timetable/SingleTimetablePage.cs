@@ -8,6 +8,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Xamarin.CommunityToolkit.Core;
 using Xamarin.Forms;
 
 using static Caltalia.NET.Resx.StringExtensions;
