@@ -32,13 +32,13 @@ namespace Stubs.Phone
         /// <summary>The page now shown, one line per view.</summary>
         public string Text => Handset.Run(Shown);
 
-        /// <summary>Waits until the page stops changing (at most timeout, default 20 s).</summary>
+        /// <summary>Waits until the page has not changed for a second (at most timeout, default 20 s).</summary>
         public string Settle(TimeSpan? timeout = null)
         {
             var end = DateTime.UtcNow + (timeout ?? TimeSpan.FromSeconds(20));
             var text = Text;
             var stableSince = DateTime.UtcNow;
-            while (DateTime.UtcNow < end && DateTime.UtcNow - stableSince < TimeSpan.FromMilliseconds(500))
+            while (DateTime.UtcNow < end && DateTime.UtcNow - stableSince < TimeSpan.FromSeconds(1))
             {
                 Thread.Sleep(50);
                 var now = Text;

@@ -205,7 +205,8 @@ namespace Caltalia.NET.Pages
 			// Rebuilt from scratch each time so stale requests do not linger; each request takes
 			// one row, indexed by count.
 			grid.Children.Clear();
-			foreach (var pair in child.ResubmissionRequests)
+			// A copy: the child's requests are reloaded off the main thread when tasks update.
+			foreach (var pair in child.ResubmissionRequests.ToList())
 			{
 				grid.AddChild(new BoxView { BackgroundColor = Color.FromRgb(221, 239, 252), HeightRequest = 50 }.AddTapGestureRecognizer(() => SelectTask(pair.Key)).VerticalOptions(LayoutOptions.Fill).HorizontalOptions(LayoutOptions.Fill), 0, count, colSpan: 3);
 				grid.AddChild(new Image()

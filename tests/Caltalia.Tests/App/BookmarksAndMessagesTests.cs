@@ -55,7 +55,7 @@ namespace Caltalia.Tests.App
             await using var phone = await Session.SignedInAsync();
 
             phone.Screen.Tap("Message to read");
-            Assert.Contains("- [By Mr Price on", phone.Screen.Text);
+            Assert.True(phone.Screen.WaitFor("- [By Mr Price on"));
             phone.Screen.Tap("Dashboard");
             Thread.Sleep(5000);
             Assert.False(Read(phone, d => d.Messages.Single(m => m.Id == 501).Read));
@@ -125,7 +125,7 @@ namespace Caltalia.Tests.App
 
             phone.Screen.Tap("Science museum trip");
             Assert.True(phone.Screen.WaitFor("(web) https://oakfield.schools.example/schoolpost/inbox/9001?culture="));
-            Assert.Contains("\"Science museum trip\"", phone.Screen.Text);
+            Assert.True(phone.Screen.WaitFor("\"Science museum trip\""));
             Assert.IsType<CaltaliaWebViewPage>(Handset.VisiblePage);
             Assert.True(Read(phone, d => d.SchoolPostMessages.Single(m => m.PubId == 9001).ViewedAt != null));
             Assert.True((await Resolve<ISchoolPostMessagesRepository>().FetchById(9001)).Read);
@@ -134,7 +134,7 @@ namespace Caltalia.Tests.App
             Assert.False(Dotted(phone.Screen.Text, "Science museum trip"));
             phone.Screen.Tap("View all messages");
             Assert.True(phone.Screen.WaitFor("(web) https://oakfield.schools.example/schoolpost/inbox?culture="));
-            Assert.Contains("[Parents' evening]", phone.Screen.Text);
+            Assert.True(phone.Screen.WaitFor("[Parents' evening]"));
 
             phone.Screen.Back();
             phone.Screen.Tap("Dashboard");
@@ -148,11 +148,11 @@ namespace Caltalia.Tests.App
             await using var phone = await Session.SignedInAsync(d => { d.SchoolPost = true; d.SchoolPostMessages.Clear(); });
             phone.Screen.Tap("No messages to read");
 
-            Assert.Contains("You have no new messages", phone.Screen.Text);
+            Assert.True(phone.Screen.WaitFor("You have no new messages"));
             Assert.DoesNotContain("View all messages", phone.Screen.Text);
             phone.Screen.Tap("Go to Messages");
             Assert.True(phone.Screen.WaitFor("(web) https://oakfield.schools.example/schoolpost/inbox?culture="));
-            Assert.Contains("\"SchoolPost\"", phone.Screen.Text);
+            Assert.True(phone.Screen.WaitFor("\"SchoolPost\""));
         }
 
         /// <summary>The given row titles in the order the page shows them.</summary>

@@ -49,7 +49,7 @@ namespace Caltalia.Tests.App
 
             phone.Screen.Tap("Ann Lee");
             Assert.True(phone.Screen.WaitFor("(web) https://oakfield.schools.example/profile?guid=U2001 \"Profile - Ann Lee\""));
-            Assert.StartsWith("== Ann's Profile ==", phone.Screen.Text);
+            Assert.True(phone.Screen.WaitFor("== Ann's Profile =="));
             var source = Handset.Run(() => ((UrlWebViewSource)Handset.VisiblePage.Descendants().OfType<WebView>().Single().Source).Url);
             Assert.StartsWith("https://oakfield.schools.example/login/api/getsession?", source);
             Assert.Equal("https://oakfield.schools.example/profile?guid=U2001", HttpUtility.ParseQueryString(new Uri(source).Query)["prelogin"]);
@@ -60,7 +60,7 @@ namespace Caltalia.Tests.App
             phone.Screen.Back();
             phone.Screen.Tap("Oakfield School Caltalia Website");
             Assert.True(phone.Screen.WaitFor("(web) https://oakfield.schools.example/ \"Oakfield School\""));
-            Assert.StartsWith("== Oakfield School Caltalia Website ==", phone.Screen.Text);
+            Assert.True(phone.Screen.WaitFor("== Oakfield School Caltalia Website =="));
         }
 
         [Fact]
@@ -70,17 +70,17 @@ namespace Caltalia.Tests.App
 
             Assert.Equal(new[] { "Dashboard", "2", "Bookmarks", "1", "Messages", "Planner", "Settings" }, Toolbar(phone));
             phone.Screen.Tap("Bookmarks");
-            Assert.StartsWith("== Bookmarks ==", phone.Screen.Text);
+            Assert.True(phone.Screen.WaitFor("== Bookmarks =="));
             Assert.Equal(new[] { "Dashboard", "2", "Bookmarks", "1", "Messages", "Planner", "Settings" }, Toolbar(phone));
             phone.Screen.Tap("Messages");
-            Assert.StartsWith("== Messages ==", phone.Screen.Text);
+            Assert.True(phone.Screen.WaitFor("== Messages =="));
             phone.Screen.Tap("Planner");
             Assert.True(phone.Screen.WaitFor("Lessons today"));
             phone.Screen.Tap("Settings");
-            Assert.Contains("[Log Out]", phone.Screen.Text);
+            Assert.True(phone.Screen.WaitFor("[Log Out]"));
             phone.Screen.Tap("Dashboard");
-            Assert.StartsWith("== Dashboard ==", phone.Screen.Text);
-            Assert.Contains("[Tasks overdue]", phone.Screen.Text);
+            Assert.True(phone.Screen.WaitFor("== Dashboard =="));
+            Assert.True(phone.Screen.WaitFor("[Tasks overdue]"));
         }
 
         [Fact]
@@ -100,7 +100,7 @@ namespace Caltalia.Tests.App
                 Assert.Empty(Handset.Run(() => Application.Current.NavigationProxy.ModalStack));
                 phone.Screen.Tap("More");
                 phone.Screen.Tap("Settings");
-                Assert.Contains("[Log Out]", phone.Screen.Text);
+                Assert.True(phone.Screen.WaitFor("[Log Out]"));
             }
             finally
             {

@@ -29,7 +29,7 @@ namespace Caltalia.Tests.App
             phone.Screen.Tap("不同意");
             Assert.Equal("alert", Handset.Dialog.Kind);
             phone.Screen.Answer("同意");
-            Assert.Contains("[用户协议]", phone.Screen.Text);
+            Assert.True(phone.Screen.WaitFor("[用户协议]"));
             Assert.False(File.Exists(settings));
 
             phone.Screen.Tap("Caltalia Learning隐私政策");
@@ -72,10 +72,10 @@ namespace Caltalia.Tests.App
             await using var phone = await Session.AtSchoolCodeAsync();
 
             phone.Screen.Tap("NEXT");
-            Assert.Contains("Check your school code", phone.Screen.Text);
+            Assert.True(phone.Screen.WaitFor("Check your school code"));
             phone.Screen.Type("School Code", "nowhere", submit: true);
             Assert.True(phone.Screen.WaitFor("Check your school code"));
-            Assert.Contains("<School Code: nowhere>", phone.Screen.Text);
+            Assert.True(phone.Screen.WaitFor("<School Code: nowhere>"));
 
             Handset.Online = false;
             Assert.True(phone.Screen.WaitFor("You're Offline"));

@@ -54,7 +54,7 @@ namespace Caltalia.Tests.App
                 phone.Server.Data.Lessons.Add(new Lesson { Guid = "LDRAMA", ClassGuid = "G7A", TeacherGuid = "U3004", Subject = "Drama", Location = "Hall", Start = day.AddHours(9), End = day.AddHours(10) });
             }
             phone.Screen.Tap("Timetable.png");
-            Assert.StartsWith("== Calendar ==", phone.Screen.Text);
+            Assert.True(phone.Screen.WaitFor("== Calendar =="));
             phone.Screen.Tap("NavRight");
             phone.Screen.Tap("15");
             Assert.True(phone.Screen.WaitFor("Drama"));

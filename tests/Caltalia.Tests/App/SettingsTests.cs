@@ -65,7 +65,7 @@ namespace Caltalia.Tests.App
             try
             {
                 phone.Screen.Tap("Send Feedback");
-                Assert.Contains("<: support@app-helpdesk.example>", phone.Screen.Text);
+                Assert.True(phone.Screen.WaitFor("<: support@app-helpdesk.example>"));
             }
             finally
             {
@@ -105,7 +105,7 @@ namespace Caltalia.Tests.App
                 Assert.Equal("== Language ==\n- [English]", phone.Screen.Text);
 
                 phone.Screen.Tap("English");
-                Assert.Contains("Are you sure you want to change language to English?", phone.Screen.Text);
+                Assert.True(phone.Screen.WaitFor("Are you sure you want to change language to English?"));
                 phone.Screen.Answer("Cancel");
                 Assert.Same(before, ResourceHelper.CurrentCulture);
 

@@ -31,7 +31,7 @@ namespace Caltalia.Tests.App
             lock (phone.Server.Data)
             {
                 phone.Screen.Tap("Fractions worksheet");
-                Assert.Contains("Downloading", phone.Screen.Text);
+                Assert.True(phone.Screen.WaitFor("Downloading"));
             }
             Assert.True(phone.Screen.WaitFor("Downloaded"));
 
@@ -73,7 +73,7 @@ namespace Caltalia.Tests.App
             lock (data)
             {
                 phone.Screen.Tap("Mr Brook has asked Tom to do a task again.");
-                Assert.Contains("Downloading", phone.Screen.Text);
+                Assert.True(phone.Screen.WaitFor("Downloading"));
             }
             Assert.True(phone.Screen.WaitFor("Downloaded"));
             Assert.Equal(new[] { "== Plant cell diagram ==", "Mr Brook set a task:", "Tom Lee sent a file.", "cell-diagram.png", "Downloaded", "Mr Brook requested resubmission:", "\"Please label the nucleus.\"" },

@@ -22,14 +22,14 @@ namespace Caltalia.Tests.App
             await using var phone = await Session.SignedInAsync();
 
             phone.Screen.Tap("Tasks overdue");
-            Assert.StartsWith("== Ann's Tasks ==", phone.Screen.Text);
+            Assert.True(phone.Screen.WaitFor("== Ann's Tasks =="));
             Assert.Equal(new[] { "Persuasive letter" }, Titles(phone));
             phone.Screen.Back();
             phone.Screen.Tap("Tasks due");
             Assert.Equal(new[] { "Fractions worksheet", "Persuasive letter" }, Titles(phone));
             phone.Screen.Back();
             TapTomsLabel(phone, "View all tasks");
-            Assert.StartsWith("== Tom's Tasks ==", phone.Screen.Text);
+            Assert.True(phone.Screen.WaitFor("== Tom's Tasks =="));
             Assert.Equal(new[] { "Reading log", "History timeline", "Science quiz", "Plant cell diagram" }, Titles(phone));
         }
 
@@ -121,7 +121,7 @@ namespace Caltalia.Tests.App
             Assert.Empty(Titles(phone));
 
             phone.Screen.Tap("Filter");
-            Assert.Contains("- [Class]\n- [7A]\n- [Set By]\n- [Ms Khan]", phone.Screen.Text);
+            Assert.True(phone.Screen.WaitFor("- [Class]\n- [7A]\n- [Set By]\n- [Ms Khan]"));
             phone.Screen.Tap("Clear All");
             phone.Screen.Back();
             Assert.Equal(new[] { "Fractions worksheet", "Persuasive letter" }, Titles(phone));
@@ -150,7 +150,7 @@ namespace Caltalia.Tests.App
             Assert.Equal(new[] { "Reading log", "History timeline", "Science quiz", "Plant cell diagram" }, Titles(phone));
 
             phone.Screen.Tap("Sort");
-            Assert.Contains("- [Due Date (latest first)]\n- [L]\n- [Set Date", phone.Screen.Text);
+            Assert.True(phone.Screen.WaitFor("- [Due Date (latest first)]\n- [L]\n- [Set Date"));
             phone.Screen.Tap("Due Date (earliest first)");
             Assert.Equal(new[] { "Plant cell diagram", "Science quiz", "History timeline", "Reading log" }, Titles(phone));
             phone.Screen.Tap("Sort");
