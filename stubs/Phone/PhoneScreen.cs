@@ -64,10 +64,7 @@ namespace Stubs.Phone
         {
             Handset.Run(() =>
             {
-                var items = Items().Where(i => i.Tap != null).ToList();
-                var item = items.FirstOrDefault(i => Strip(i.Text) == text)
-                    ?? items.FirstOrDefault(i => Strip(i.Text).Contains(text, StringComparison.OrdinalIgnoreCase))
-                    ?? throw new InvalidOperationException("Nothing to tap shows \"" + text + "\"");
+                var item = Find(Items().Where(i => i.Tap != null).ToList(), text, "Nothing to tap shows");
                 _held = null;
                 item.Tap();
             });
@@ -82,11 +79,7 @@ namespace Stubs.Phone
         {
             Handset.Run(() =>
             {
-                var rows = Items().Where(i => i.Row != null).ToList();
-                var item = rows.FirstOrDefault(i => Strip(i.Text) == text)
-                    ?? rows.FirstOrDefault(i => Strip(i.Text).Contains(text, StringComparison.OrdinalIgnoreCase))
-                    ?? throw new InvalidOperationException("No list row shows \"" + text + "\"");
-                _held = item.Row;
+                _held = Find(Items().Where(i => i.Row != null).ToList(), text, "No list row shows").Row;
             });
             Settle();
         }
@@ -153,6 +146,12 @@ namespace Stubs.Phone
             Handset.Back();
             Settle();
         }
+
+        /// <summary>The item whose text equals the given text, else the first that contains it.</summary>
+        private static Item Find(List<Item> items, string text, string none) =>
+            items.FirstOrDefault(i => Strip(i.Text) == text)
+            ?? items.FirstOrDefault(i => Strip(i.Text).Contains(text, StringComparison.OrdinalIgnoreCase))
+            ?? throw new InvalidOperationException(none + " \"" + text + "\"");
 
         private static string Strip(string text) => text.Trim().TrimStart('-', ' ').Trim('[', ']');
 

@@ -48,34 +48,7 @@ namespace Caltalia.NET.Pages
             var view = new CardBuilder()
                 .Padding(10, 8, 5, 8)
                 .AddTapGestureRecognizer(tapped)
-                .Content(new StackLayout { BindingContext = BindingContext }
-                    .Orientation(StackOrientation.Horizontal)
-                    .Spacing(10)
-                    .AddChild(new CircleBuilder(40)
-                        .BackgroundColorBinding(countProperty, new PropertyConverter<int, Color>(i => i == 0 ? Color.LightGray : Color.FromRgb(53, 152, 219)))
-                        .Content(new StackLayout()
-                            .Spacing()
-                            .VerticalOptions(LayoutOptions.Center)
-                            .AddChild(new Label()
-                                .VerticalOptions(LayoutOptions.Center)
-                                .HorizontalOptions(LayoutOptions.Center)
-                                .TranslationY(LabelTranslateY())
-                                .SetStyle(CaltaliaStyle.CaptionLight, CaltaliaStyleModifier.Opacity, CaltaliaStyleModifier.TranslateY)
-                                .IsVisibleBinding(countProperty, new PropertyConverter<int, bool>(i => i != 0))
-                                .TextBinding(countProperty))
-                            .AddChild(new Image()
-                                .HeightRequest(20)
-                                .WidthRequest(20)
-                                .Source("Tick.png")
-                                .IsVisibleBinding(countProperty, new PropertyConverter<int, bool>(i => i == 0)))
-                        )
-                        .Build())
-                    .AddChild(new Label()
-                        .VerticalOptions(LayoutOptions.Center)
-                        .SetStyle(CaltaliaStyle.CaptionBold, null, 
-                            new StyleModifierBinding<int>(CaltaliaStyleModifier.Opacity, countProperty, i => i > 0),
-                            new StyleModifierBinding<int>(CaltaliaStyleModifier.Bold, countProperty, i => i > 0))
-                        .TextBinding(titleProperty)))
+                .Content(GetCountRow(countProperty, titleProperty).BindingContext(BindingContext))
                 .Build();
             
             // Each call adds the view again, so building the same card twice docks it twice.
@@ -85,6 +58,42 @@ namespace Caltalia.NET.Pages
             }
 
             return view;
+        }
+
+        /// <summary>
+        /// A blue circle with the count, or a tick when there is none, beside the title, which is
+        /// bound to titleProperty through the converter if one is given.
+        /// </summary>
+        protected StackLayout GetCountRow(string countProperty, string titleProperty, IValueConverter titleConverter = null)
+        {
+            return new StackLayout()
+                .Orientation(StackOrientation.Horizontal)
+                .Spacing(10)
+                .AddChild(new CircleBuilder(40)
+                    .BackgroundColorBinding(countProperty, new PropertyConverter<int, Color>(i => i == 0 ? Color.LightGray : Color.FromRgb(53, 152, 219)))
+                    .Content(new StackLayout()
+                        .Spacing()
+                        .VerticalOptions(LayoutOptions.Center)
+                        .AddChild(new Label()
+                            .VerticalOptions(LayoutOptions.Center)
+                            .HorizontalOptions(LayoutOptions.Center)
+                            .TranslationY(LabelTranslateY())
+                            .SetStyle(CaltaliaStyle.CaptionLight, CaltaliaStyleModifier.Opacity, CaltaliaStyleModifier.TranslateY)
+                            .IsVisibleBinding(countProperty, new PropertyConverter<int, bool>(i => i != 0))
+                            .TextBinding(countProperty))
+                        .AddChild(new Image()
+                            .HeightRequest(20)
+                            .WidthRequest(20)
+                            .Source("Tick.png")
+                            .IsVisibleBinding(countProperty, new PropertyConverter<int, bool>(i => i == 0)))
+                    )
+                    .Build())
+                .AddChild(new Label()
+                    .VerticalOptions(LayoutOptions.Center)
+                    .SetStyle(CaltaliaStyle.CaptionBold, null, 
+                        new StyleModifierBinding<int>(CaltaliaStyleModifier.Opacity, countProperty, i => i > 0),
+                        new StyleModifierBinding<int>(CaltaliaStyleModifier.Bold, countProperty, i => i > 0))
+                    .TextBinding(titleProperty, titleConverter));
         }
 
         /// <summary>

@@ -165,40 +165,12 @@ namespace Caltalia.NET.Pages
         }
 
         /// <summary>
-        /// Like the count cards: a blue circle with the count, or a tick when there are none, and
-        /// the text for either case.
+        /// The count cards' row, tappable, with the text for some tasks or for none.
         /// </summary>
         private View GetTaskCountSection(string countProperty, string text, string noneText, Action tapped)
         {
-            return new StackLayout()
-                .Orientation(StackOrientation.Horizontal)
-                .Spacing(10)
-                .AddTapGestureRecognizer(tapped)
-                .AddChild(new CircleBuilder(40)
-                    .BackgroundColorBinding(countProperty, new PropertyConverter<int, Color>(i => i == 0 ? Color.LightGray : Color.FromRgb(53, 152, 219)))
-                    .Content(new StackLayout()
-                        .Spacing(0)
-                        .VerticalOptions(LayoutOptions.Center)
-                        .AddChild(new Label()
-                            .VerticalOptions(LayoutOptions.Center)
-                            .HorizontalOptions(LayoutOptions.Center)
-                            .TranslationY(LabelTranslateY())
-                            .SetStyle(CaltaliaStyle.CaptionLight, CaltaliaStyleModifier.Opacity, CaltaliaStyleModifier.TranslateY)
-                            .IsVisibleBinding(countProperty, new PropertyConverter<int, bool>(i => i != 0))
-                            .TextBinding(countProperty))
-                        .AddChild(new Image()
-                            .HeightRequest(20)
-                            .WidthRequest(20)
-                            .Source("Tick.png")
-                            .IsVisibleBinding(countProperty, new PropertyConverter<int, bool>(i => i == 0)))
-                    )
-                    .Build())
-                .AddChild(new Label()
-                    .VerticalOptions(LayoutOptions.Center)
-                    .SetStyle(CaltaliaStyle.CaptionBold, null,
-                        new StyleModifierBinding<int>(CaltaliaStyleModifier.Opacity, countProperty, i => i > 0),
-                        new StyleModifierBinding<int>(CaltaliaStyleModifier.Bold, countProperty, i => i > 0))
-                    .TextBinding(countProperty, new PropertyConverter<int, string>(i => i == 0 ? noneText : text)));
+            return GetCountRow(countProperty, countProperty, new PropertyConverter<int, string>(i => i == 0 ? noneText : text))
+                .AddTapGestureRecognizer(tapped);
         }
 
         private View GetBrandingLogoSection()
@@ -283,20 +255,7 @@ namespace Caltalia.NET.Pages
         {
             _log.I();
 
-            if (Navigation.NavigationStack.Last() is ISettingsPage)
-            {
-                return;
-            }
-
-            var page = _containerHelper.Resolve<ISettingsPage>();
-
-            await Navigation.PushAsync((Page)page, false);
-
-            // Trims the stack back to root plus the settings page, as the toolbar's sections do.
-            while (Navigation.NavigationStack.Count > 2)
-            {
-                Navigation.RemovePage(Navigation.NavigationStack[1]);
-            }
+            await ParentToolbarModel.OpenAsync<ISettingsPage>(Navigation, _containerHelper);
         }
     }
 }

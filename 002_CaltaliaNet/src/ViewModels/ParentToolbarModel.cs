@@ -51,11 +51,11 @@ namespace Caltalia.NET.ViewModels
                 {
                     Title = "Messages".T(), Icon = "Messages.png"
                 }),
-                new ToolbarItemModel(async () => await OpenAsync<ITimetablePage>())
+                new ToolbarItemModel(async () => await OpenAsync<ITimetablePage>(_navigationHelper.CurrentNavigation, _containerHelper))
                 {
                     Title = "Planner".T(), Icon = "Planner.png"
                 },
-                new ToolbarItemModel(async () => await OpenAsync<ISettingsPage>())
+                new ToolbarItemModel(async () => await OpenAsync<ISettingsPage>(_navigationHelper.CurrentNavigation, _containerHelper))
                 {
                     Title = "Settings".T(), Icon = "Settings.png"
                 }
@@ -87,13 +87,12 @@ namespace Caltalia.NET.ViewModels
         /// Nothing happens if the page is already on top. Otherwise it is pushed and the stack is
         /// trimmed to the root plus the new page, as the dashboard does for its sections.
         /// </summary>
-        private async Task OpenAsync<T>()
+        internal static async Task OpenAsync<T>(INavigation navigation, IContainerHelper containerHelper)
         {
-            var navigation = _navigationHelper.CurrentNavigation;
             if (navigation.NavigationStack.Last() is T)
                 return;
 
-            var page = _containerHelper.Resolve<T>();
+            var page = containerHelper.Resolve<T>();
             await navigation.PushAsync((Page)(object)page, false);
 
             while (navigation.NavigationStack.Count > 2)

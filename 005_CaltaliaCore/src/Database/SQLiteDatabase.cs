@@ -66,18 +66,11 @@ namespace Caltalia.Core.Database
         /// </summary>
         public Task ReplaceAllAsync<T>(T item) where T : new()
         {
-            return Task.Run(() =>
+            return Task.Run(() => Locked(connection => connection.RunInTransaction(() =>
             {
-                var connection = _connection.GetConnection();
-                using (connection.Lock())
-                {
-                    connection.RunInTransaction(() =>
-                    {
-                        connection.DeleteAll<T>();
-                        connection.Insert(item);
-                    });
-                }
-            });
+                connection.DeleteAll<T>();
+                connection.Insert(item);
+            })));
         }
 
         public Task<int> DeleteAsync<T>(object primaryKey) where T : new()
@@ -101,19 +94,23 @@ namespace Caltalia.Core.Database
         /// </summary>
         public void BeginTransaction()
         {
-            var connection = _connection.GetConnection();
-            using (connection.Lock())
-            {
-                connection.BeginTransaction();
-            }
+            Locked(connection => connection.BeginTransaction());
         }
 
         public void CommitTransaction()
         {
+            Locked(connection => connection.Commit());
+        }
+
+        /// <summary>
+        /// Runs the action on the shared connection while holding its lock.
+        /// </summary>
+        private void Locked(Action<SQLiteConnection> action)
+        {
             var connection = _connection.GetConnection();
             using (connection.Lock())
             {
-                connection.Commit();
+                action(connection);
             }
         }
 
