@@ -137,7 +137,6 @@ namespace AndroidDevice
             var top = Current;
             if (top?.State == Activity.Stage.Stopped)
             {
-                top.PerformRestart();
                 top.PerformStart();
             }
             if (top?.State == Activity.Stage.Started || top?.State == Activity.Stage.Paused)

@@ -20,12 +20,11 @@ namespace AndroidDevice
     public sealed record Link(string Text, string Href);
 
     /// <summary>
-    /// What a WebView shows. Setting its Source, tapping a link or GoBack navigates: Navigating
+    /// What a WebView shows. Setting its Source or tapping a link navigates: Navigating
     /// (which may cancel), a GET through the default proxy with CookieManager's cookies for the
     /// URL and the WebView's own Cookies, each Set-Cookie stored in CookieManager, redirects
     /// followed here (each raising Navigating again), then Navigated with the final URL.
     /// file:///android_asset/ reads the head's assets; an HtmlWebViewSource shows its Html.
-    /// No script runs: EvaluateJavaScriptAsync answers null.
     /// </summary>
     public sealed class Browser : IWebViewDelegate
     {
@@ -34,13 +33,11 @@ namespace AndroidDevice
         private static readonly ConditionalWeakTable<WebView, Browser> s_browsers = new ConditionalWeakTable<WebView, Browser>();
 
         private readonly WebView _webView;
-        private readonly List<(string Url, string Html)> _history = new List<(string, string)>();
         private int _navigation;
 
         private Browser(WebView webView)
         {
             _webView = webView;
-            IWebViewController controller = webView;
             webView.PropertyChanged += (s, e) =>
             {
                 // A WebView whose page has left the app (popped) has lost its renderer: it loads nothing.
@@ -49,8 +46,6 @@ namespace AndroidDevice
                     webView.Source?.Load(this);
                 }
             };
-            controller.GoBackRequested += (s, e) => GoBack();
-            controller.EvaluateJavaScriptRequested += script => Task.FromResult<string>(null);
             Activities.Post(() => webView.Source?.Load(this));
         }
 
@@ -80,27 +75,7 @@ namespace AndroidDevice
             _navigation++;
             if (Navigating(url, WebNavigationEvent.NewPage))
             {
-                Show(url, html, WebNavigationEvent.NewPage, WebNavigationResult.Success, html);
-            }
-        }
-
-        private void GoBack()
-        {
-            if (_history.Count < 2)
-            {
-                return;
-            }
-            _history.RemoveAt(_history.Count - 1);
-            var (url, html) = _history[_history.Count - 1];
-            _history.RemoveAt(_history.Count - 1);
-            if (html != null)
-            {
-                _navigation++;
-                Show(url, html, WebNavigationEvent.Back, WebNavigationResult.Success, html);
-            }
-            else
-            {
-                _ = NavigateAsync(url, WebNavigationEvent.Back);
+                Show(url, html, WebNavigationEvent.NewPage, WebNavigationResult.Success);
             }
         }
 
@@ -193,19 +168,17 @@ namespace AndroidDevice
             }
             if (navigation == _navigation)
             {
-                Show(url, html, kind, result, null);
+                Show(url, html, kind, result);
             }
         }
 
-        private void Show(string url, string html, WebNavigationEvent kind, WebNavigationResult result, string inlineHtml)
+        private void Show(string url, string html, WebNavigationEvent kind, WebNavigationResult result)
         {
             Url = url;
             Title = Text(Regex.Match(html, @"<title[^>]*>(.*?)</title>", RegexOptions.Singleline | RegexOptions.IgnoreCase).Groups[1].Value);
             Links = Regex.Matches(html, @"<a\b[^>]*?\bhref\s*=\s*(?:""([^""]*)""|'([^']*)'|([^\s>]+))[^>]*>(.*?)</a>", RegexOptions.Singleline | RegexOptions.IgnoreCase)
                 .Select(m => new Link(Text(m.Groups[4].Value), Absolute(url, WebUtility.HtmlDecode(m.Groups[1].Value + m.Groups[2].Value + m.Groups[3].Value))))
                 .ToList();
-            _history.Add((url, inlineHtml));
-            ((IWebViewController)_webView).CanGoBack = _history.Count > 1;
             ((IWebViewController)_webView).SendNavigated(new WebNavigatedEventArgs(kind, new UrlWebViewSource { Url = url }, url, result));
         }
 

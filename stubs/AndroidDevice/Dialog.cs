@@ -1,4 +1,4 @@
-// Stand-in for the Xamarin.Forms Android popup manager: the alerts, action sheets and prompts the app opens, answered by the user.
+// Stand-in for the Xamarin.Forms Android popup manager: the alerts and action sheets the app opens, answered by the user.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -8,8 +8,8 @@ using Xamarin.Forms.Internals;
 namespace AndroidDevice
 {
     /// <summary>
-    /// An open alert, action sheet or prompt. Choices are its buttons: an alert's accept and
-    /// cancel; an action sheet's buttons, destruction and cancel; a prompt's accept and cancel.
+    /// An open alert or action sheet. Choices are its buttons: an alert's accept and cancel; an
+    /// action sheet's buttons, destruction and cancel.
     /// </summary>
     public sealed class Dialog
     {
@@ -31,7 +31,7 @@ namespace AndroidDevice
         }
 
         /// <summary>
-        /// "alert", "action sheet" or "prompt".
+        /// "alert" or "action sheet".
         /// </summary>
         public string Kind { get; }
         public string Title { get; }
@@ -67,9 +67,6 @@ namespace AndroidDevice
             MessagingCenter.Subscribe<Page, ActionSheetArguments>(s_subscriber, Page.ActionSheetSignalName, (page, a) => Add(new Dialog("action sheet", a.Title, null, (a.Buttons ?? Enumerable.Empty<string>()).Concat(new[] { a.Destruction, a.Cancel }),
                 choice => a.SetResult(choice),
                 () => a.SetResult(null))));
-            MessagingCenter.Subscribe<Page, PromptArguments>(s_subscriber, Page.PromptSignalName, (page, a) => Add(new Dialog("prompt", a.Title, a.Message, new[] { a.Accept, a.Cancel },
-                text => a.SetResult(text == a.Cancel ? null : text),
-                () => a.SetResult(null))));
         }
 
         /// <summary>
@@ -85,13 +82,12 @@ namespace AndroidDevice
         }
 
         /// <summary>
-        /// Answers the oldest dialog. An alert or action sheet takes one of its choices; a prompt
-        /// takes its cancel choice, or else the text typed before accepting.
+        /// Answers the oldest dialog with one of its choices.
         /// </summary>
         internal static void Answer(string choice)
         {
             var dialog = Take();
-            if (dialog.Kind != "prompt" && !dialog.Choices.Contains(choice))
+            if (!dialog.Choices.Contains(choice))
             {
                 lock (s_open)
                 {

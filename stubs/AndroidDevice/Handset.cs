@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
@@ -60,9 +61,11 @@ namespace AndroidDevice
 
         /// <summary>
         /// Starts the activity as the launcher does: created with the intent, started, resumed.
+        /// The app's threads run in the phone's Locale.
         /// </summary>
         public static T Launch<T>(Intent intent = null) where T : Activity, new()
         {
+            CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = Locale;
             return Run(() =>
             {
                 var activity = new T();
@@ -83,13 +86,13 @@ namespace AndroidDevice
 
         /// <summary>
         /// The system sends the app (its assembly) a broadcast: each receiver class whose intent
-        /// filter names the action (and the data scheme, if any) gets it in OnReceive of a new
-        /// instance, on the main thread, with the application context.
+        /// filter names the action, and no data scheme (the intent has no data), gets it in
+        /// OnReceive of a new instance, on the main thread, with the application context.
         /// </summary>
         public static void Broadcast(Assembly app, Intent intent) => Run(() =>
         {
             var receivers = app.GetTypes().Where(t => typeof(BroadcastReceiver).IsAssignableFrom(t) && t.GetCustomAttribute<BroadcastReceiverAttribute>() != null
-                && t.GetCustomAttributes<IntentFilterAttribute>().Any(f => f.Actions.Contains(intent.Action) && f.DataScheme == intent.Data?.ToString().Split(':')[0]));
+                && t.GetCustomAttributes<IntentFilterAttribute>().Any(f => f.Actions.Contains(intent.Action) && f.DataScheme == null));
             foreach (var type in receivers)
             {
                 ((BroadcastReceiver)Activator.CreateInstance(type)).OnReceive(Android.App.Application.Context, intent);
@@ -164,8 +167,7 @@ namespace AndroidDevice
         }
 
         /// <summary>
-        /// Answers the oldest open dialog with one of its choices (a prompt: its cancel choice, or
-        /// the text typed before accepting).
+        /// Answers the oldest open dialog with one of its choices.
         /// </summary>
         public static void Answer(string choice) => Run(() => Dialog.Answer(choice));
 
@@ -177,9 +179,9 @@ namespace AndroidDevice
         // The network.
 
         /// <summary>
-        /// The phone's proxy setting: HttpClient.DefaultProxy (null: none).
+        /// The phone's proxy setting: HttpClient.DefaultProxy.
         /// </summary>
-        public static void SetProxy(Uri proxy) => HttpClient.DefaultProxy = proxy == null ? new WebProxy() : new WebProxy(proxy);
+        public static void SetProxy(Uri proxy) => HttpClient.DefaultProxy = new WebProxy(proxy);
 
         /// <summary>
         /// Installs a user CA: the certificate is added to the current user's root store.
@@ -211,9 +213,9 @@ namespace AndroidDevice
         public static string AndroidId { get; set; } = "3f2a9c7e5b1d4068";
 
         /// <summary>
-        /// The default shared preferences (PreferenceManager).
+        /// The phone's language and region.
         /// </summary>
-        public static ConcurrentDictionary<string, string> SharedPreferences { get; } = new ConcurrentDictionary<string, string>();
+        public static CultureInfo Locale { get; set; } = CultureInfo.GetCultureInfo("en-GB");
 
         /// <summary>
         /// The MIME types some installed app opens.

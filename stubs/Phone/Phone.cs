@@ -1,11 +1,9 @@
 // The phone example: does the phone's part for the app (its settings, starting the app, what the user does) and no more.
 using System;
 using System.IO;
-using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Security.Cryptography.X509Certificates;
-using System.Threading;
 using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
@@ -115,26 +113,35 @@ namespace Stubs.Phone
         /// <summary>The app's process ends (swiped away); Launch starts it again.</summary>
         public void Quit() => Handset.Quit();
 
+        /// <summary>
+        /// Ends the app, then leaves the machine as it was, even when ending the app fails.
+        /// </summary>
         public async ValueTask DisposeAsync()
         {
-            if (Handset.CurrentActivity != null)
+            try
             {
-                Handset.Quit();
+                if (Handset.CurrentActivity != null)
+                {
+                    Handset.Quit();
+                }
             }
-            HttpClient.DefaultProxy = _previousProxy;
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", _previousDataHome);
-            using (var store = new X509Store(StoreName.Root, StoreLocation.CurrentUser))
+            finally
             {
-                store.Open(OpenFlags.ReadWrite);
-                store.Remove(_trusted);
-            }
-            if (Server != null)
-            {
-                await Server.StopAsync();
-            }
-            if (_ownsDataFolder)
-            {
-                Directory.Delete(DataFolder, true);
+                HttpClient.DefaultProxy = _previousProxy;
+                Environment.SetEnvironmentVariable("XDG_DATA_HOME", _previousDataHome);
+                using (var store = new X509Store(StoreName.Root, StoreLocation.CurrentUser))
+                {
+                    store.Open(OpenFlags.ReadWrite);
+                    store.Remove(_trusted);
+                }
+                if (Server != null)
+                {
+                    await Server.StopAsync();
+                }
+                if (_ownsDataFolder)
+                {
+                    Directory.Delete(DataFolder, true);
+                }
             }
         }
     }

@@ -136,6 +136,21 @@ namespace Stubs.Phone
             Settle();
         }
 
+        /// <summary>
+        /// Pulls down the list on the page: as the renderer does where pull to refresh is on, the
+        /// list starts refreshing.
+        /// </summary>
+        public void Pull()
+        {
+            Handset.Run(() =>
+            {
+                var list = Handset.VisiblePage?.Descendants().OfType<ListView>().FirstOrDefault(l => l.IsPullToRefreshEnabled && ((IListViewController)l).RefreshAllowed)
+                    ?? throw new InvalidOperationException("Nothing to pull down on this page");
+                ((IListViewController)list).SendRefreshing();
+            });
+            Settle();
+        }
+
         private static IEnumerable<CarouselView> Carousels(Element element) =>
             element == null ? Enumerable.Empty<CarouselView>()
             : element is CarouselView carousel ? new[] { carousel }

@@ -6,7 +6,6 @@ using System.Text;
 using System.Text.Json;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
-using Microsoft.AspNetCore.Http;
 
 namespace Stubs.School
 {
@@ -171,7 +170,7 @@ namespace Stubs.School
             {
                 return Status(401);
             }
-            var issued = new IssuedToken { Secret = NewSecret(20), DeviceId = Query(ctx, "device_id"), AppId = Query(ctx, "app_id"), UserGuid = session.UserGuid };
+            var issued = new IssuedToken { Secret = NewSecret(20), DeviceId = Query(ctx, "device_id"), UserGuid = session.UserGuid };
             _data.Tokens.Add(issued);
             return Xml(new XElement("token", new XElement("secret", issued.Secret), new XElement("user", new XAttribute("guid", issued.UserGuid))));
         }

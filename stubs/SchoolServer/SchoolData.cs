@@ -268,7 +268,6 @@ namespace Stubs.School
         public string Secret { get; set; }
         public string DeviceId { get; set; }
         public string UserGuid { get; set; }
-        public string AppId { get; set; }
         /// <summary>The push id last sent with updatetoken.</summary>
         public string PushId { get; set; }
     }

@@ -4,11 +4,9 @@ using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
-using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Hosting.Server;
 using Microsoft.AspNetCore.Hosting.Server.Features;
-using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 
 namespace Stubs.School
@@ -26,18 +24,10 @@ namespace Stubs.School
         private TcpListener _front;
         private CancellationTokenSource _stop;
         private readonly List<TcpClient> _tunnels = new List<TcpClient>();
-
-        public SchoolServer() : this(new SchoolData())
-        {
-        }
-
-        public SchoolServer(SchoolData data)
-        {
-            Data = data;
-        }
+        private int _httpsPort;
 
         /// <summary>The school's data; change it to change the answers.</summary>
-        public SchoolData Data { get; }
+        public SchoolData Data { get; } = new SchoolData();
 
         public string SchoolCode
         {
@@ -49,8 +39,6 @@ namespace Stubs.School
 
         /// <summary>The HTTP CONNECT front, e.g. http://127.0.0.1:40123.</summary>
         public Uri ProxyUri { get; private set; }
-
-        public int HttpsPort { get; private set; }
 
         public async Task StartAsync()
         {
@@ -64,7 +52,7 @@ namespace Stubs.School
             _app.Run(new SchoolApi(Data).Handle);
             await _app.StartAsync();
             var address = _app.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First();
-            HttpsPort = new Uri(address).Port;
+            _httpsPort = new Uri(address).Port;
 
             _front = new TcpListener(IPAddress.Loopback, 0);
             _front.Start();
@@ -168,7 +156,7 @@ namespace Stubs.School
                         return;
                     }
 
-                    await server.ConnectAsync(IPAddress.Loopback, HttpsPort);
+                    await server.ConnectAsync(IPAddress.Loopback, _httpsPort);
                     var upstream = server.GetStream();
                     await stream.WriteAsync(Encoding.ASCII.GetBytes("HTTP/1.1 200 Connection Established\r\n\r\n"));
                     if (length > end + 4)

@@ -10,10 +10,7 @@ namespace Xamarin.Essentials
 
     public enum NetworkAccess
     {
-        Unknown = 0,
         None = 1,
-        Local = 2,
-        ConstrainedInternet = 3,
         Internet = 4
     }
 }

@@ -31,17 +31,11 @@ namespace Xamarin.Essentials
 
     public enum DisplayOrientation
     {
-        Unknown = 0,
-        Portrait = 1,
-        Landscape = 2
+        Portrait = 1
     }
 
     public enum DisplayRotation
     {
-        Unknown = 0,
-        Rotation0 = 1,
-        Rotation90 = 2,
-        Rotation180 = 3,
-        Rotation270 = 4
+        Rotation0 = 1
     }
 }

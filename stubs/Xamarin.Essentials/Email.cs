@@ -47,7 +47,7 @@ namespace Xamarin.Essentials
     public class EmailAttachment : FileBase
     {
         public EmailAttachment(string fullPath, string contentType)
-            : base(fullPath, contentType)
+            : base(fullPath)
         {
         }
     }

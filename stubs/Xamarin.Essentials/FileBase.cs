@@ -6,26 +6,26 @@ namespace Xamarin.Essentials
 {
     public abstract class FileBase
     {
-        internal FileBase(string fullPath, string contentType = null)
+        internal FileBase(string fullPath)
         {
             FullPath = fullPath;
             FileName = Path.GetFileName(fullPath);
-            ContentType = contentType;
         }
 
         public string FullPath { get; }
 
-        public string ContentType { get; set; }
-
-        public string FileName { get; set; }
+        public string FileName { get; }
 
         public Task<Stream> OpenReadAsync() => Task.FromResult<Stream>(File.OpenRead(FullPath));
     }
 
+    /// <summary>
+    /// The device's picker has nothing to give, so none is made.
+    /// </summary>
     public class FileResult : FileBase
     {
-        public FileResult(string fullPath)
-            : base(fullPath)
+        private FileResult()
+            : base(null)
         {
         }
     }

@@ -33,8 +33,8 @@ namespace Android.App
 
     /// <summary>
     /// The Handset drives the lifecycle on the main thread: OnCreate, OnStart, OnResume when it
-    /// is launched; OnPause, OnStop when it goes to the background; OnRestart, OnStart, OnResume
-    /// when it comes back; OnDestroy when it is finished.
+    /// is launched; OnPause, OnStop when it goes to the background; OnStart, OnResume when it
+    /// comes back; OnDestroy when it is finished.
     /// </summary>
     public class Activity : Context
     {
@@ -47,11 +47,10 @@ namespace Android.App
         /// </summary>
         public Intent Intent { get; set; }
 
-        public bool IsFinishing { get; private set; }
+        internal bool IsFinishing { get; private set; }
 
         protected virtual void OnCreate(Bundle savedInstanceState) { }
         protected virtual void OnStart() { }
-        protected virtual void OnRestart() { }
         protected virtual void OnResume() { }
         protected virtual void OnPause() { }
         protected virtual void OnStop() { }
@@ -77,7 +76,6 @@ namespace Android.App
 
         internal void PerformCreate(Bundle savedInstanceState) { OnCreate(savedInstanceState); State = Stage.Created; }
         internal void PerformStart() { OnStart(); State = Stage.Started; }
-        internal void PerformRestart() => OnRestart();
         internal void PerformResume() { OnResume(); State = Stage.Resumed; }
         internal void PerformPause() { OnPause(); State = Stage.Paused; }
         internal void PerformStop() { OnStop(); State = Stage.Stopped; }
@@ -104,16 +102,10 @@ namespace Android.App
         public NotificationChannel(string id, string name, NotificationImportance importance)
         {
             Id = id;
-            Name = name;
-            Importance = importance;
         }
 
         public string Id { get; }
-        public string Name { get; internal set; }
-        public NotificationImportance Importance { get; }
         public string Description { get; set; }
-
-        public override string ToString() => $"{Id}: {Name} ({Importance}) {Description}";
     }
 
     public class NotificationManager : Java.Lang.Object
@@ -121,17 +113,8 @@ namespace Android.App
         internal static readonly NotificationManager Instance = new NotificationManager();
 
         /// <summary>
-        /// Kept in Handset.NotificationChannels. Creating a channel whose id exists changes only
-        /// its name and description.
+        /// Kept in Handset.NotificationChannels by id.
         /// </summary>
-        public void CreateNotificationChannel(NotificationChannel channel)
-        {
-            Handset.NotificationChannels.AddOrUpdate(channel.Id, channel, (id, existing) =>
-            {
-                existing.Name = channel.Name;
-                existing.Description = channel.Description;
-                return existing;
-            });
-        }
+        public void CreateNotificationChannel(NotificationChannel channel) => Handset.NotificationChannels[channel.Id] = channel;
     }
 }

@@ -1,6 +1,5 @@
 // Stand-in for Android.Content: contexts, intents, broadcast receivers and the shared preferences.
 using System;
-using System.Linq;
 using Android.App;
 using Android.Content.PM;
 using Android.Content.Res;
@@ -29,16 +28,10 @@ namespace Android.Content
         }
 
         /// <summary>
-        /// The activity the intent names is started on the main thread once the current work
-        /// there is done, as Android does.
+        /// The activity is started on the main thread once the current work there is done, as
+        /// Android does.
         /// </summary>
-        public void StartActivity(Intent intent)
-        {
-            var type = intent.ComponentType ?? throw new InvalidOperationException("No Activity found to handle " + intent);
-            Activities.Post(() => Activities.Start((Activity)Activator.CreateInstance(type), intent));
-        }
-
-        public void StartActivity(Type type) => StartActivity(new Intent(this, type));
+        public void StartActivity(Type type) => Activities.Post(() => Activities.Start((Activity)Activator.CreateInstance(type), new Intent(this, type)));
     }
 
     [Flags]
@@ -63,33 +56,23 @@ namespace Android.Content
 
         public Intent(Context packageContext, System.Type type)
         {
-            ComponentType = type;
         }
 
         public string Action { get; }
-        public Android.Net.Uri Data { get; private set; }
         public string Type { get; private set; }
-        public ActivityFlags Flags { get; private set; }
 
         /// <summary>
         /// Null when the intent carries no extras, as on Android.
         /// </summary>
-        public Bundle Extras => _extras.KeySet().Count == 0 ? null : _extras;
-
-        internal System.Type ComponentType { get; }
+        public Bundle Extras => _extras.IsEmpty ? null : _extras;
 
         public Intent SetDataAndType(Android.Net.Uri data, string type)
         {
-            Data = data;
             Type = type;
             return this;
         }
 
-        public Intent AddFlags(ActivityFlags flags)
-        {
-            Flags |= flags;
-            return this;
-        }
+        public Intent AddFlags(ActivityFlags flags) => this;
 
         public Intent PutExtra(string name, string value)
         {
@@ -98,35 +81,17 @@ namespace Android.Content
         }
 
         /// <summary>
-        /// Recorded in Handset.ResolvedIntents. An intent naming its activity resolves to it; any
-        /// other resolves only when an app on the handset opens its MIME type.
+        /// Recorded in Handset.ResolvedIntents. It resolves only when an app on the handset opens
+        /// its MIME type.
         /// </summary>
         public ComponentName ResolveActivity(PackageManager pm)
         {
             Handset.ResolvedIntents.Enqueue(this);
-            if (ComponentType != null)
-            {
-                return new ComponentName(ComponentType.Namespace, ComponentType.FullName);
-            }
             if (Type != null && Handset.OpenableMimeTypes.Contains(Type))
             {
                 return new ComponentName("com.android.viewer", "com.android.viewer." + Type.Split('/')[0]);
             }
             return null;
-        }
-
-        public override string ToString()
-        {
-            var parts = new[]
-            {
-                Action == null ? null : "act=" + Action,
-                Data == null ? null : "dat=" + Data,
-                Type == null ? null : "typ=" + Type,
-                Flags == 0 ? null : "flg=" + Flags,
-                ComponentType == null ? null : "cmp=" + ComponentType.FullName,
-                Extras == null ? null : "(has extras)",
-            };
-            return "Intent { " + string.Join(" ", parts.Where(p => p != null)) + " }";
         }
     }
 
@@ -134,14 +99,7 @@ namespace Android.Content
     {
         public ComponentName(string packageName, string className)
         {
-            PackageName = packageName;
-            ClassName = className;
         }
-
-        public string PackageName { get; }
-        public string ClassName { get; }
-
-        public override string ToString() => PackageName + "/" + ClassName;
     }
 
     public abstract class BroadcastReceiver : Java.Lang.Object

@@ -23,8 +23,6 @@ namespace Android.Content.PM
 
     public enum Permission
     {
-        Denied = -1,
-        Granted = 0,
     }
 
     public class PackageManager : Java.Lang.Object
@@ -83,7 +81,10 @@ namespace Android.Preferences
 
         private class SharedPreferences : Java.Lang.Object, ISharedPreferences
         {
-            public string GetString(string key, string defValue) => Handset.SharedPreferences.TryGetValue(key, out var value) ? value : defValue;
+            /// <summary>
+            /// No earlier version of the app left preferences on this handset.
+            /// </summary>
+            public string GetString(string key, string defValue) => defValue;
         }
     }
 }
@@ -92,7 +93,6 @@ namespace Android.Widget
 {
     public enum ToastLength
     {
-        Short = 0,
         Long = 1,
     }
 

@@ -1,7 +1,6 @@
 // Stand-in for Android.OS: bundles, the build version and wake locks, recorded on the Handset.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using Android.Content;
 using AndroidDevice;
 
@@ -13,11 +12,9 @@ namespace Android.OS
 
         public string GetString(string key) => _values.TryGetValue(key, out var value) ? value : null;
 
-        public ICollection<string> KeySet() => _values.Keys.ToList();
+        internal bool IsEmpty => _values.Count == 0;
 
         internal void PutString(string key, string value) => _values[key] = value;
-
-        public override string ToString() => "Bundle[{" + string.Join(", ", _values.Select(v => v.Key + "=" + v.Value)) + "}]";
     }
 
     public enum BuildVersionCodes

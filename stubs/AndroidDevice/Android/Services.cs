@@ -8,13 +8,11 @@ namespace Android.Gms.Common
     public class ConnectionResult : Java.Lang.Object
     {
         public const int Success = 0;
-        internal const int ServiceMissing = 1;
-        internal const int ServiceVersionUpdateRequired = 2;
-        internal const int ServiceDisabled = 3;
     }
 
     /// <summary>
-    /// Google Play services are installed and up to date on the handset.
+    /// Google Play services are installed and up to date on the handset: there is no error to
+    /// resolve or describe.
     /// </summary>
     public class GoogleApiAvailability : Java.Lang.Object
     {
@@ -22,20 +20,9 @@ namespace Android.Gms.Common
 
         public int IsGooglePlayServicesAvailable(Context context) => ConnectionResult.Success;
 
-        public bool IsUserResolvableError(int errorCode) => errorCode == ConnectionResult.ServiceMissing
-            || errorCode == ConnectionResult.ServiceVersionUpdateRequired || errorCode == ConnectionResult.ServiceDisabled;
+        public bool IsUserResolvableError(int errorCode) => false;
 
-        public string GetErrorString(int errorCode)
-        {
-            switch (errorCode)
-            {
-                case ConnectionResult.Success: return "SUCCESS";
-                case ConnectionResult.ServiceMissing: return "SERVICE_MISSING";
-                case ConnectionResult.ServiceVersionUpdateRequired: return "SERVICE_VERSION_UPDATE_REQUIRED";
-                case ConnectionResult.ServiceDisabled: return "SERVICE_DISABLED";
-                default: return "UNKNOWN_ERROR_CODE(" + errorCode + ")";
-            }
-        }
+        public string GetErrorString(int errorCode) => null;
     }
 }
 

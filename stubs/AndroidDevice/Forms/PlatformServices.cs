@@ -1,8 +1,6 @@
-// Stand-in for the Xamarin.Forms Android platform services: the main thread, timers, the animation ticker, named sizes, and the app's store.
+// Stand-in for the Xamarin.Forms Android platform services: the main thread, the animation ticker, named sizes and opened addresses.
 using System;
 using System.IO;
-using System.IO.IsolatedStorage;
-using System.Net.Http;
 using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
@@ -15,7 +13,6 @@ namespace Xamarin.Forms
 {
     internal sealed class PlatformServices : IPlatformServices
     {
-        private readonly HttpClient _http = new HttpClient();
         private readonly MainLooper _looper;
 
         public PlatformServices(MainLooper looper)
@@ -66,31 +63,18 @@ namespace Xamarin.Forms
 
         public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest(new Size(0, 0));
 
-        public async Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken)
-        {
-            var response = await _http.GetAsync(uri, cancellationToken);
-            return response.IsSuccessStatusCode ? await response.Content.ReadAsStreamAsync() : null;
-        }
-
-        public IIsolatedStorageFile GetUserStoreForApplication() => new IsolatedStore(IsolatedStorageFile.GetUserStoreForApplication());
-
         public void OpenUriAction(Uri uri) => Handset.OpenedUris.Enqueue(uri);
 
-        public void QuitApplication() => Handset.CurrentActivity?.Finish();
+        // The interface's members that no job reaches (no URI image, Application.Properties
+        // store, timer or quit).
 
-        /// <summary>
-        /// Runs the callback on the main thread after each interval while it returns true.
-        /// </summary>
-        public void StartTimer(TimeSpan interval, Func<bool> callback)
-        {
-            Task.Delay(interval).ContinueWith(_ => _looper.Post(__ =>
-            {
-                if (callback())
-                {
-                    StartTimer(interval, callback);
-                }
-            }, null));
-        }
+        public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => throw new NotSupportedException();
+
+        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
+
+        public void QuitApplication() => throw new NotSupportedException();
+
+        public void StartTimer(TimeSpan interval, Func<bool> callback) => throw new NotSupportedException();
 
         /// <summary>
         /// Signals the animations on the main thread every 16 ms while they run.
@@ -130,32 +114,6 @@ namespace Xamarin.Forms
                     }, null);
                 }
             }
-        }
-
-        private sealed class IsolatedStore : IIsolatedStorageFile
-        {
-            private readonly IsolatedStorageFile _store;
-
-            public IsolatedStore(IsolatedStorageFile store)
-            {
-                _store = store;
-            }
-
-            public Task CreateDirectoryAsync(string path)
-            {
-                _store.CreateDirectory(path);
-                return Task.CompletedTask;
-            }
-
-            public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(_store.DirectoryExists(path));
-
-            public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(_store.FileExists(path));
-
-            public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(_store.GetLastWriteTime(path));
-
-            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => Task.FromResult<Stream>(_store.OpenFile(path, mode, access));
-
-            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) => Task.FromResult<Stream>(_store.OpenFile(path, mode, access, share));
         }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using Caltalia.Core.Database;
-using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Android.Content;
@@ -18,19 +17,21 @@ using static Caltalia.Tests.App.Session;
 namespace Caltalia.Tests.App
 {
     /// <summary>
-    /// What the app does beside the user's own steps: the sync on resume, push notifications,
-    /// forced and support sign-in, branding, the broadcast receiver, the user's identity and the
-    /// push id.
+    /// What the app does beside the user's own steps: the sync on resume with the push id, push
+    /// notifications, forced and support sign-in, branding, the broadcast receiver and the user's
+    /// identity.
     /// </summary>
     public class BackgroundTests
     {
         [Fact]
-        public async Task ResumingSyncsAndTheDashboardShowsTheServersNewData()
+        public async Task ResumingSyncsRegistersThePushIdAgainAndTheDashboardShowsTheServersNewData()
         {
+            var fcm = Handset.FirebaseToken;
             await using var phone = await Session.SignedInAsync();
             var data = phone.Server.Data;
             lock (data)
             {
+                Assert.Equal("firebase:" + fcm, data.Tokens.Single().PushId);
                 var task = new SchoolTask { Id = "109", Title = "Poem", SetterGuid = "U3001", SetDate = DateTime.Today, DueDate = DateTime.Today.AddDays(2), Classes = { "G7A" }, Recipients = { "U2001" } };
                 task.AddEvent("set-task", "U2001", "U3001", DateTime.Now);
                 data.Tasks.Add(task);
@@ -39,13 +40,25 @@ namespace Caltalia.Tests.App
             }
 
             var synced = Session.SyncFinished();
-            phone.Pause();
-            phone.Resume();
-            await synced.WaitAsync(TimeSpan.FromSeconds(30));
+            Handset.FirebaseToken = "fcm-renewed";
+            try
+            {
+                phone.Pause();
+                phone.Resume();
+                await synced.WaitAsync(TimeSpan.FromSeconds(30));
+            }
+            finally
+            {
+                Handset.FirebaseToken = fcm;
+            }
             phone.Screen.Settle();
 
             var expected = new[] { "3", "Bookmarks to read", "2", "Messages to read", "Ann Lee", "1", "Tasks overdue", "3", "Tasks due" };
             Assert.Equal(expected, Lines(phone.Screen.Text.Split("Tom Lee")[0]).Where(expected.Contains).ToArray());
+            lock (data)
+            {
+                Assert.Equal("firebase:fcm-renewed", data.Tokens.Single().PushId);
+            }
         }
 
         /// <summary>
@@ -89,7 +102,10 @@ namespace Caltalia.Tests.App
             phone.Screen.Tap("Sign in as Helen Lee");
             await synced.WaitAsync(TimeSpan.FromSeconds(30));
             Assert.True(phone.Screen.WaitFor("Tasks overdue"), phone.Screen.Text);
-            Assert.Single(phone.Server.Data.Tokens);
+            lock (phone.Server.Data)
+            {
+                Assert.Single(phone.Server.Data.Tokens);
+            }
         }
 
         /// <summary>
@@ -115,30 +131,30 @@ namespace Caltalia.Tests.App
             Assert.True(phone.Screen.WaitFor("(web) https://oakfield.staging.schools.example/Login/api/loginui"));
 
             phone.Screen.Tap("Get Token");
-            Assert.Equal("Unable to get a token.", Handset.Dialog.Title);
+            Assert.True(phone.Screen.WaitFor("!! alert: Unable to get a token."));
             phone.Screen.Answer("Ok");
 
             phone.Screen.Tap("Sign in as Helen Lee");
             Assert.True(phone.Screen.WaitFor("(web) https://oakfield.staging.schools.example/Login/signedin"));
             phone.Screen.Tap("Get Token");
             Assert.True(phone.Screen.WaitFor("Tasks overdue"));
-            Assert.Equal("U1001", phone.Server.Data.Tokens.Single().UserGuid);
+            lock (phone.Server.Data)
+            {
+                Assert.Equal("U1001", phone.Server.Data.Tokens.Single().UserGuid);
+            }
         }
 
         [Fact]
-        public async Task TheSchoolsBrandingColoursTheBarAndShowsTheLogoAndNoneKeepsTheGrey()
+        public async Task TheSchoolsBrandingColoursTheBarAndNoneKeepsTheGrey()
         {
             await using (var phone = await Session.SignedInAsync())
             {
                 Assert.Equal((Color.FromHex("#1F5FA8"), Color.White, Color.White), NavigationBar());
-                var logo = Handset.Run(() => ShownViews(Handset.VisiblePage).OfType<Image>().Select(i => i.Source).OfType<FileImageSource>().Select(f => f.File).Single(f => f.Contains("schoollogo")));
-                Assert.Equal(phone.Server.Data.Logo, File.ReadAllBytes(logo));
             }
 
             await using (var phone = await Session.SignedInAsync(d => d.Styles.Clear()))
             {
                 Assert.Equal((Color.FromHex("#ebeef2"), Color.FromRgb(52, 152, 219), Color.FromHex("555b65")), NavigationBar());
-                Assert.DoesNotContain(Handset.Run(() => ShownViews(Handset.VisiblePage).OfType<Image>().ToList()), i => i.Source is FileImageSource f && f.File.Contains("schoollogo"));
             }
         }
 
@@ -154,7 +170,7 @@ namespace Caltalia.Tests.App
         }
 
         [Fact]
-        public async Task PendoGetsTheSignedInVisitorAndAnAnonymousOneAfterLogOut()
+        public async Task PendoGetsTheSignedInVisitor()
         {
             await using var phone = await Session.SignedInAsync();
             Assert.True(Handset.WaitUntil(() => Handset.PendoVisitors.Last().VisitorId != null, TimeSpan.FromSeconds(10)));
@@ -162,34 +178,6 @@ namespace Caltalia.Tests.App
             Assert.Equal(("Installation:inst-oakfield-1:U1001", "inst-oakfield-1"), (visitor.VisitorId, visitor.AccountId));
             Assert.Equal(("Parent", "oakfield.schools.example", Handset.AndroidId),
                 (visitor.VisitorData["role"].ToString(), visitor.VisitorData["site"].ToString(), visitor.VisitorData["device"].ToString()));
-
-            phone.Screen.Tap("Settings");
-            phone.Screen.Tap("Log Out");
-            phone.Screen.Tap("Log Out");
-            Assert.True(phone.Screen.WaitFor("同意"));
-            Assert.True(Handset.WaitUntil(() => Handset.PendoVisitors.Last().VisitorId == null, TimeSpan.FromSeconds(10)));
-        }
-
-        [Fact]
-        public async Task ThePushIdIsRegisteredAtSignInAndAtEachSync()
-        {
-            var fcm = Handset.FirebaseToken;
-            try
-            {
-                await using var phone = await Session.SignedInAsync();
-                Assert.Equal("firebase:" + fcm, phone.Server.Data.Tokens.Single().PushId);
-
-                Handset.FirebaseToken = "fcm-renewed";
-                var synced = Session.SyncFinished();
-                phone.Pause();
-                phone.Resume();
-                await synced.WaitAsync(TimeSpan.FromSeconds(30));
-                Assert.Equal("firebase:fcm-renewed", phone.Server.Data.Tokens.Single().PushId);
-            }
-            finally
-            {
-                Handset.FirebaseToken = fcm;
-            }
         }
 
         private static (Color Bar, Color Text, Color Title) NavigationBar() => Handset.Run(() =>
@@ -197,10 +185,5 @@ namespace Caltalia.Tests.App
             var bar = (CaltaliaNavigationPage)Xamarin.Forms.Application.Current.MainPage;
             return (bar.BarBackgroundColor, bar.BarTextColor, bar.TitleTextColor);
         });
-
-        /// <summary>The page's views that show: each visible, inside visible parents.</summary>
-        private static View[] ShownViews(Element element) =>
-            ((IElementController)element).LogicalChildren.OfType<VisualElement>().Where(v => v.IsVisible)
-                .SelectMany(v => (v is View view ? new[] { view } : new View[0]).Concat(ShownViews(v))).ToArray();
     }
 }

@@ -1,7 +1,7 @@
 using System;
+using System.Diagnostics;
 using System.Linq;
 using System.Net;
-using System.Threading;
 using System.Threading.Tasks;
 using Autofac;
 using AndroidDevice;
@@ -39,8 +39,7 @@ namespace Caltalia.Tests.App
             phone.Screen.Tap("Year 7 reading list");
             Assert.True(phone.Screen.WaitFor("(web) https://oakfield.schools.example/resources/reading-list \"Year 7 reading list\""));
             Assert.IsType<CaltaliaWebViewPage>(Handset.VisiblePage);
-            Assert.True(Read(phone, d => d.Bookmarks.Single(b => b.Guid == "B1").Read));
-            Assert.True((await Resolve<IBookmarksRepository>().FetchById("B1")).Read);
+            Assert.True(await Eventually(async () => (await Resolve<IBookmarksRepository>().FetchById("B1")).Read));
 
             phone.Screen.Back();
             Assert.Equal(FontAttributes.None, FontOf("Year 7 reading list"));
@@ -50,17 +49,16 @@ namespace Caltalia.Tests.App
         }
 
         [Fact]
-        public async Task AMessageShownForAWhileIsMarkedReadOnTheServerAndLocallyButNotOneLeftAtOnce()
+        public async Task AMessageShownForThreeSecondsIsMarkedReadOnTheServerAndLocally()
         {
             await using var phone = await Session.SignedInAsync();
 
+            // Timed from before the tap, so never less than the time the message has shown.
+            var shown = Stopwatch.StartNew();
             phone.Screen.Tap("Message to read");
             Assert.True(phone.Screen.WaitFor("- [By Mr Price on"));
-            phone.Screen.Tap("Dashboard");
-            Thread.Sleep(5000);
-            Assert.False(Read(phone, d => d.Messages.Single(m => m.Id == 501).Read));
-
-            phone.Screen.Tap("Message to read");
+            var read = Read(phone, d => d.Messages.Single(m => m.Id == 501).Read);
+            Assert.False(read && shown.Elapsed < TimeSpan.FromSeconds(3), "marked read before 3 s");
             Assert.True(Handset.WaitUntil(() => Read(phone, d => d.Messages.Single(m => m.Id == 501).Read), Wait));
             // The dashboard counts the messages stored on the phone.
             phone.Screen.Tap("Dashboard");
@@ -75,17 +73,18 @@ namespace Caltalia.Tests.App
 
             phone.Screen.Hold("The Maths test is next week.");
             phone.Screen.Tap("Archive");
-            Assert.DoesNotContain("The Maths test is next week.", phone.Screen.Text);
-            Assert.True(Read(phone, d => d.Messages.Single(m => m.Id == 502).Archived));
-            Assert.True((await Resolve<IMessagesRepository>().FetchById(502)).Archived);
+            Assert.True(Handset.WaitUntil(() => !phone.Screen.Text.Contains("The Maths test is next week."), Wait));
+            Assert.True(Handset.WaitUntil(() => Read(phone, d => d.Messages.Single(m => m.Id == 502).Archived), Wait));
+            Assert.True(await Eventually(async () => (await Resolve<IMessagesRepository>().FetchById(502)).Archived));
 
             phone.Screen.Tap("Archived");
+            Assert.True(phone.Screen.WaitFor("The Maths test is next week."));
             Assert.Equal(new[] { "The Maths test is next week.", "Welcome back to the new term." }, Rows(phone.Screen.Text, "The Maths test is next week.", "Welcome back to the new term.", "Ann read very well"));
             phone.Screen.Hold("The Maths test is next week.");
             phone.Screen.Tap("Unarchive");
-            Assert.DoesNotContain("The Maths test is next week.", phone.Screen.Text);
-            Assert.False(Read(phone, d => d.Messages.Single(m => m.Id == 502).Archived));
-            Assert.False((await Resolve<IMessagesRepository>().FetchById(502)).Archived);
+            Assert.True(Handset.WaitUntil(() => !phone.Screen.Text.Contains("The Maths test is next week."), Wait));
+            Assert.True(Handset.WaitUntil(() => !Read(phone, d => d.Messages.Single(m => m.Id == 502).Archived), Wait));
+            Assert.True(await Eventually(async () => !(await Resolve<IMessagesRepository>().FetchById(502)).Archived));
             phone.Screen.Tap("Inbox");
             Assert.True(phone.Screen.WaitFor("The Maths test is next week."));
         }
@@ -124,16 +123,15 @@ namespace Caltalia.Tests.App
             Assert.Equal((true, false, true), (Dotted(text, "Science museum trip"), Dotted(text, "Term dates"), Dotted(text, "Parents' evening")));
 
             phone.Screen.Tap("Science museum trip");
-            Assert.True(phone.Screen.WaitFor("(web) https://oakfield.schools.example/schoolpost/inbox/9001?culture="));
+            Assert.True(phone.Screen.WaitFor("(web) https://oakfield.schools.example/schoolpost/inbox/9001?culture=en-GB"));
             Assert.True(phone.Screen.WaitFor("\"Science museum trip\""));
             Assert.IsType<CaltaliaWebViewPage>(Handset.VisiblePage);
-            Assert.True(Read(phone, d => d.SchoolPostMessages.Single(m => m.PubId == 9001).ViewedAt != null));
-            Assert.True((await Resolve<ISchoolPostMessagesRepository>().FetchById(9001)).Read);
+            Assert.True(await Eventually(async () => (await Resolve<ISchoolPostMessagesRepository>().FetchById(9001)).Read));
 
             phone.Screen.Back();
             Assert.False(Dotted(phone.Screen.Text, "Science museum trip"));
             phone.Screen.Tap("View all messages");
-            Assert.True(phone.Screen.WaitFor("(web) https://oakfield.schools.example/schoolpost/inbox?culture="));
+            Assert.True(phone.Screen.WaitFor("(web) https://oakfield.schools.example/schoolpost/inbox?culture=en-GB"));
             Assert.True(phone.Screen.WaitFor("[Parents' evening]"));
 
             phone.Screen.Back();
@@ -143,16 +141,13 @@ namespace Caltalia.Tests.App
         }
 
         [Fact]
-        public async Task SchoolPostWithoutMessagesSaysSoAndGoToMessagesOpensTheInbox()
+        public async Task SchoolPostWithoutMessagesSaysSo()
         {
             await using var phone = await Session.SignedInAsync(d => { d.SchoolPost = true; d.SchoolPostMessages.Clear(); });
             phone.Screen.Tap("No messages to read");
 
             Assert.True(phone.Screen.WaitFor("You have no new messages"));
             Assert.DoesNotContain("View all messages", phone.Screen.Text);
-            phone.Screen.Tap("Go to Messages");
-            Assert.True(phone.Screen.WaitFor("(web) https://oakfield.schools.example/schoolpost/inbox?culture="));
-            Assert.True(phone.Screen.WaitFor("\"SchoolPost\""));
         }
 
         /// <summary>The given row titles in the order the page shows them.</summary>

@@ -27,7 +27,7 @@ namespace Caltalia.Tests.App
             var settings = Path.Combine(phone.DataFolder, "settings.config");
 
             phone.Screen.Tap("不同意");
-            Assert.Equal("alert", Handset.Dialog.Kind);
+            Assert.True(phone.Screen.WaitFor("!! alert"));
             phone.Screen.Answer("同意");
             Assert.True(phone.Screen.WaitFor("[用户协议]"));
             Assert.False(File.Exists(settings));
@@ -71,11 +71,27 @@ namespace Caltalia.Tests.App
         {
             await using var phone = await Session.AtSchoolCodeAsync();
 
-            phone.Screen.Tap("NEXT");
-            Assert.True(phone.Screen.WaitFor("Check your school code"));
-            phone.Screen.Type("School Code", "nowhere", submit: true);
-            Assert.True(phone.Screen.WaitFor("Check your school code"));
-            Assert.True(phone.Screen.WaitFor("<School Code: nowhere>"));
+            // Each code is tried on a fresh page, which shows no error until the code is refused.
+            void Refused(string code)
+            {
+                phone.Quit();
+                phone.Launch();
+                Assert.True(phone.Screen.WaitFor("School Code"));
+                Assert.DoesNotContain("Check your school code", phone.Screen.Text);
+                phone.Screen.Type("School Code", code, submit: true);
+                Assert.True(phone.Screen.WaitFor("Check your school code"));
+            }
+            Refused("");
+            Refused("nowhere");
+            lock (phone.Server.Data)
+            {
+                phone.Server.Data.Enabled = false;
+            }
+            Refused("oakfield");
+            lock (phone.Server.Data)
+            {
+                phone.Server.Data.Enabled = true;
+            }
 
             Handset.Online = false;
             Assert.True(phone.Screen.WaitFor("You're Offline"));

@@ -60,6 +60,21 @@ namespace Caltalia.Tests.App
         /// <summary>The lines of a screen's text without brackets, row marks and blank lines.</summary>
         public static string[] Lines(string text) => text.Split('\n').Select(l => l.Trim().TrimStart('-', ' ').Trim('[', ']')).Where(l => l != "").ToArray();
 
+        /// <summary>Checks until the check holds (true) or 20 s pass (false).</summary>
+        public static async Task<bool> Eventually(Func<Task<bool>> check)
+        {
+            var end = DateTime.UtcNow.AddSeconds(20);
+            while (!await check())
+            {
+                if (DateTime.UtcNow > end)
+                {
+                    return false;
+                }
+                await Task.Delay(100);
+            }
+            return true;
+        }
+
         /// <summary>A service of the app now running.</summary>
         public static T Resolve<T>() => Handset.Run(() => Caltalia.NET.App.Instance.Container.Resolve<T>());
 

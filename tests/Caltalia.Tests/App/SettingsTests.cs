@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using Autofac;
 using AndroidDevice;
 using Caltalia.NET.Helpers;
 using Caltalia.NET.Repositories;
@@ -48,7 +47,9 @@ namespace Caltalia.Tests.App
             File.WriteAllText(backup, "old log");
             phone.Screen.Tap("Send Feedback");
 
+            var mails = Handset.Emails.Count;
             phone.Screen.Tap("Send Feedback");
+            Assert.True(Handset.WaitUntil(() => Handset.Emails.Count == mails + 1, TimeSpan.FromSeconds(10)));
             var mail = Handset.Emails.Last();
             Assert.Equal(new[] { "support@app-helpdesk.example" }, mail.To);
             Assert.Equal("Caltalia for Parents " + AppInfo.VersionString + " app feedback", mail.Subject);
@@ -59,6 +60,7 @@ namespace Caltalia.Tests.App
             Assert.False(File.Exists(crashLog) || File.Exists(backup));
 
             phone.Screen.Tap("Send Feedback");
+            Assert.True(Handset.WaitUntil(() => Handset.Emails.Count == mails + 2, TimeSpan.FromSeconds(10)));
             Assert.Equal(files.Take(2).Select(f => Path.Combine(phone.DataFolder, f)), Handset.Emails.Last().Attachments);
 
             Handset.HasMailApp = false;
@@ -125,7 +127,7 @@ namespace Caltalia.Tests.App
         }
 
         [Fact]
-        public async Task LogOutRevokesTheTokenClearsTheAppAndStartsAgainAtConsent()
+        public async Task LogOutRevokesTheTokenClearsTheAppAndPendosVisitorAndStartsAgainAtConsent()
         {
             await using var phone = await AtSettingsAsync();
 
@@ -135,6 +137,7 @@ namespace Caltalia.Tests.App
             Assert.True(phone.Screen.WaitFor("同意"));
             Assert.False(File.Exists(Path.Combine(phone.DataFolder, "settings.config")));
             Assert.True(Handset.WaitUntil(() => { lock (phone.Server.Data) { return phone.Server.Data.Tokens.Count == 0; } }, TimeSpan.FromSeconds(10)));
+            Assert.True(Handset.WaitUntil(() => Handset.PendoVisitors.Last().VisitorId == null, TimeSpan.FromSeconds(10)));
             phone.Screen.Tap("同意");
             Assert.True(phone.Screen.WaitFor("School Code"));
             Assert.Null(await Resolve<ITokenRepository>().FetchAsync());

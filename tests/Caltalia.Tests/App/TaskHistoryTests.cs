@@ -52,6 +52,7 @@ namespace Caltalia.Tests.App
             try
             {
                 phone.Screen.Tap("fractions-sheet.txt");
+                Assert.True(Handset.WaitUntil(() => Handset.Toasts.Count > toasts, Wait));
                 Assert.Equal(new[] { "This file cannot be opened by your device" }, Handset.Toasts.Skip(toasts));
             }
             finally

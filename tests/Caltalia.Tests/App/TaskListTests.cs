@@ -79,13 +79,12 @@ namespace Caltalia.Tests.App
             }
 
             var synced = Session.SyncFinished();
-            var list = Handset.Run(() => Handset.VisiblePage.Descendants().OfType<ListView>().Single());
-            Handset.Run(() => ((IListViewController)list).SendRefreshing());
+            phone.Screen.Pull();
             await synced.WaitAsync(TimeSpan.FromSeconds(30));
 
             Assert.True(phone.Screen.WaitFor("Poetry reading"));
             Assert.Equal(new[] { "Poetry reading", "Fractions worksheet", "Persuasive letter" }, Titles(phone));
-            Assert.False(Handset.Run(() => list.IsRefreshing));
+            Assert.False(Handset.Run(() => Handset.VisiblePage.Descendants().OfType<ListView>().Single().IsRefreshing));
         }
 
         [Fact]

@@ -4,14 +4,11 @@ using AutoMapper;
 using Caltalia.NET.Domain;
 using Caltalia.NET.Helpers.TaskStatus;
 using Caltalia.NET.Mappings;
-using Caltalia.NET.Settings;
 using Caltalia.NET.ViewModels;
 using Caltalia.NET.ViewModels.Tasks;
 using Caltalia.NET.ViewModels.Timetable;
 using Caltalia.NET.WebHelpers.DTO;
-using Caltalia.XF.Helpers;
 using Xunit;
-using From = Caltalia.NET.WebHelpers.From;
 using TaskResponse = Caltalia.NET.Domain.TaskResponse;
 
 namespace Caltalia.Tests.Mappings
