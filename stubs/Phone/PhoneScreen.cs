@@ -125,7 +125,7 @@ namespace Stubs.Phone
         {
             Handset.Run(() =>
             {
-                var carousel = Carousels(Handset.VisiblePage as ContentPage).FirstOrDefault()
+                var carousel = Handset.VisiblePage?.Descendants().OfType<CarouselView>().FirstOrDefault()
                     ?? throw new InvalidOperationException("Nothing to swipe on this page");
                 var list = carousel.ItemsSource?.Cast<object>().ToList() ?? new List<object>();
                 var index = carousel.CurrentItem == null ? carousel.Position : list.IndexOf(carousel.CurrentItem);
@@ -150,11 +150,6 @@ namespace Stubs.Phone
             });
             Settle();
         }
-
-        private static IEnumerable<CarouselView> Carousels(Element element) =>
-            element == null ? Enumerable.Empty<CarouselView>()
-            : element is CarouselView carousel ? new[] { carousel }
-            : ((IElementController)element).LogicalChildren.SelectMany(Carousels);
 
         public void Back()
         {

@@ -9,12 +9,11 @@ namespace Xamarin.Essentials
         internal FileBase(string fullPath)
         {
             FullPath = fullPath;
-            FileName = Path.GetFileName(fullPath);
         }
 
         public string FullPath { get; }
 
-        public string FileName { get; }
+        public string FileName => Path.GetFileName(FullPath);
 
         public Task<Stream> OpenReadAsync() => Task.FromResult<Stream>(File.OpenRead(FullPath));
     }
