@@ -144,14 +144,23 @@ namespace Parent.Android
         {
             base.OnResume();
             // The flag skips the OnResume that follows OnCreate, so a sync runs only when
-            // returning from a pause.
-            if (_paused)
+            // returning from a pause, and only once the main app is loaded (not while the privacy
+            // policy is shown).
+            if (_paused && Application.Current is App)
             {
                 _paused = false;
                 ISyncManager syncManager = App.Instance.Container.Resolve<ISyncManager>();
                 syncManager.Sync();
             }
 
+        }
+
+        protected override void OnDestroy()
+        {
+            // The handlers are static events, so they are removed with the activity.
+            AppDomain.CurrentDomain.UnhandledException -= CurrentDomainOnUnhandledException;
+            TaskScheduler.UnobservedTaskException -= TaskSchedulerOnUnobservedTaskException;
+            base.OnDestroy();
         }
 
         private void TaskSchedulerOnUnobservedTaskException(object sender, UnobservedTaskExceptionEventArgs e)

@@ -284,12 +284,16 @@ namespace Stubs.School
         // ---- GraphQL ----
 
         /// <summary>
-        /// The query texts are not well formed (some lack a closing brace), so the answer is built
-        /// from the words they hold.
+        /// A query whose braces do not pair up cannot be parsed and is refused (400); the answer
+        /// to the others is built from the words they hold.
         /// </summary>
         private SchoolReply GraphQL(HttpContext ctx, string body, Match match, IssuedToken token)
         {
             var query = ctx.Request.Form["data"].ToString();
+            if (query.Count(c => c == '{') != query.Count(c => c == '}'))
+            {
+                return Status(400);
+            }
             if (query.TrimStart().StartsWith("mutation"))
             {
                 return MessagesMutation(query);
@@ -724,7 +728,7 @@ namespace Stubs.School
                     author = e.AuthorGuid,
                     feedback = e.Message,
                     grade = e.Grade,
-                    mark = (long)Math.Round(e.Mark ?? 0),
+                    mark = e.Mark,
                     criteriaAssessment = e.Criteria.Select(c => new { id = c.CriterionId, mark = c.Mark, grade = c.Grade, feedback = c.Feedback, levelId = c.LevelId }).ToArray(),
                     taskAssessmentDetails = new { id = task.RubricId ?? 0, assessmentType = new { id = 1, name = rubric?.AssessmentType ?? "rubric" }, markMax = task.TotalMarkOutOf, rubricId = task.RubricId ?? 0 }
                 }).ToArray());

@@ -46,13 +46,12 @@ namespace Caltalia.Core.Android.Helpers
                     string deviceId = _platformHelper.DeviceId;
                     string system = $"v{Build.VERSION.Release}, api: {Build.VERSION.SdkInt}";
 
-                    // A token with an installation ID gives "Installation:id:guid", otherwise
-                    // "guid@baseUrl"; only an empty string counts as missing, so a null ID takes
-                    // the first form.
-                    string visitorId = installationId == "" ? (userGuid + "@" + baseUrl) : "Installation:" + installationId + ":" + userGuid;
+                    // A token with an installation ID gives "Installation:id:guid", otherwise (null
+                    // or empty) "guid@baseUrl".
+                    string visitorId = string.IsNullOrEmpty(installationId) ? (userGuid + "@" + baseUrl) : "Installation:" + installationId + ":" + userGuid;
                     // The installation ID doubles as the account ID; with none, the visitor has no
                     // account.
-                    string accountId = installationId == "" ? null : installationId;
+                    string accountId = string.IsNullOrEmpty(installationId) ? null : installationId;
 
                     Dictionary<string, Java.Lang.Object> visitorData = new Dictionary<string, Java.Lang.Object>();
                     visitorData.Add("role", role);

@@ -9,9 +9,9 @@ namespace Caltalia.Core.Android.Helpers
 		public static AssetManager AssetManager { get; set; }
 		public string GetPrivacyPolicy()
 		{
-			// The bundled asset is read as ASCII, so any non-ASCII bytes come back as '?'.
+			// The bundled asset is UTF-8 (it holds Chinese text).
 			// AssetManager must be set before this is called.
-			using (StreamReader sr = new StreamReader(AssetManager.Open("CaltaliaChinesePrivacyPolicy.htm"), System.Text.Encoding.ASCII))
+			using (StreamReader sr = new StreamReader(AssetManager.Open("CaltaliaChinesePrivacyPolicy.htm"), System.Text.Encoding.UTF8))
 			{
 				return sr.ReadToEnd();
 			}

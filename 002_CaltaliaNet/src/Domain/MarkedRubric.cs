@@ -13,7 +13,7 @@ namespace Caltalia.NET.Domain
         public string StudentId { get; set; }
         public string Feedback { get; set; }
         public string Grade { get; set; }
-        public long Mark { get; set; }
+        public double? Mark { get; set; }
 
         /// <summary>
         /// Not stored by SQLite.

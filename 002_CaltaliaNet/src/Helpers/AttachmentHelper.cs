@@ -69,6 +69,7 @@ namespace Caltalia.NET.Helpers
                     var newStream = _fileHelper.OpenWrite(destinationPath);
                     await stream.CopyToAsync(newStream);
                     newStream.Close();
+                    stream.Close();
                     return destinationFileName;
                 }
             }

@@ -89,13 +89,12 @@ namespace Caltalia.Net.Helpers
                         // If we have a link that points to caltalia, then we need to use our webview so we can inject session details 
                         if (IsCaltaliaUrl(url))
                         {
-                            // Lowercasing makes the Resource.aspx check case-insensitive.
-                            // Everything after this step, including the session URL, uses the
-                            // lowercased text.
-                            var firefyWebUrl = url.ToLower();
+                            // Only the Resource.aspx check is case-insensitive; the address
+                            // itself keeps its case.
+                            var firefyWebUrl = url;
                             
                             // Slight workaround for Resource.aspx not playing nice when we pass it in a fullurl
-                            if (firefyWebUrl.Contains("/resource.aspx?"))
+                            if (firefyWebUrl.ToLower().Contains("/resource.aspx?"))
                             {
                                 // This appends with "&", which assumes a query string is already
                                 // present, as the "?" in the check above guarantees.
@@ -110,7 +109,7 @@ namespace Caltalia.Net.Helpers
                                 var webview = _containerHelper.Resolve<ICaltaliaWebViewPageModel>();
                                 webview.Title = "Caltalia";
                                 webview.FullUrl = "";
-                                webview.FullUrl = await _urlBuilder.BuildSessionUrlAsync(firefyWebUrl);
+                                webview.FullUrl = firefyWebUrl;
                                 var newpage = _containerHelper.Resolve<ICaltaliaWebViewPage>();
 
                                 await navigation.PushAsync((Page)(object)newpage);

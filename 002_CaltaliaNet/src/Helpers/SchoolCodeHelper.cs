@@ -27,11 +27,14 @@ namespace Caltalia.NET.Helpers
             }
 
             // Codes starting with ".." skip the network and point at a staging host, e.g. "..demo"
-            // gives Address "demo.staging.schools.example" and Name "Demo".
-            if (schoolCode.StartsWith(".."))
+            // gives Address "demo.staging.schools.example" and Name "Demo"; such a school exists
+            // and is enabled. ".." alone names no host and is looked up like any other code.
+            if (schoolCode.StartsWith("..") && schoolCode.Length > 2)
             {
                 return new SchoolCodeResult()
                 {
+                    Exists = true,
+                    Enabled = true,
                     Address = schoolCode.Substring(2) + ".staging.schools.example",
                     Name = schoolCode.Substring(2, 1).ToUpper() + schoolCode.Substring(3).ToLower()
                 };

@@ -483,10 +483,10 @@ namespace Caltalia.NET.Managers
                         }
 
                         progress = 10;
-                        // Recipient statuses are saved only when the first recipient has no
-                        // responses. Any other recipients are then covered by the per-response
-                        // loop below.
-                        if (dto.RecipientsResponses.Any() && (dto.RecipientsResponses.First().Responses == null || !dto.RecipientsResponses.First().Responses.Any()))
+                        // Recipient statuses are saved when any recipient has no responses. The
+                        // per-response loop below then replaces the record of each recipient that
+                        // has some.
+                        if (dto.RecipientsResponses.Any(r => r.Responses == null || !r.Responses.Any()))
                         {
                             foreach (var status in dto.RecipientStatuses)
                             {

@@ -165,7 +165,8 @@ namespace Caltalia.NET.Managers
             }
             
             // Figure out how many need turning off
-            var countToOff = (int)Math.Max(contentsWidth - _grid.Bounds.Width, _minButtonWidth) / _minButtonWidth;
+            // Enough are hidden to cover the overflow, plus one for the "More" column.
+            var countToOff = (int)Math.Ceiling((contentsWidth - _grid.Bounds.Width) / _minButtonWidth) + 1;
             // Hiding exactly one would just swap it for "More", so two are hidden and "More" takes
             // their place.
             if (countToOff == 1) // only 1 item turning off, replace with more

@@ -179,10 +179,11 @@ namespace Caltalia.NET.Pages
             base.OnSizeAllocated(width, height);
             
             // Below 680 units wide, dockable cards move into the main view and the sidebar column
-            // collapses to zero width. The _docked flag ensures each transition runs once per
-            // crossing.
+            // collapses to zero width. The _docked flag is set as the transition is queued, so each
+            // transition runs once per crossing.
             if (width < _snapWidth && _docked)
             {
+                _docked = false;
                 Device.BeginInvokeOnMainThread(() =>
                 {
                     // Keys are insertion indexes in the container, so inserting in ascending key
@@ -198,12 +199,12 @@ namespace Caltalia.NET.Pages
                         }
                     }
 
-                    _docked = false;
                     _grid.ColumnDefinitions[0] = new ColumnDefinition { Width = new GridLength(0) };
                 });
             }
             else if (width >= _snapWidth && !_docked)
             {
+                _docked = true;
                 Device.BeginInvokeOnMainThread(() =>
                 {
                     // Adding each card back to the sidebar takes it out of the main container, and
@@ -213,7 +214,6 @@ namespace Caltalia.NET.Pages
                         _dockedViewStack.AddChild(item.Value);
                     }
 
-                    _docked = true;
                     _grid.ColumnDefinitions[0] = new ColumnDefinition
                     {
                         Width = GridLength.Auto

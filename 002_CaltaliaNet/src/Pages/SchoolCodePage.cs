@@ -46,9 +46,8 @@ namespace Caltalia.NET.Pages
             if (Device.RuntimePlatform != Device.Android)
                 return;
 
-            // Runs on a pool thread, so Refresh, Focus and Unfocus below are called off the UI
-            // thread; anything added here that touches views may need to be marshalled to the main
-            // thread.
+            // Runs on a pool thread: Refresh raises its change on the main thread, and Focus and
+            // Unfocus below are marshalled there, as anything that touches views must be.
             Task.Run(async () =>
             {
                 // The loop has no other exit: it ends only when the page is detached (Parent is
@@ -70,10 +69,13 @@ namespace Caltalia.NET.Pages
                     _model.Refresh();
                     // Focus follows connectivity so the keyboard opens only while the entry block
                     // is visible and closes when it is hidden.
-                    if (_model.NetworkAvailable)
-                        _schoolCodeEntry.Focus();
-                    else
-                        _schoolCodeEntry.Unfocus();
+                    Device.BeginInvokeOnMainThread(() =>
+                    {
+                        if (_model.NetworkAvailable)
+                            _schoolCodeEntry.Focus();
+                        else
+                            _schoolCodeEntry.Unfocus();
+                    });
                 }
             });
         }

@@ -74,11 +74,10 @@ namespace Caltalia.NET.Pages
             // and the keys depend on the final child order.
             foreach(var d in _dockableViews)
             {
-                // IndexOf finds only direct children of _stack, so only views added straight to
-                // _stack get a real key; the branding stack and the top stack sit inside the first
-                // child, so IndexOf returns -1 for both and the later one overwrites the earlier
-                // under key -1.
-                DockableViews[_stack.Children.IndexOf(d)] = d;
+                // The key is the view's place in _stack once the views before it are put back
+                // there. The branding stack and the top stack sit inside the first child (IndexOf
+                // gives -1), so they go back just before it, in order.
+                DockableViews[Math.Max(_stack.Children.IndexOf(d), 0) + DockableViews.Count] = d;
             }
         }
 

@@ -352,9 +352,10 @@ namespace Caltalia.NET.Pages
                 var model = grid.BindingContext as TaskResponseModel;
                 if (model == null) return;
 
-                // The grid is filled only the first time a non-null model is bound. Later binding
-                // changes leave the first model's rows and columns in place.
-                if (grid.RowDefinitions.Count > 0) return;
+                // A reused cell gets another model, so the grid is emptied and filled again.
+                grid.Children.Clear();
+                grid.RowDefinitions.Clear();
+                grid.ColumnDefinitions.Clear();
 
                 grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
                 grid.AddChild(new Frame().CornerRadius(0)

@@ -33,7 +33,7 @@ namespace Caltalia.NET.Pages
             new Label().LineHeight(1.2).HorizontalTextAlignment(TextAlignment.Start).HorizontalOptions(LayoutOptions.Start).TextBinding("DisplayTitle")),
             new Label().HorizontalOptions(LayoutOptions.Start).SetStyle(CaltaliaStyle.SubTitle).TextBinding("Class"),
             new Label().HorizontalOptions(LayoutOptions.Start).SetStyle(CaltaliaStyle.SubTitle).TextBinding("SetterName", new PropertyConverter<string, string>(s => string.Format("Set by {0}".T(), s))),
-            new Label().HorizontalOptions(LayoutOptions.Start).SetStyle(CaltaliaStyle.SubTitle).TextBinding("DueDate", new PropertyConverter<DateTime?, string>(d => string.Format("Due {0}".T(), d.Value.ToString("ddd dd/MM/yyyy")))).IsVisibleBinding("DueDate", new PropertyConverter<DateTime?, bool>(d => d.HasValue)),
+            new Label().HorizontalOptions(LayoutOptions.Start).SetStyle(CaltaliaStyle.SubTitle).TextBinding("DueDate", new PropertyConverter<DateTime?, string>(d => string.Format("Due {0}".T(), d?.ToString("ddd dd/MM/yyyy")))).IsVisibleBinding("DueDate", new PropertyConverter<DateTime?, bool>(d => d.HasValue)),
             GetOverdue(),
             GetDone(),
             GetMarked(),

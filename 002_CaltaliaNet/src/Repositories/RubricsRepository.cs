@@ -23,8 +23,10 @@ namespace Caltalia.NET.Repositories
 
         public async Task<Rubric> FetchByIdAsync(long id)
         {
-            // No null check: a missing rubric id makes the next line throw.
+            // A rubric that is not stored locally gives null.
             var rubric = await FirstOrDefaultAsync(t => t.Id == id);
+            if (rubric == null)
+                return null;
             rubric.RubricCriteria = await _database.WhereAsync<RubricCriterion>(d => d.RubricId == id);
             rubric.RubricLevels = await _database.WhereAsync<RubricLevel>(d => d.RubricId == id);
             foreach (var criteria in rubric.RubricCriteria)

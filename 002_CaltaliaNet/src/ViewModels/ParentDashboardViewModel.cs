@@ -313,7 +313,7 @@ namespace Caltalia.NET.ViewModels
 
             var children = await _childrenRepository.FetchAllAsync();
             Children.Clear();
-            Console.WriteLine("LoadChildrenM1: " + children.Length);
+            Console.WriteLine("LoadChildrenM1: " + children?.Length);
             Console.WriteLine("LoadChildrenM2: " + Children.Count);
             if (children != null)
             {
@@ -498,7 +498,7 @@ namespace Caltalia.NET.ViewModels
         public void Dispose() {
             // Flagged first so that a LoadChildren already running stops at its check.
             _disposed = true;
-            _messagingHelper.Unsubscribe(this, "AppStylesUpdated");
+            _messagingHelper.Unsubscribe<string[]>(this, "AppStylesUpdated");
             _messagingHelper.Unsubscribe(this, "BookmarksUpdated");
             _messagingHelper.Unsubscribe(this, "MessagesUpdated");
             _messagingHelper.Unsubscribe(this, "ChildrenUpdated");

@@ -109,9 +109,8 @@ namespace Caltalia.NET.ViewModels
             {
                 var school = await _schoolCodeHelper.FetchAsync(code);
 
-                // A ".." code names a staging site without asking the gateway, so it never comes
-                // back as existing or enabled; any other code must be both.
-                if (string.IsNullOrEmpty(school.Address) || (!code.StartsWith("..") && !(school.Exists && school.Enabled)))
+                // The school must exist and be enabled.
+                if (string.IsNullOrEmpty(school.Address) || !(school.Exists && school.Enabled))
                 {
                     Invalid = true;
                     return;

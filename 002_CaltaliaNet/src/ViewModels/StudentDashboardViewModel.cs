@@ -399,18 +399,17 @@ namespace Caltalia.NET.ViewModels
             ResubmissionRequestsUpdated?.Invoke();
 
             // The four due-date counts all skip tasks that are hidden, complete, excused or
-            // undated. Dates are compared against today's date at midnight, which assumes DueDate
-            // holds a date only. A time part would fail the equality tests.
+            // undated. The day of each due date is compared against today's date at midnight.
             OverdueTaskCount = recipients.Count(
                 c => !c.ResubmissionRequesterHidden && !c.Complete && !c.Excused && c.DueDate.HasValue && c.DueDate.Value <
                                         DateTime.Now.Date);
 
             TasksDueTodayCount = recipients.Count(
-                c => !c.ResubmissionRequesterHidden && !c.Complete && !c.Excused && c.DueDate.HasValue && c.DueDate.Value ==
+                c => !c.ResubmissionRequesterHidden && !c.Complete && !c.Excused && c.DueDate.HasValue && c.DueDate.Value.Date ==
                      DateTime.Now.Date);
 
             TasksDueTmwCount = recipients.Count(
-                c => !c.ResubmissionRequesterHidden && !c.Complete && !c.Excused && c.DueDate.HasValue && c.DueDate.Value ==
+                c => !c.ResubmissionRequesterHidden && !c.Complete && !c.Excused && c.DueDate.HasValue && c.DueDate.Value.Date ==
                                         DateTime.Now.Date.AddDays(1));
 
             // The range is inclusive at both ends and covers eight calendar days, from today
@@ -419,7 +418,7 @@ namespace Caltalia.NET.ViewModels
             TasksDue7DaysCount = recipients.Count(
                 c => !c.ResubmissionRequesterHidden && !c.Complete && !c.Excused && c.DueDate.HasValue && c.DueDate.Value >=
                      DateTime.Now.Date &&
-                     c.DueDate.Value <= DateTime.Now.Date.AddDays(7));
+                     c.DueDate.Value.Date <= DateTime.Now.Date.AddDays(7));
 
             await LoadTaskCount();
 

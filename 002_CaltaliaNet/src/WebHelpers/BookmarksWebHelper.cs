@@ -41,7 +41,7 @@ namespace Caltalia.NET.WebHelpers
                 {
                     "data",
                     "{ users(guid: \"" + token.UserGuid +
-                    "\") { bookmarks { simple_url, deletable, position, read, from { guid, name }, type, title, is_form, form_answered, breadcrumb, guid, created } }"
+                    "\") { bookmarks { simple_url, deletable, position, read, from { guid, name }, type, title, is_form, form_answered, breadcrumb, guid, created } } }"
                 }
             };
 

@@ -48,7 +48,7 @@ namespace Caltalia.NET.WebHelpers
 
             var data = new Dictionary<string, string>
             {
-                {"data", "{ users(guid: \"" + token.UserGuid + "\") { children { guid, name, sort_key } }"}
+                {"data", "{ users(guid: \"" + token.UserGuid + "\") { children { guid, name, sort_key } } }"}
             };
 
             var uri =

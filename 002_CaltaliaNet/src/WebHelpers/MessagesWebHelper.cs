@@ -39,7 +39,7 @@ namespace Caltalia.NET.WebHelpers
                 {
                     "data",
                     "{ users(guid: \"" + token.UserGuid +
-                    "\") { messages { from { guid, name }, sent, archived, id, single_to { guid, name }, all_recipients, read, body } }"
+                    "\") { messages { from { guid, name }, sent, archived, id, single_to { guid, name }, all_recipients, read, body } } }"
                 }
             };
 

@@ -38,7 +38,7 @@ namespace Caltalia.NET.WebHelpers
                 {
                     "data",
                     "{ users(guid: \"" + token.UserGuid +
-                    "\") { participating_in { guid, sort_key, name, personal_colour } }"
+                    "\") { participating_in { guid, sort_key, name, personal_colour } } }"
                 }
             };
 

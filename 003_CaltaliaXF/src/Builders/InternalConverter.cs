@@ -6,7 +6,7 @@ using Xamarin.Forms;
 namespace Caltalia.XF.Builders
 {
     /// <summary>
-    /// Converter whose only job is to run a task when a binding converts a value.
+    /// Converter whose only job is to run a task when a binding converts the value true.
     /// </summary>
     internal class InternalConverter : IValueConverter
     {
@@ -17,8 +17,11 @@ namespace Caltalia.XF.Builders
 
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // The incoming value is ignored, and the task is started on every conversion.
-            return _task();
+            // The task is started only when the bound value is true, and the value is passed on,
+            // so a trigger whose Value is true matches it.
+            if (value is true)
+                _task();
+            return value;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

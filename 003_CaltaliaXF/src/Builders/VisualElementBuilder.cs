@@ -93,8 +93,8 @@ namespace Caltalia.XF.Builders
                 // The trigger's target type must be TObject, or adding it to an element of that
                 // type fails at runtime.
                 var dataTrigger = new DataTrigger(typeof(TObject));
-                // InternalConverter's behaviour is not shown here; the action is awaited inside
-                // its async lambda, so the trigger itself never waits for it.
+                // InternalConverter starts the action only when the bound value is true; the action
+                // is awaited inside its async lambda, so the trigger itself never waits for it.
                 dataTrigger.Binding = new Binding(path, converter: new InternalConverter(async () =>
                 {
                     await action(element);

@@ -175,21 +175,18 @@ namespace Caltalia.XF.Extensions
         });
 
         /// <summary>
-        /// Add a data trigger that runs an action whenever the bound value is evaluated.
+        /// Add a data trigger that runs an action each time the bound value becomes true.
         /// </summary>
         public static T AddDataTrigger<T>(this T d, string path, Func<T, Task> action) where T : VisualElement => d.With(element => {
             // The trigger is typed to T so it attaches to the element it was built for.
             var v = new DataTrigger(typeof(T));
-            // The binding's converter runs the action each time the bound value is converted,
-            // whatever that value is.
+            // The binding's converter runs the action each time the bound value converts as true.
             v.Binding = new Binding(path, BindingMode.Default, new Builders.InternalConverter(async () =>
             {
-                // The awaited task's result is discarded; the converter returns the task object
-                // itself as the converted value.
+                // The awaited task's result is discarded; the converter passes the bound value on.
                 await action(element);
             }), null, null, null);
-            // The converted value is a Task, so it never equals true; the trigger only exists to
-            // force conversion and never fires its setters.
+            // The converted value is the bound value, so the trigger fires when it is true.
             v.Value = true;
             element.Triggers.Add(v);
         });

@@ -109,7 +109,7 @@ namespace Caltalia.Tests.App
             var opened = Handset.OpenedUris.ToArray();
             Assert.Equal("https://oakfield.schools.example/page.aspx?id=7", SignedInTarget(opened[0], secret));
             Assert.Equal("https://www.example.org/news", opened[1].AbsoluteUri);
-            Assert.Equal("https://oakfield.schools.example/resource.aspx?id=3&officeint=on", SignedInTarget(opened[2], secret));
+            Assert.Equal("https://oakfield.schools.example/Resource.aspx?id=3&officeint=on", SignedInTarget(opened[2], secret));
         }
 
         [Fact]

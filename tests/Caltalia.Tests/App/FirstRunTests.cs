@@ -25,6 +25,9 @@ namespace Caltalia.Tests.App
         {
             await using var phone = await Session.LaunchedAsync();
             var settings = Path.Combine(phone.DataFolder, "settings.config");
+            // Going to the background and back keeps the consent screen: there is no app to sync yet.
+            Handset.Pause();
+            Handset.Resume();
 
             phone.Screen.Tap("不同意");
             Assert.True(phone.Screen.WaitFor("!! alert"));

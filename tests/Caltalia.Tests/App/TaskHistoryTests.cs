@@ -120,6 +120,22 @@ namespace Caltalia.Tests.App
         }
 
         [Fact]
+        public async Task GradeOnlyRubricMarkShowsItsChosenLevels()
+        {
+            await using var phone = await Session.SignedInAsync(data => data.Task("104").Events.Single(e => e.Type == "mark-and-grade").Mark = null);
+            phone.Screen.Tap("View all tasks");
+            phone.Screen.Tap("Done");
+            phone.Screen.Tap("Algebra test");
+            Assert.True(phone.Screen.WaitFor("Ms Khan added a mark and a grade:"));
+
+            TapInCard(phone, "mark-and-grade", "View Success Criteria");
+            Assert.True(phone.Screen.WaitFor("== Success Criteria =="));
+            var chosen = Handset.Run(() => Handset.VisiblePage.Descendants().OfType<Frame>()
+                .Where(f => f.BackgroundColor == Color.FromRgb(214, 234, 248)).Select(f => ((Label)f.Content).Text).ToArray());
+            Assert.Equal(new[] { "Most steps shown", "Some slips" }, chosen);
+        }
+
+        [Fact]
         public async Task EachEventGetsItsOwnCardInOrderAndItsLinksOpen()
         {
             await using var phone = await Session.SignedInAsync(data =>
@@ -138,8 +154,8 @@ namespace Caltalia.Tests.App
                     task.AddEvent(events[i].Item1, "U2001", events[i].Item2, day.AddHours(8 + i));
                 }
                 task.Events[2].Message = "See https://oakfield.schools.example/page.aspx?id=7 first.";
-                task.Events[6].Mark = 7;
-                task.Events[6].OutOf = 10;
+                task.Events[6].Mark = 57;
+                task.Events[6].OutOf = 100;
             });
 
             phone.Screen.Tap("Mr Price has asked Ann to do a task again.");
@@ -148,7 +164,7 @@ namespace Caltalia.Tests.App
             Assert.Equal(new[]
             {
                 "Mr Price set a task:", "Mr Price edited the task.", "Mr Price added a comment:", "\"See [https://oakfield.schools.example/page.aspx?id=7] first.\"",
-                "Ann Lee marked this as Done.", "mark-as-undone", "Mr Price confirmed this task is complete.", "Mr Price added a mark:", "7/10", "70%",
+                "Ann Lee marked this as Done.", "mark-as-undone", "Mr Price confirmed this task is complete.", "Mr Price added a mark:", "57/100", "57%",
                 "Mr Price sent a reminder.", "Mr Price archived the task.", "Mr Price unarchived the task.", "Mr Price excused Ann Lee.", "Mr Price unexcused Ann Lee.",
                 "Mr Price reverted this task to To Do", "Mr Price requested resubmission:",
             }, headers);

@@ -68,11 +68,13 @@ namespace Caltalia.NET.Pages.Settings
         {
             base.OnParentSet();
 
-            // Runs on every attach, and the toolbar is built only on the first one. Two attaches
-            // that both await before either adds would both pass this check.
+            // Runs on every attach, and the toolbar is built only on the first one. It is checked
+            // again after the await, as another attach may have added one meanwhile.
             if (Parent != null && !_toolbar.Children.Any())
             {
-                _toolbar.AddChild(await _toolbarManager.GetToolbar("Settings".T()));
+                var toolbar = await _toolbarManager.GetToolbar("Settings".T());
+                if (!_toolbar.Children.Any())
+                    _toolbar.AddChild(toolbar);
             }
         }
 

@@ -60,13 +60,15 @@ namespace Caltalia.NET.Pages.Timetable
             .BackgroundColor(Color.Transparent)
             .ContentBinding(nameof(Model.Date), converter: new PropertyConverter<DateTime, View>(date =>
             {
-              // The converter must return a View synchronously, so GetContent runs on the thread
-              // pool and the UI thread blocks on Result until the model has loaded and the layout
-              // is built. The view tree is built on that pool thread.
-              return Task.Run(async () => 
+              // The converter must return a View synchronously, so it returns a holder at once;
+              // GetContent runs on the main thread without blocking it and fills the holder once
+              // the model has loaded and the layout is built.
+              var holder = new ContentView();
+              Device.BeginInvokeOnMainThread(async () => 
               {
-                return await GetContent(date);
-              }).Result;
+                holder.Content = await GetContent(date);
+              });
+              return holder;
             }))
           )
         );

@@ -94,8 +94,8 @@ namespace Caltalia.NET.Pages.Timetable
     {
       Log.I(this.Date);
 
-      // Timetable is cleared here but LoadTimetableAsync only appends to it. A reload from the
-      // "TimetableUpdated" message does not clear it first, so the same lessons can appear twice.
+      // LoadTimetableAsync clears the timetable again as it fills it, so a reload from the
+      // "TimetableUpdated" message meanwhile does not add the same lessons twice.
       Timetable.Clear();
       var matching = await _timetableRepository.FetchAsync(Date);
 
@@ -136,6 +136,7 @@ namespace Caltalia.NET.Pages.Timetable
         }
       }
 
+      Timetable.Clear();
       Timetable.AddRange(mapped);
       DoPropertyChanged(nameof(IsDayEmpty));
     }
@@ -144,10 +145,10 @@ namespace Caltalia.NET.Pages.Timetable
     {
       var tasks = await _tasksRepository.FetchAllAsync();
       
-      // Matching uses exact DateTime equality against Date, which is midnight by default. A due or
-      // set date with a time part will not match.
-      var due = tasks.Where(t => t.DueDate.HasValue && t.DueDate.Value == Date);
-      var set = tasks.Where(t => t.SetDate.HasValue && t.SetDate.Value == Date);
+      // Matching compares the day of the due or set date with Date, which is midnight by default,
+      // so a date with a time part matches its day.
+      var due = tasks.Where(t => t.DueDate.HasValue && t.DueDate.Value.Date == Date);
+      var set = tasks.Where(t => t.SetDate.HasValue && t.SetDate.Value.Date == Date);
 
       DueToday.Clear();
       SetToday.Clear();

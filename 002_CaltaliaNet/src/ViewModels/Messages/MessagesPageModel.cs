@@ -93,6 +93,8 @@ namespace Caltalia.NET.ViewModels.Messages
     public void Dispose()
     {
       _messagingHelper.Unsubscribe(this, "MessagesUpdated");
+      lock (_visibleMessages)
+        StopReadChecking();
     }
 
     public async Task LoadAsync()
@@ -115,15 +117,20 @@ namespace Caltalia.NET.ViewModels.Messages
 
     /// <summary>
     /// Read or already tracked messages are ignored, so the visible-since time is never reset.
+    /// The rows call this on the main thread while the checking loop runs on another, so the
+    /// dictionary and the token source are only touched under a lock on the dictionary.
     /// </summary>
     public void AddVisibleModel(Message message)
     {
-      if (_visibleMessages.ContainsKey(message))
-        return;
-      if (message.Read)
-        return;
-      _visibleMessages[message] = DateTime.Now;
-      StartReadChecking();
+      lock (_visibleMessages)
+      {
+        if (_visibleMessages.ContainsKey(message))
+          return;
+        if (message.Read)
+          return;
+        _visibleMessages[message] = DateTime.Now;
+        StartReadChecking();
+      }
     }
 
     private void StartReadChecking()
@@ -133,34 +140,52 @@ namespace Caltalia.NET.ViewModels.Messages
       if (_cancellationTokenSource != null)
         return;
 
-      _cancellationTokenSource = new CancellationTokenSource();
-      _cancellationToken = _cancellationTokenSource.Token;
+      var source = _cancellationTokenSource = new CancellationTokenSource();
+      var token = _cancellationToken = _cancellationTokenSource.Token;
 
       // Polls once a second; with the 3000 ms default a message is marked between about 3 and 4
       // seconds after it appeared.
       _readCheckTask = _threadingHelper.Run(async () =>
        {
-         while (_visibleMessages.Any())
+         try
          {
-           await _threadingHelper.Delay(1000);
-
-           if (_cancellationToken.IsCancellationRequested)
-             return;
-
-           // Works on a copy because MarkAsRead removes entries from the dictionary.
-           foreach (var visual in _visibleMessages.ToList())
+           while (_visibleMessages.Any())
            {
-             if ((DateTime.Now - visual.Value).TotalMilliseconds > ReadDelay)
+             await _threadingHelper.Delay(1000);
+
+             if (token.IsCancellationRequested)
+               return;
+
+             // Works on a copy because MarkAsRead removes entries from the dictionary.
+             List<KeyValuePair<Message, DateTime>> visible;
+             lock (_visibleMessages)
+               visible = _visibleMessages.ToList();
+             foreach (var visual in visible)
              {
-               await MarkAsRead(visual.Key);
+               if ((DateTime.Now - visual.Value).TotalMilliseconds > ReadDelay)
+               {
+                 await MarkAsRead(visual.Key);
+               }
              }
            }
          }
-         // The loop ends when no message is left visible, and clearing the source lets the next
-         // AddVisibleModel start it again.
-         _cancellationTokenSource?.Cancel();
-         _cancellationTokenSource = null;
-       }, _cancellationToken);
+         finally
+         {
+           // The loop ends when no message is left visible or marking one failed. Unless a newer
+           // loop owns the source, clearing it lets the next AddVisibleModel start it again, and
+           // a message still visible (added as the loop ended, or not yet marked) starts it now.
+           lock (_visibleMessages)
+           {
+             if (_cancellationTokenSource == source)
+             {
+               source.Cancel();
+               _cancellationTokenSource = null;
+               if (_visibleMessages.Any())
+                 StartReadChecking();
+             }
+           }
+         }
+       }, token);
     }
 
     /// <summary>
@@ -190,8 +215,8 @@ namespace Caltalia.NET.ViewModels.Messages
     /// <param name="message"></param>
     public async void ToggleArchived(Message message)
     {
-      // Archiving or unarchiving also marks the message read, but only locally here; the server
-      // call updates just the archived flag.
+      // Archiving or unarchiving also marks the message read, in the view model and the local
+      // store; the server call updates just the archived flag.
       message.Read = true;
       await _messagesWebHelper.UpdateArchived(message.Id, !message.Archived);
       var domain = await _messagesRepository.FetchById(message.Id);
@@ -199,6 +224,7 @@ namespace Caltalia.NET.ViewModels.Messages
       {
         // message.Archived still holds the old value, so negating it gives the new state.
         domain.Archived = !message.Archived;
+        domain.Read = true;
         await _messagesRepository.SaveAsync(domain);
         _messagingHelper.Send("MessagesUpdated");
       }
@@ -206,12 +232,15 @@ namespace Caltalia.NET.ViewModels.Messages
 
     public void RemoveVisibleModel(Message message)
     {
-      // Returns early on an empty dictionary so StopReadChecking is not reached needlessly.
-      if (!_visibleMessages.Any())
-        return;
-      _visibleMessages.Remove(message);
-      if (!_visibleMessages.Any())
-        StopReadChecking();
+      lock (_visibleMessages)
+      {
+        // Returns early on an empty dictionary so StopReadChecking is not reached needlessly.
+        if (!_visibleMessages.Any())
+          return;
+        _visibleMessages.Remove(message);
+        if (!_visibleMessages.Any())
+          StopReadChecking();
+      }
     }
 
     private void StopReadChecking()

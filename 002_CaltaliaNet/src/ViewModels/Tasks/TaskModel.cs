@@ -75,11 +75,11 @@ namespace Caltalia.NET.ViewModels.Tasks
                 if (MarkMark.HasValue)
                 {
                     if (MarkOutOf.HasValue)
-                        return Math.Floor((MarkMark.Value / MarkOutOf.Value) * 100).ToString("0") + "%";
+                        return Math.Floor((MarkMark.Value * 100) / MarkOutOf.Value).ToString("0") + "%";
                     else if (MarkMark.HasValue)
                     {
                         if (AssessmentMarkMax.HasValue)
-                            return Math.Floor((MarkMark.Value / AssessmentMarkMax.Value) * 100).ToString("0") + "%";
+                            return Math.Floor((MarkMark.Value * 100) / AssessmentMarkMax.Value).ToString("0") + "%";
                     }
                 }
                 return "";

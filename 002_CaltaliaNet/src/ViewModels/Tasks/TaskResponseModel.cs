@@ -103,9 +103,9 @@ namespace Caltalia.NET.ViewModels.Tasks
                     return "";
 
                 if (MarkOutOf.HasValue)
-                    return Math.Floor((MarkMark.Value / MarkOutOf.Value) * 100).ToString("0") + "%";
+                    return Math.Floor((MarkMark.Value * 100) / MarkOutOf.Value).ToString("0") + "%";
                 else if (AssessmentMarkMax.HasValue)
-                    return Math.Floor((MarkMark.Value / AssessmentMarkMax.Value) * 100).ToString("0") + "%";
+                    return Math.Floor((MarkMark.Value * 100) / AssessmentMarkMax.Value).ToString("0") + "%";
                 return "";
             }
         }

@@ -23,10 +23,10 @@ namespace Caltalia.NET.WebHelpers.DTO
         [JsonProperty("grade")]
         public string Grade { get; set; }
         /// <summary>
-        /// Mark is a non-nullable long, so a JSON null here fails to deserialize.
+        /// Null for a grade-only or unmarked event, and may be fractional.
         /// </summary>
         [JsonProperty("mark")]
-        public long Mark { get; set; }
+        public double? Mark { get; set; }
         [JsonProperty("criteriaAssessment")]
         public CriteriaAssessmentDTO[] CriteriaAssessment { get; set; }
         [JsonProperty("taskAssessmentDetails")]
