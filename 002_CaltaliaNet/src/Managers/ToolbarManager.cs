@@ -164,13 +164,9 @@ namespace Caltalia.NET.Managers
                 return;
             }
             
-            // Figure out how many need turning off
-            // Enough are hidden to cover the overflow, plus one for the "More" column.
+            // Figure out how many need turning off: enough to cover the overflow, plus one for the
+            // "More" column that takes their place, so at least two.
             var countToOff = (int)Math.Ceiling((contentsWidth - _grid.Bounds.Width) / _minButtonWidth) + 1;
-            // Hiding exactly one would just swap it for "More", so two are hidden and "More" takes
-            // their place.
-            if (countToOff == 1) // only 1 item turning off, replace with more
-                countToOff++;
             
             for (int i = 0; i < _grid.Children.Count -1; i++) // don't include more button
             {

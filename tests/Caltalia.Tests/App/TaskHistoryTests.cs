@@ -108,9 +108,7 @@ namespace Caltalia.Tests.App
             Assert.Equal(new[] { "== Success Criteria ==", "Close", "Overall Mark", "B", "15/20", "75%", "Overall Feedback", "\"Good work on the equations.\"", "Algebra test rubric", "Success Criteria",
                 "Developing", "Secure", "Excelling", "Mark", "Method", "Feedback", "Few steps shown", "Most steps shown", "Every step shown", "8", "Clear working.",
                 "Accuracy", "Many slips", "Some slips", "No slips", "7", "Check your signs." }, Lines(phone.Screen.Text));
-            var chosen = Handset.Run(() => Handset.VisiblePage.Descendants().OfType<Frame>()
-                .Where(f => f.BackgroundColor == Color.FromRgb(214, 234, 248)).Select(f => ((Label)f.Content).Text).ToArray());
-            Assert.Equal(new[] { "Most steps shown", "Some slips" }, chosen);
+            Assert.Equal(new[] { "Most steps shown", "Some slips" }, ChosenLevels());
 
             phone.Screen.Tap("Close");
             Assert.True(phone.Screen.WaitFor("== Algebra test =="));
@@ -130,9 +128,7 @@ namespace Caltalia.Tests.App
 
             TapInCard(phone, "mark-and-grade", "View Success Criteria");
             Assert.True(phone.Screen.WaitFor("== Success Criteria =="));
-            var chosen = Handset.Run(() => Handset.VisiblePage.Descendants().OfType<Frame>()
-                .Where(f => f.BackgroundColor == Color.FromRgb(214, 234, 248)).Select(f => ((Label)f.Content).Text).ToArray());
-            Assert.Equal(new[] { "Most steps shown", "Some slips" }, chosen);
+            Assert.Equal(new[] { "Most steps shown", "Some slips" }, ChosenLevels());
         }
 
         [Fact]
@@ -173,6 +169,12 @@ namespace Caltalia.Tests.App
             phone.Screen.Tap("https://oakfield.schools.example/page.aspx?id=7");
             Assert.Equal(new[] { new Uri("https://oakfield.schools.example/page.aspx?id=7") }, Handset.OpenedUris.Skip(opened));
         }
+
+        /// <summary>
+        /// The texts of the rubric cells shown as chosen (highlighted) on the page shown.
+        /// </summary>
+        private static string[] ChosenLevels() => Handset.Run(() => Handset.VisiblePage.Descendants().OfType<Frame>()
+            .Where(f => f.BackgroundColor == Color.FromRgb(214, 234, 248)).Select(f => ((Label)f.Content).Text).ToArray());
 
         /// <summary>
         /// The card of the history's first event of that type (on the main thread).

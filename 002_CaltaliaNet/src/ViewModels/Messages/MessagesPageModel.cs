@@ -31,7 +31,6 @@ namespace Caltalia.NET.ViewModels.Messages
     private bool _archived;
     private Task _readCheckTask;
     private CancellationTokenSource _cancellationTokenSource;
-    private CancellationToken _cancellationToken;
 
     public ObservableCollection<Message> Messages { get; } = new ObservableCollection<Message>();
     /// <summary>
@@ -141,7 +140,7 @@ namespace Caltalia.NET.ViewModels.Messages
         return;
 
       var source = _cancellationTokenSource = new CancellationTokenSource();
-      var token = _cancellationToken = _cancellationTokenSource.Token;
+      var token = source.Token;
 
       // Polls once a second; with the 3000 ms default a message is marked between about 3 and 4
       // seconds after it appeared.
