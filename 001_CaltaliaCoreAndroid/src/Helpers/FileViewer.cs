@@ -37,7 +37,7 @@ namespace Caltalia.Core.Android.Helpers
 				intent.AddFlags(ActivityFlags.GrantReadUriPermission);
 				intent.AddFlags(ActivityFlags.NewTask);
 
-				var activity = (Activity)Platform.CurrentActivity;
+				var activity = Platform.CurrentActivity;
 
 				// If no installed app handles this type, the user gets a toast instead of an
 				// exception.

@@ -55,6 +55,6 @@ namespace Caltalia.Core.Android.Helpers
 		}
 
 		public void SetBadge(int badge) {}
-		public void RestartApp() => ((Activity)Platform.CurrentActivity).Recreate();
+		public void RestartApp() => Platform.CurrentActivity.Recreate();
 	}
 }
