@@ -129,7 +129,7 @@ namespace Caltalia.NET
                 barBackgroundColor = Color.FromHex(appStyles.PrimaryColor);
                 // Title and button text both take the black or white that contrasts with the
                 // primary colour, so they stay readable on any brand colour.
-                var color = barTitleTextColor = barButtonTextColor = appStyles.PrimaryColor.ContrastingBlackWhiteColor();
+                barTitleTextColor = barButtonTextColor = appStyles.PrimaryColor.ContrastingBlackWhiteColor();
             }
             // Posted after the reset above, so on the main thread the cleared dictionary is always
             // refilled with defaults before the navigation and page styles are added.

@@ -79,7 +79,7 @@ namespace Caltalia.Net.Helpers
                     // Add link portion
                     var linkSpan = new Span()
                     {
-                        TextColor = Color.FromHex("#3498DB"),
+                        TextColor = StyleExtensions.LinkTextColor,
                         TextDecorations = TextDecorations.Underline,
                         Text = url
                     };
@@ -112,7 +112,7 @@ namespace Caltalia.Net.Helpers
                                 webview.FullUrl = firefyWebUrl;
                                 var newpage = _containerHelper.Resolve<ICaltaliaWebViewPage>();
 
-                                await navigation.PushAsync((Page)(object)newpage);
+                                await navigation.PushAsync((Page)newpage);
                             }
                             else
                             {

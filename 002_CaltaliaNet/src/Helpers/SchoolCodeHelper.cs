@@ -44,10 +44,9 @@ namespace Caltalia.NET.Helpers
             // fields left null.
             try
             {
-                SchoolCodeResult code = await _httpHelper.Fetch<SchoolCodeResult>(
+                return await _httpHelper.Fetch<SchoolCodeResult>(
                     HttpMethod.Post,
                     "https://appgateway.schools.example/appgateway/school/" + schoolCode);
-                return code;
             }
             catch (Exception)
             {

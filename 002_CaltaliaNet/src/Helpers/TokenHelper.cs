@@ -22,14 +22,14 @@ namespace Caltalia.NET.Helpers
 
         public TokenHelper(
             ILog log,
-            IHttpHelper htppHelper,
+            IHttpHelper httpHelper,
             IAppSettings appSettings,
             IPlatformHelper platformHelper,
             ITokenRepository tokenRepository,
             INamesAndIdentifiers namesAndIdentifiers)
         {
             _log = log;
-            _httpHelper = htppHelper;
+            _httpHelper = httpHelper;
             _appSettings = appSettings;
             _platformHelper = platformHelper;
             _tokenRepository = tokenRepository;
@@ -90,9 +90,7 @@ namespace Caltalia.NET.Helpers
                 "ffauth_device_id=" + _platformHelper.DeviceId +
                 "&ffauth_secret=" + token.Secret;
 
-            TokenVerifyResult result = await _httpHelper.Fetch<TokenVerifyResult>(HttpMethod.Get, url);
-
-            return result;
+            return await _httpHelper.Fetch<TokenVerifyResult>(HttpMethod.Get, url);
         }
     }
 

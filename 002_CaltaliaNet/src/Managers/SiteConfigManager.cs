@@ -28,8 +28,8 @@ namespace Caltalia.NET.Managers
             // defaults instead of a null record.
             if (siteConfig == null) { siteConfig = new Domain.SiteConfig(); }
 
-            // Matching is an exact string match, so a feature name must equal the server's
-            // capability text.
+            // Contains searches the comma-joined capability string, so a feature name also
+            // matches when it is only part of a longer capability.
             return siteConfig.NativeAppCapabilities.Contains(feature);
         }
     }

@@ -207,25 +207,25 @@ namespace Caltalia.NET.Managers
             // waits another day.
             if ((DateTime.Now - appStyles.LastSync).TotalHours > 24)
             {
-                var dps = await _appStylesWebHelper.FetchAsync();
-                if (dps != null)
+                var dto = await _appStylesWebHelper.FetchAsync();
+                if (dto != null)
                 {
-                    appStyles = _mapper.Map<AppStyles>(dps);
+                    appStyles = _mapper.Map<AppStyles>(dto);
                 }
 
                 appStyles.LastSync = DateTime.Now;
 
                 await _appStylesRepository.SaveAsync(appStyles);
 
-                if (dps != null && dps.BrandingEnabled)
+                if (dto != null && dto.BrandingEnabled)
                 {
-                    if (dps.SchoolLogoURL != null)
+                    if (dto.SchoolLogoURL != null)
                     {
-                        await _appStylesWebHelper.FetchSchoolLogoImageAsync(dps.SchoolLogoURL);
+                        await _appStylesWebHelper.FetchSchoolLogoImageAsync(dto.SchoolLogoURL);
                     }
                     // Listeners receive the primary colour when branding is on, and an empty array
                     // when it should be reset.
-                    _messagingHelper.Send("AppStylesUpdated", new[] { dps.PrimaryColor });
+                    _messagingHelper.Send("AppStylesUpdated", new[] { dto.PrimaryColor });
                 }
                 else
                 {
@@ -254,14 +254,14 @@ namespace Caltalia.NET.Managers
         {
             _log.I();
 
-            var cps = await _bookmarksWebHelper.FetchAsync();            
+            var bookmarks = await _bookmarksWebHelper.FetchAsync();            
 
             // The stored list is replaced completely with what the server returned, so items that
             // are no longer on the server disappear.
             await _bookmarksRepository.DeleteAllAsync();
-            foreach (var cp in cps)
+            foreach (var bookmark in bookmarks)
             {
-                await _bookmarksRepository.SaveAsync(_mapper.Map<Domain.Bookmark>(cp));
+                await _bookmarksRepository.SaveAsync(_mapper.Map<Domain.Bookmark>(bookmark));
             }
             _messagingHelper.Send("BookmarksUpdated");
         }
@@ -270,12 +270,12 @@ namespace Caltalia.NET.Managers
         {
             _log.I();
 
-            var fps = await _messagesWebHelper.FetchAsync();            
+            var messages = await _messagesWebHelper.FetchAsync();            
 
             await _messagesRepository.DeleteAllAsync();
-            foreach (var fp in fps)
+            foreach (var message in messages)
             {
-                await _messagesRepository.SaveAsync(_mapper.Map<Domain.Message>(fp));
+                await _messagesRepository.SaveAsync(_mapper.Map<Domain.Message>(message));
             }
             _messagingHelper.Send("MessagesUpdated");
         }
@@ -284,18 +284,18 @@ namespace Caltalia.NET.Managers
         {
             _log.I();
 
-            var cps = await _childrenWebHelper.FetchAsync();
+            var children = await _childrenWebHelper.FetchAsync();
 
             await _childrenRepository.DeleteAllAsync();
-            foreach (var cp in cps)
+            foreach (var child in children)
             {
-                await _childrenRepository.SaveAsync(_mapper.Map<Domain.Child>(cp));
+                await _childrenRepository.SaveAsync(_mapper.Map<Domain.Child>(child));
             }
 
             // Profile images are fetched only after all the children have been saved.
-            foreach (var cp in cps)
+            foreach (var child in children)
             {
-                await _childrenWebHelper.FetchProfileImageAsync(cp.Guid);
+                await _childrenWebHelper.FetchProfileImageAsync(child.Guid);
             }
 
             _messagingHelper.Send("ChildrenUpdated");

@@ -58,7 +58,7 @@ namespace Caltalia.NET.Managers
                     converter: new PropertyConverter<bool, GridLength>(
                         b => b ? GridLength.Star : new GridLength(0)));
                 _grid.ColumnDefinitions.Add(column);
-                _grid.AddChild(AddIcon(button, selected), i, 0);
+                _grid.AddChild(CreateIcon(button, selected), i, 0);
                 i++;
             }
                 
@@ -75,7 +75,7 @@ namespace Caltalia.NET.Managers
             _grid.ColumnDefinitions.Add(moreColumn);
             // "More" always goes in the last column. SizeChanged relies on this when it skips the
             // last child.
-            _grid.AddChild(AddIcon(_more, false), _grid.ColumnDefinitions.Count - 1, 0);
+            _grid.AddChild(CreateIcon(_more, false), _grid.ColumnDefinitions.Count - 1, 0);
 
             return _grid;
         }
@@ -114,7 +114,7 @@ namespace Caltalia.NET.Managers
                 // item hidden.
                 var toolbarItem = _mapper.Map<ToolbarItemModel>(button);
                 toolbarItem.Visible = true;
-                var icon = AddIcon(toolbarItem, toolbarItem.Title == _selectedTabName);
+                var icon = CreateIcon(toolbarItem, toolbarItem.Title == _selectedTabName);
                 contents.AddChild(icon, contents.Children.Count, 0);
             }
 
@@ -188,7 +188,7 @@ namespace Caltalia.NET.Managers
             _toolbarModel.Unsubscribe();
         }
 
-        private View AddIcon(ToolbarItemModel model, bool selected)
+        private View CreateIcon(ToolbarItemModel model, bool selected)
         {
             var color = selected ? StyleExtensions.LinkTextColor : StyleExtensions.PrimaryTextColor;
             // Each tap closes the popup before running the action, so a choice made in "More"
@@ -220,7 +220,7 @@ namespace Caltalia.NET.Managers
                             .SetStyle(CaltaliaStyle.Caption)
                             .TextColor(Color.White).VerticalOptions(LayoutOptions.CenterAndExpand)
                             .HorizontalOptions(LayoutOptions.CenterAndExpand)
-                            .TranslationY(Device.RuntimePlatform == "UWP" ? -3 : 0)
+                            .TranslationY(Device.RuntimePlatform == Device.UWP ? -3 : 0)
                         )))
                 .AddChild(new Label().VerticalOptions(LayoutOptions.Center)
                     .HorizontalOptions(LayoutOptions.CenterAndExpand)

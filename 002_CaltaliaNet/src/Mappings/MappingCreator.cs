@@ -155,7 +155,7 @@ namespace Caltalia.NET.Mappings
                    .ForMember(dest => dest.LatestRead, m => m.MapFrom(source => GetLatestRead(source)));
 
                 #region From Task Status to Task Recipient
-                // Server flag fields carry a Flag prefix that the recipient drops, so each is
+                // Status flag fields carry a Flag prefix that the recipient drops, so each is
                 // mapped by name; a new flag added to TaskStatusResult needs its own ForMember
                 // line, because name matching alone will not pair it.
                 cfg.CreateMap<TaskStatusResult, TaskRecipient>()
@@ -178,8 +178,8 @@ namespace Caltalia.NET.Mappings
                     .ForMember(dest => dest.Excused, m => m.MapFrom(source => source.FlagExcused));
 
                 // This second map into TaskRecipient fills Complete, Marked and Excused from
-                // the Is-named status fields; Marked is also fed by FlagMarked above, so
-                // whichever map runs last decides its value.
+                // the Is-named status fields; all three are also fed by the Flag fields above, so
+                // whichever map runs last decides their value.
                 cfg.CreateMap<RecipientStatus, TaskRecipient>()
                     .ForMember(nameof(TaskRecipient.Complete), m => m.MapFrom(source => source.IsDone))
                     .ForMember(nameof(TaskRecipient.Marked), m => m.MapFrom(source => source.IsMarked))
@@ -244,11 +244,9 @@ namespace Caltalia.NET.Mappings
                     .ForMember(nameof(TaskResponse.MarkOutOf), m => m.MapFrom(source => source.TotalMarkOutOf))
                     .ForMember(nameof(TaskResponse.AssessmentType), m => m.MapFrom(source => source.AssessmentType));
 
-                // EventGuid is named through TaskResponse but ignored on TaskResponseModel, so
-                // the name has to stay a member of both types for the configuration to build.
                 cfg.CreateMap<Rubric, TaskResponseModel>()
                     .ForMember(nameof(TaskResponseModel.RubricAssessmentType), m => m.MapFrom(source => source.AssessmentType))
-                    .ForMember(nameof(TaskResponse.EventGuid), m => m.Ignore());
+                    .ForMember(nameof(TaskResponseModel.EventGuid), m => m.Ignore());
 
                 // The recipient's Guid becomes the response's ChildGuid, the key a child's task
                 // history is stored and looked up by.

@@ -106,13 +106,13 @@ namespace Caltalia.NET.Pages
             
             switch (Device.RuntimePlatform)
             {
-                case "UWP":
+                case Device.UWP:
                     moveUp = -2;
                     break;
-                case "iOS":
+                case Device.iOS:
                     moveUp = 1;
                     break;
-                case "Android":
+                case Device.Android:
                     moveUp = -1.5;
                     break;
             }

@@ -155,11 +155,11 @@ namespace Caltalia.NET.Pages
             var appStyles = await _appStylesRepository.FetchAsync();
             // Falls back to the default sidebar colour when no styles are stored, branding is off,
             // or no secondary colour is set.
-            var brandBackgroundColor = appStyles != null && appStyles.BrandingEnabled && appStyles.SecondaryColor != null;
+            var useBrandColor = appStyles != null && appStyles.BrandingEnabled && appStyles.SecondaryColor != null;
             
             Device.BeginInvokeOnMainThread(() =>
             {
-                _dockableViewSidebar.BackgroundColor = brandBackgroundColor 
+                _dockableViewSidebar.BackgroundColor = useBrandColor 
                     ? Color.FromHex(appStyles.SecondaryColor) 
                     : Color.FromHex("ccd1da");
             });

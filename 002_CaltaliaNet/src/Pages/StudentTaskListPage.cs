@@ -51,7 +51,7 @@ namespace Caltalia.NET.Pages
 			this.Build();
 			// The async lambda is fire-and-forget, so exceptions from showing responses are not
 			// awaited by the model.
-			_model.DisplayTaskResponses = new Action<TaskModel>(async (task) => { await DisplayTaskResponsesAsync(task); });
+			_model.DisplayTaskResponses = async (task) => { await DisplayTaskResponsesAsync(task); };
 		}
 
 
@@ -136,7 +136,7 @@ namespace Caltalia.NET.Pages
 			// Only the Caltalia app offers personal tasks; other apps get no add button.
 			if (_namesAndIdentifiers.App == CaltaliaApp.Caltalia)
 			{
-				var addRequest = new Image()
+				var addTaskButton = new Image()
 					.WidthRequest(40)
 					.HeightRequest(40)
 					.Source("AddPersonalTask.png")
@@ -155,7 +155,7 @@ namespace Caltalia.NET.Pages
 				{
 					VerticalOptions = LayoutOptions.End,
 					HorizontalOptions = Device.FlowDirection == FlowDirection.RightToLeft ? LayoutOptions.Start : LayoutOptions.End
-				}.AddChild(addRequest).Row(2).Column(0));
+				}.AddChild(addTaskButton).Row(2).Column(0));
 			}
 
 			MainGrid.AddChild(_toolbar.Row(3).Column(0));
@@ -189,10 +189,10 @@ namespace Caltalia.NET.Pages
 			child.ResubmissionRequestsUpdated = () =>
 			{
 
-				Device.BeginInvokeOnMainThread(new Action(() =>
+				Device.BeginInvokeOnMainThread(() =>
 				{
 					UpdateResubmitRequests(child, Requests);
-				}));
+				});
 			};
 
 			return frame;

@@ -73,10 +73,10 @@ namespace Caltalia.NET.Pages
                                                                                .AddChild(new Label().VerticalOptions(LayoutOptions.Center)
                                                                                                     .HorizontalOptions(LayoutOptions.EndAndExpand)
                                                                                                     .TextColor(Color.Green)
-                                                                                                    .FontSize(Device.RuntimePlatform == "UWP" ? NamedSize.Medium : NamedSize.Large)
+                                                                                                    .FontSize(Device.RuntimePlatform == Device.UWP ? NamedSize.Medium : NamedSize.Large)
                                                                                                     .RotationY(180)
-                                                                                                    .Rotation(Device.RuntimePlatform == "UWP" ? 45 : -45)
-                                                                                                    .TranslationX(Device.RuntimePlatform == "UWP" ? 2 : 0)
+                                                                                                    .Rotation(Device.RuntimePlatform == Device.UWP ? 45 : -45)
+                                                                                                    .TranslationX(Device.RuntimePlatform == Device.UWP ? 2 : 0)
                                                                                                     .TranslationY(-2)
                                                                                                     .IsVisibleBinding(nameof(FilterOptionModel.Title),
                                                                                                                       title => _model.Selected(title))

@@ -309,7 +309,7 @@ namespace Caltalia.NET.Pages
             grid.AnchorY = 0;
             grid.Scale(0.75);
 
-            var scrollView = new StackLayout()
+            var rubricPreview = new StackLayout()
                 .AddChild(new ScrollView()
                     .Content(grid)
                     .Orientation(ScrollOrientation.Both)
@@ -329,7 +329,7 @@ namespace Caltalia.NET.Pages
                     .Margin(0,0,0,5)
                     .CornerRadius(5)
                     .HorizontalOptions(LayoutOptions.StartAndExpand)
-                    .Content(scrollView)
+                    .Content(rubricPreview)
                     .IsVisibleBinding("HasRubric"));
         }
 
@@ -990,7 +990,7 @@ namespace Caltalia.NET.Pages
 
                     var span = new Span
                     {
-                        TextColor = Color.FromHex("#3498DB"),
+                        TextColor = StyleExtensions.LinkTextColor,
                         TextDecorations = TextDecorations.Underline,
                         Text = item
                     };

@@ -115,12 +115,12 @@ namespace Caltalia.NET.Pages
             // The student name and description action must be set on the selector before Load so
             // the templates it builds use them.
             _selector.StudentName = await _model.GetStudentNameAsync(childGuid);
-            _selector.ViewDescription = new Action(() =>
+            _selector.ViewDescription = () =>
             {
                 // The task ID is captured here so a cell can open the description without knowing
                 // which task it belongs to.
                 _model.ViewTaskDescription(taskId);
-            });
+            };
             _selector.Load();
             // Responses load last, after the selector is ready, so the list binding fills rows
             // with fully configured templates.

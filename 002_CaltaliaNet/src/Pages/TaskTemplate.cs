@@ -52,7 +52,7 @@ namespace Caltalia.NET.Pages
                 .IsVisibleBinding("CompleteNotMarked").AddChild(
             GetAttachment(),
 
-            (Grid)new CircleBuilder(20).VerticalOptions(LayoutOptions.CenterAndExpand).Color(Color.Green).Content(new StackLayout().Orientation(StackOrientation.Horizontal).Margin(4,0).AddChild(GetTick(),
+            new CircleBuilder(20).VerticalOptions(LayoutOptions.CenterAndExpand).Color(Color.Green).Content(new StackLayout().Orientation(StackOrientation.Horizontal).Margin(4,0).AddChild(GetTick(),
                 new Label().Text("DONE".T()).VerticalOptions(LayoutOptions.Center).SetStyle(CaltaliaStyleModifier.Align).TranslationY(DeviceHelper.On(2, -1, -1)))).Build(),
 
             new Label().TextBinding("MarkedAsDoneBy").VerticalOptions(LayoutOptions.CenterAndExpand).Margin(4,0).SetStyle(CaltaliaStyle.Description));
@@ -67,7 +67,7 @@ namespace Caltalia.NET.Pages
             return new StackLayout().Orientation(StackOrientation.Horizontal).Margin(0, 6, 0, 0)
                 .IsVisibleBinding("Overdue").AddChild(
 
-            (Grid)new CircleBuilder(20).Color(Color.FromRgb(153,0,0)).Margin(0, 6, 0, 0).Content(
+            new CircleBuilder(20).Color(Color.FromRgb(153,0,0)).Margin(0, 6, 0, 0).Content(
                 new Label().Text("OVERDUE".T()).VerticalOptions(LayoutOptions.CenterAndExpand).Margin(4, 0).SetStyle(CaltaliaStyleModifier.Align).TranslationY(DeviceHelper.On(2, -1, -1))).Build(),
 
                 new Label().TextBinding("StudentToResubmit").VerticalOptions(LayoutOptions.CenterAndExpand).Margin(4, 0).SetStyle(CaltaliaStyle.Description).IsVisibleBinding("ResubmissionRequested"));
@@ -83,17 +83,17 @@ namespace Caltalia.NET.Pages
             return new StackLayout().Margin(0, 0, 20, 0).IsVisibleBinding("Marked").AddChild(
 
                 new StackLayout().Orientation(StackOrientation.Horizontal).AddChild(GetAttachment(),
-                    (Grid)new CircleBuilder(20).VerticalOptions(LayoutOptions.CenterAndExpand).Color(Color.Green).Content(new StackLayout().Orientation(StackOrientation.Horizontal).Margin(4,0).AddChild(GetTick(),
+                    new CircleBuilder(20).VerticalOptions(LayoutOptions.CenterAndExpand).Color(Color.Green).Content(new StackLayout().Orientation(StackOrientation.Horizontal).Margin(4,0).AddChild(GetTick(),
                         new Label().Text("MARKED".T()).SetStyle(CaltaliaStyleModifier.Align).TranslationY(DeviceHelper.On(2, -1, -1)).VerticalOptions(LayoutOptions.Center))).Build(),
 
                 new Label().TextBinding("MarkedText").VerticalOptions(LayoutOptions.CenterAndExpand)),
 
                 new StackLayout().Orientation(StackOrientation.Horizontal).AddChild(
-                    (Grid)new CircleBuilder(30).IsVisibleBinding("MarkGrade", new PropertyConverter<string, bool>(grade => !string.IsNullOrEmpty(grade))).Color(Color.LightGray).Content(new Label().TextBinding("MarkGrade").Margin(3).TranslationY(DeviceHelper.On(2,0,-2)).VerticalOptions(LayoutOptions.CenterAndExpand).HorizontalOptions(LayoutOptions.CenterAndExpand)).Build(),
+                    new CircleBuilder(30).IsVisibleBinding("MarkGrade", new PropertyConverter<string, bool>(grade => !string.IsNullOrEmpty(grade))).Color(Color.LightGray).Content(new Label().TextBinding("MarkGrade").Margin(3).TranslationY(DeviceHelper.On(2,0,-2)).VerticalOptions(LayoutOptions.CenterAndExpand).HorizontalOptions(LayoutOptions.CenterAndExpand)).Build(),
 
-                    (Grid)new CircleBuilder(30).IsVisibleBinding("MarkMark", new PropertyConverter<double?, bool>(mark => mark.HasValue)).Color(Color.LightGray).Content(new Label().TextBinding("MarkOutOfText").Margin(3).TranslationY(DeviceHelper.On(2,0,-2)).VerticalOptions(LayoutOptions.CenterAndExpand).HorizontalOptions(LayoutOptions.CenterAndExpand)).Build(),
+                    new CircleBuilder(30).IsVisibleBinding("MarkMark", new PropertyConverter<double?, bool>(mark => mark.HasValue)).Color(Color.LightGray).Content(new Label().TextBinding("MarkOutOfText").Margin(3).TranslationY(DeviceHelper.On(2,0,-2)).VerticalOptions(LayoutOptions.CenterAndExpand).HorizontalOptions(LayoutOptions.CenterAndExpand)).Build(),
 
-                    (Grid)new CircleBuilder(30).IsVisibleBinding("MarkMark", new PropertyConverter<double?, bool>(mark => mark.HasValue)).Color(Color.LightGray).Content(new Label().TextBinding("MarkPercent").Margin(3).TranslationY(DeviceHelper.On(2, 0, -2)).VerticalOptions(LayoutOptions.CenterAndExpand).HorizontalOptions(LayoutOptions.CenterAndExpand)).Build()));
+                    new CircleBuilder(30).IsVisibleBinding("MarkMark", new PropertyConverter<double?, bool>(mark => mark.HasValue)).Color(Color.LightGray).Content(new Label().TextBinding("MarkPercent").Margin(3).TranslationY(DeviceHelper.On(2, 0, -2)).VerticalOptions(LayoutOptions.CenterAndExpand).HorizontalOptions(LayoutOptions.CenterAndExpand)).Build()));
         }
 
         static View GetDueToday()
@@ -116,7 +116,7 @@ namespace Caltalia.NET.Pages
                     // no time part; a due date of 10 March 09:00 never equals 10 March 00:00.
                     return d.GetValueOrDefault() == n;
                 })).AddChild(
-            (Grid)new CircleBuilder(20).Color(Color.FromRgb(97, 151, 237)).Margin(0, 6, 0, 0).Content(
+            new CircleBuilder(20).Color(Color.FromRgb(97, 151, 237)).Margin(0, 6, 0, 0).Content(
                 new Label().Text("DUE TODAY".T()).VerticalOptions(LayoutOptions.Center).Margin(4, 0).SetStyle(CaltaliaStyleModifier.Align).TranslationY(DeviceHelper.On(2, -1, -1))).Build(),
 
             new Label().TextBinding("StudentToResubmit").VerticalOptions(LayoutOptions.CenterAndExpand).Margin(4, 0).SetStyle(CaltaliaStyle.Description).IsVisibleBinding("ResubmissionRequested"));
@@ -149,7 +149,7 @@ namespace Caltalia.NET.Pages
                     // instead.
                     return d.GetValueOrDefault() > n;
                 })).AddChild(
-            (Grid)new CircleBuilder(20).BackgroundColorBinding("ResubmissionRequested", new PropertyConverter<bool, Color>(
+            new CircleBuilder(20).BackgroundColorBinding("ResubmissionRequested", new PropertyConverter<bool, Color>(
                 b => b ? Color.FromRgb(246, 168, 50) : Color.FromRgb(97, 151, 237))).Margin(0,6,0,0).Content(
                 new StackLayout().Orientation(StackOrientation.Horizontal).Margin(4, 0).Spacing(1).AddChild(
                     new Label().TextColor(Color.White).Text("↻").VerticalOptions(LayoutOptions.Center).IsVisibleBinding("ResubmissionRequested"),
@@ -160,7 +160,7 @@ namespace Caltalia.NET.Pages
 
         static View GetExcused()
         {
-            return (Grid)new CircleBuilder(20).IsVisibleBinding("Excused").VerticalOptions(LayoutOptions.CenterAndExpand).Color(Color.Gray)
+            return new CircleBuilder(20).IsVisibleBinding("Excused").VerticalOptions(LayoutOptions.CenterAndExpand).Color(Color.Gray)
                 .Margin(0, 6, 0, 0).Content(new StackLayout().Margin(4, 0).Orientation(StackOrientation.Horizontal).AddChild(
                 GetTick(), new Label().Text("EXCUSED".T()).VerticalOptions(LayoutOptions.Center).SetStyle(CaltaliaStyleModifier.Align).TranslationY(DeviceHelper.On(2, -1, -1))
                  )).Build();
@@ -171,7 +171,7 @@ namespace Caltalia.NET.Pages
         /// </summary>
         static View GetAttachment()
         {
-            return (Grid)new CircleBuilder(20).IsVisibleBinding("FileReceived").VerticalOptions(LayoutOptions.CenterAndExpand).Color(Color.Green).Content(new CaltaliaImage().Margin(2, 4)
+            return new CircleBuilder(20).IsVisibleBinding("FileReceived").VerticalOptions(LayoutOptions.CenterAndExpand).Color(Color.Green).Content(new CaltaliaImage().Margin(2, 4)
                 .Source("AttachmentIcon.png").TintColor(Color.White)).Build();
         }
 
@@ -179,7 +179,7 @@ namespace Caltalia.NET.Pages
         {
             // A bold "L", mirrored and turned by 45 degrees, draws the tick mark. UWP rotates the
             // other way after the Y flip, so the sign of the angle depends on the platform.
-            return new Label().Text("L").TextColor(Color.White).VerticalOptions(LayoutOptions.Center).FontAttributes(FontAttributes.Bold).RotationY(180).Rotation(Device.RuntimePlatform == "UWP"? 45 : -45).TranslationY(DeviceHelper.On(0,-2,-2));
+            return new Label().Text("L").TextColor(Color.White).VerticalOptions(LayoutOptions.Center).FontAttributes(FontAttributes.Bold).RotationY(180).Rotation(Device.RuntimePlatform == Device.UWP? 45 : -45).TranslationY(DeviceHelper.On(0,-2,-2));
         }
     }
 }

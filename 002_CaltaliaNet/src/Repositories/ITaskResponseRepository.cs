@@ -8,7 +8,7 @@ namespace Caltalia.NET.Repositories
         Task SaveAsync(TaskResponse domain);
         Task<TaskResponse[]> FetchAsync(string childGuid, string taskId);
         /// <summary>
-        /// Counts the responses that have not been read.
+        /// Counts the non-archived tasks that have at least one unread response.
         /// </summary>
         Task<int> GetUnreadCountAsync();
     }

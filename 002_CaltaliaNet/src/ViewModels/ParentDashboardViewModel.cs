@@ -339,8 +339,7 @@ namespace Caltalia.NET.ViewModels
             var appStyles = await _appStylesRepository.FetchAsync();
             if (appStyles != null)
             {
-                // A null BrandingEnabled counts as false.
-                BrandingEnabled = appStyles.BrandingEnabled == true;
+                BrandingEnabled = appStyles.BrandingEnabled;
                 // The logo is shown only when a local path is stored.
                 ShowSchoolLogo = appStyles.SchoolLogoLocalPath != null;
                 SchoolNameTextColor = appStyles.SchoolNameColor;

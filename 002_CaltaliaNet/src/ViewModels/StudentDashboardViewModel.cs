@@ -278,7 +278,7 @@ namespace Caltalia.NET.ViewModels
             ISchoolPostMessagesRepository schoolPostMessagesRepository,
             IMessagesRepository messagesRepository,
             ITimetableRepository timetableRepository,
-            ITasksRepository taskRepository,
+            ITasksRepository tasksRepository,
             ITaskResponseRepository taskResponseRepository,
             ITaskRecipientsRepository taskRecipientsRepository,
             ITokenRepository tokenRepository,
@@ -295,7 +295,7 @@ namespace Caltalia.NET.ViewModels
             _schoolPostMessagesRepository = schoolPostMessagesRepository;
             _messagesRepository = messagesRepository;
             _timetableRepository = timetableRepository;
-            _tasksRepository = taskRepository;
+            _tasksRepository = tasksRepository;
             _taskResponseRepository = taskResponseRepository;
             _taskRecipientsRepository = taskRecipientsRepository;
             _tokenRepository = tokenRepository;
@@ -310,7 +310,7 @@ namespace Caltalia.NET.ViewModels
         private void SetupMessageListeners()
         {
             // The subscriptions last as long as this object, with this view model as the
-            // subscriber, and the shown code never unsubscribes them.
+            // subscriber, and nothing unsubscribes them.
             _messagingHelper.Subscribe<string[]>(this, "AppStylesUpdated", async values => { await LoadAppStyles(); });
 
             _messagingHelper.Subscribe(this, "BookmarksUpdated", async () => await LoadBookmarkCount());

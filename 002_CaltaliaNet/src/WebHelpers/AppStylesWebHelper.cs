@@ -46,8 +46,7 @@ namespace Caltalia.NET.WebHelpers
 					extension = urlPath.Substring(i);
 				}
 
-				string filename = "schoollogo." + extension;
-				return filename;
+				return "schoollogo." + extension;
 			}
 
 			return null;
@@ -61,8 +60,8 @@ namespace Caltalia.NET.WebHelpers
 		{
 			var token = await _tokenRepository.FetchAsync();
 
-			const string grpahqlQuery = "{ app_styles { value, name, type, file } }";
-			var parameters = new Dictionary<string, string>() { { "data", grpahqlQuery } };
+			const string graphqlQuery = "{ app_styles { value, name, type, file } }";
+			var parameters = new Dictionary<string, string>() { { "data", graphqlQuery } };
 			
 			// The auth secret and device id are sent as query-string parameters, the same way
 			// BaseWebHelper.BuildUrl adds them.

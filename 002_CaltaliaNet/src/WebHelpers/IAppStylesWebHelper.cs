@@ -7,12 +7,12 @@ using Caltalia.XF.Helpers;
 namespace Caltalia.NET.WebHelpers
 {
     /// <summary>
-    /// Fetches the school's app styles, and separately saves the school logo image to the given
-    /// file path.
+    /// Fetches the school's app styles, and separately downloads the school logo from the given
+    /// URL path and saves it locally.
     /// </summary>
     public interface IAppStylesWebHelper
     {
         Task<AppStylesDTO> FetchAsync();
-        Task FetchSchoolLogoImageAsync(string filepath);
+        Task FetchSchoolLogoImageAsync(string urlPath);
     }
 }

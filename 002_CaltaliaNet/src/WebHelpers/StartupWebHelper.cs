@@ -198,9 +198,7 @@ namespace Caltalia.NET.WebHelpers
             var uri = $"https://{_appSettings.BaseUrl}/_api/1.0/graphql?ffauth_secret={token.Secret}&ffauth_device_id={_platformHelper.DeviceId}";
             // The whole result is returned unchecked; callers must handle null data or an empty
             // user list themselves.
-            var result = await _httpHelper.Fetch<StartupData>(HttpMethod.Post, uri, body: data);
-
-            return result;
+            return await _httpHelper.Fetch<StartupData>(HttpMethod.Post, uri, body: data);
         }
     }
 }

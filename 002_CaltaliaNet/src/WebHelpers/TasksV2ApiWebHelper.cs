@@ -105,9 +105,7 @@ namespace Caltalia.NET.WebHelpers
         {
             var url = await BuildUrl("https://" + _appSettings.BaseUrl + "/api/v2/tasks/" + taskId + "/students/" + userGuid + "/markandgradeevents");
 
-            var result = await _httpHelper.Fetch<MarkedRubricDTO[]>(HttpMethod.Get, url, _appSettings.Cookies, null);
-
-            return result;
+            return await _httpHelper.Fetch<MarkedRubricDTO[]>(HttpMethod.Get, url, _appSettings.Cookies, null);
         }
 
         public async Task DownloadFileAsync(string taskId, long resourceId, string fileName)

@@ -3,8 +3,8 @@ namespace Caltalia.NET.Helpers.TaskStatus
     public enum TaskResponseType
     {
         /// <summary>
-        /// The numbers presumably match the event types sent by the server. Don't renumber existing
-        /// members.
+        /// The server sends event types as text, which MappingCreator.MapEventType turns into these
+        /// members; a code it does not list becomes Unknown.
         /// </summary>
         Unknown = 0,
         Comment = 1,

@@ -45,8 +45,8 @@ namespace Caltalia.NET.Pages.Messages
             // No back button is shown, so this page is used as a root page.
             NavigationPage.SetHasBackButton(this, false);
 
-            // BindingContext is assigned before Build so the Messages, Read and Title bindings
-            // resolve against the model.
+            // BindingContext is assigned before Build so the Messages bindings resolve against
+            // the model.
             BindingContext = _model = model;
 
             _messagingHelper = messagingHelper;

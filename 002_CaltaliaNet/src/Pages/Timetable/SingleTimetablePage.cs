@@ -100,7 +100,7 @@ namespace Caltalia.NET.Pages.Timetable
         .Spacing(15);
 
       // These are kept in locals so the task rows can be added after the headers are in place. The
-      // visibility bindings above decide whether each list or its "no tasks" label shows.
+      // visibility bindings below decide whether each list or its "no tasks" label shows.
       StackLayout dueToday = null;
       StackLayout setToday = null;
 
@@ -153,14 +153,14 @@ namespace Caltalia.NET.Pages.Timetable
         }
       }
 
-      foreach (var taskdue in Model.SetToday)
+      foreach (var taskset in Model.SetToday)
       {
         View item = TaskTemplate.GetTemplate();
-        item.BindingContext = taskdue;
+        item.BindingContext = taskset;
 
         setToday.AddChild(item);
 
-        if (taskdue != Model.SetToday.Last())
+        if (taskset != Model.SetToday.Last())
         {
           setToday.AddChild(new BoxView()
             .HeightRequest(1)

@@ -87,10 +87,8 @@ namespace Caltalia.NET.ViewModels.Bookmarks
       // The resolved web view page model must be configured before ShowBookmark displays it.
       var webViewPageModel = _containerHelper.Resolve<ICaltaliaWebViewPageModel>();
       webViewPageModel.Title = bookmark.Title;
-      ICaltaliaWebViewPageModel caltaliaWebViewPageModel = webViewPageModel;
       // Turns the plain link into a session URL so the web view opens signed in.
-      string str = await _urlBuilder.BuildSessionUrlAsync(bookmark.SimpleUrl);
-      caltaliaWebViewPageModel.FullUrl = str;
+      webViewPageModel.FullUrl = await _urlBuilder.BuildSessionUrlAsync(bookmark.SimpleUrl);
       // ShowBookmark must be set before selecting, otherwise this throws.
       ShowBookmark();
       // Marked read after navigation so opening the page is not delayed by the save.

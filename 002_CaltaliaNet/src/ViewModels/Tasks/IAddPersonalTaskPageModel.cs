@@ -20,7 +20,7 @@ namespace Caltalia.NET.ViewModels.Tasks
         void DisplayCalendarAsync(DateTime date, INavigation navigation);
         void DisplayClassPickerAsync(INavigation navigation);
         /// <summary>
-        /// The callback runs after the media sheet completes.
+        /// The callback runs only when a file was picked and added.
         /// </summary>
         void DisplayMediaActionSheetAsync(AttachmentType type, Action callback);
         /// <summary>

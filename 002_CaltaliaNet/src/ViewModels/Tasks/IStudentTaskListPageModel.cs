@@ -35,7 +35,7 @@ namespace Caltalia.NET.ViewModels.Tasks
         ICommand FilterOnDone { get; }
         ICommand SyncCommand { get; }
         /// <summary>
-        /// True while a sync is in progress.
+        /// Bound to the list's pull-to-refresh indicator; cleared once a sync is requested, not when it ends.
         /// </summary>
         bool IsSyncing { get; set; }
         IChildModel Child { get; }

@@ -46,7 +46,7 @@ namespace Caltalia.NET.ViewModels.Tasks
 
             // Only the first word of the name is used, so "Ann Lee" gives "Ann's Tasks". An empty
             // name gives an empty title.
-            return string.Format(StringExtensions.T("{0}'s Tasks"), Name.Split(' ').First());
+            return string.Format("{0}'s Tasks".T(), Name.Split(' ').First());
         }
 
         #endregion
@@ -117,10 +117,10 @@ namespace Caltalia.NET.ViewModels.Tasks
                 // clears the highlight.
                 DoPropertyChanged(nameof(SelectedTask));
 
-                var success = (await _taskResponseRepository.FetchAsync(Child.Guid, value.Id)).Any();
+                var hasResponses = (await _taskResponseRepository.FetchAsync(Child.Guid, value.Id)).Any();
 
                 // Responses are shown only when at least one is fetched for this pupil and task.
-                if(!success) return;
+                if(!hasResponses) return;
 
                 DisplayTaskResponses?.Invoke(value);
                 await Child.LoadAsync();
@@ -327,7 +327,7 @@ namespace Caltalia.NET.ViewModels.Tasks
                 classNames.Remove(lastClass);
                 var secondLastClass = classNames.Last();
                 classNames.Remove(secondLastClass);
-                classNames.Add(string.Format(StringExtensions.T("{0} and {1}"), secondLastClass, lastClass));
+                classNames.Add(string.Format("{0} and {1}".T(), secondLastClass, lastClass));
             }
             model.Class = string.Join(", ", classNames);
 
