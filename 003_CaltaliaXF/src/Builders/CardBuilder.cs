@@ -12,7 +12,7 @@ namespace Caltalia.XF.Builders
         {
             _target = new Grid()
                 .AddRow(GridLength.Auto)
-                .AddChild(_shadowBoxView = new Frame().CornerRadius(4f).BackgroundColor(Color.DarkGray), 0, 0)
+                .AddChild(_shadowFrame = new Frame().CornerRadius(4f).BackgroundColor(Color.DarkGray), 0, 0)
                 .AddChild(_frame = new Frame().CornerRadius(4f).BackgroundColor(Color.White).Margin(1, 1, 2, 2), 0, 0);
         }
 
@@ -24,10 +24,10 @@ namespace Caltalia.XF.Builders
         public CardBuilder Padding(double horizontal, double vertical) => With(_ => { _frame.Padding = new Thickness(horizontal, vertical); });
         public CardBuilder Padding(double left, double top, double right, double bottom) => With(_ => { _frame.Padding = new Thickness(left, top, right, bottom); });
         public CardBuilder Content(View v) => With(_ => { _frame.Content = v; });
-        public CardBuilder ShadowColor(Color v) => With(_ => { _shadowBoxView.BackgroundColor = v; });
+        public CardBuilder ShadowColor(Color v) => With(_ => { _shadowFrame.BackgroundColor = v; });
         public CardBuilder BorderColor(Color v) => With(_ => { _frame.BorderColor = v; });
 
-        private Frame _shadowBoxView;
+        private Frame _shadowFrame;
         private Frame _frame;
     }
 }

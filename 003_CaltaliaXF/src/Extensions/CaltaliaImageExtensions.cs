@@ -5,6 +5,6 @@ namespace Caltalia.XF.Extensions {
 	/// Chainable tint colour setter for CaltaliaImage.
 	/// </summary>
 	public static class CaltaliaImageExtensions {
-		public static T TintColor<T>(this T d, Color c) where T : CaltaliaImage { return d.With(a => { ((CaltaliaImage)a).TintColor = c; }); }
+		public static T TintColor<T>(this T d, Color c) where T : CaltaliaImage { return d.With(a => { a.TintColor = c; }); }
 	}
 }

@@ -5,6 +5,6 @@ namespace Caltalia.XF.Extensions {
 	/// Chainable accessory setter for CaltaliaViewCell.
 	/// </summary>
 	public static class CaltaliaViewCellExtensions {
-		public static T Accessory<T>(this T d, CaltaliaViewCellAccessory v) where T : CaltaliaViewCell { return d.With(a => { ((CaltaliaViewCell)a).Accessory = v; }); }
+		public static T Accessory<T>(this T d, CaltaliaViewCellAccessory v) where T : CaltaliaViewCell { return d.With(a => { a.Accessory = v; }); }
 	}
 }

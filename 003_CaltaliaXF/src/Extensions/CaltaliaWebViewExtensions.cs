@@ -5,6 +5,6 @@ namespace Caltalia.XF.Extensions {
 	/// Chainable OverrideUserAgent flag setter for CaltaliaWebView.
 	/// </summary>
 	public static class CaltaliaWebViewExtensions {
-		public static T OverrideUserAgent<T>(this T d, bool v = true) where T : CaltaliaWebView { return d.With(a => { ((CaltaliaWebView)a).OverrideUserAgent = v; }); }
+		public static T OverrideUserAgent<T>(this T d, bool v = true) where T : CaltaliaWebView { return d.With(a => { a.OverrideUserAgent = v; }); }
 	}
 }

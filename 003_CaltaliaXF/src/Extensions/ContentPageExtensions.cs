@@ -5,6 +5,6 @@ namespace Caltalia.XF.Extensions {
 	/// Chainable setter that replaces the page's single content view.
 	/// </summary>
 	public static class ContentPageExtensions {
-		public static T Content<T>(this T d, View v) where T : ContentPage { return d.With(a => { ((ContentPage)a).Content = v; }); }
+		public static T Content<T>(this T d, View v) where T : ContentPage { return d.With(a => { a.Content = v; }); }
 	}
 }

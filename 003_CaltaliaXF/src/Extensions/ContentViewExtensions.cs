@@ -6,7 +6,7 @@ namespace Caltalia.XF.Extensions {
 	/// optional converter.
 	/// </summary>
 	public static class ContentViewExtensions {
-		public static T Content<T>(this T d, View v) where T : ContentView { return d.With(a => { ((ContentView)a).Content = v; }); }
-		public static T ContentBinding<T>(this T d, string name, IValueConverter converter = null) where T : ContentView { return d.With(a => { BindableObjectExtensions.SetBinding((BindableObject)(object)a, ContentView.ContentProperty, name, Xamarin.Forms.BindingMode.Default, converter, (string)null); }); }
+		public static T Content<T>(this T d, View v) where T : ContentView { return d.With(a => { a.Content = v; }); }
+		public static T ContentBinding<T>(this T d, string name, IValueConverter converter = null) where T : ContentView { return d.With(a => { BindableObjectExtensions.SetBinding(a, ContentView.ContentProperty, name, Xamarin.Forms.BindingMode.Default, converter); }); }
 	}
 }

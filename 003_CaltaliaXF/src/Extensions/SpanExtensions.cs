@@ -21,15 +21,14 @@ namespace Caltalia.XF.Extensions
 
 
         /// <summary>
-        /// Span is cast to GestureElement to reach its gesture recognizer list; each call adds
-        /// another recognizer rather than replacing one.
+        /// Each call adds another recognizer rather than replacing one.
         /// </summary>
-        public static T AddGestureRecognizer<T>(this T d, Fx.IGestureRecognizer g) where T : Span => d.With(a => (a as Fx.GestureElement).GestureRecognizers.Add(g));
-        public static T AddTapGestureRecognizer<T>(this T d, Action a) where T : Span => d.With(_ => (_ as Fx.GestureElement).GestureRecognizers.Add(new Fx.TapGestureRecognizer() { Command = new Command(a) }));
+        public static T AddGestureRecognizer<T>(this T d, Fx.IGestureRecognizer g) where T : Span => d.With(a => a.GestureRecognizers.Add(g));
+        public static T AddTapGestureRecognizer<T>(this T d, Action a) where T : Span => d.With(_ => _.GestureRecognizers.Add(new Fx.TapGestureRecognizer() { Command = new Command(a) }));
         /// <summary>
         /// The callback receives the span itself, so a handler can change the tapped span without
         /// capturing it separately.
         /// </summary>
-        public static T AddTapGestureRecognizer<T>(this T d, Action<T> a) where T : Span => d.With(_ => (_ as Fx.GestureElement).GestureRecognizers.Add(new Fx.TapGestureRecognizer() { Command = new Command(() => a(_)) }));
+        public static T AddTapGestureRecognizer<T>(this T d, Action<T> a) where T : Span => d.With(_ => _.GestureRecognizers.Add(new Fx.TapGestureRecognizer() { Command = new Command(() => a(_)) }));
     }
 }

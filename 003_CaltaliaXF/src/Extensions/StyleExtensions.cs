@@ -20,8 +20,8 @@ namespace Caltalia.XF.Extensions {
         /// Font family strings differ per platform: Android names the font file and face, UWP the
         /// asset path and face, others the bare font name.
         /// </summary>
-        private static readonly string RegularFontFamily = Xamarin.Forms.Device.RuntimePlatform == "Android" ? "titilliumregular.ttf#Titillium-Regular" : Xamarin.Forms.Device.RuntimePlatform == "UWP" ? "Assets/Fonts/titilliumregular.ttf#Titillium" : "Titillium-Regular";
-        private static readonly string EmphasisedFontFamily = Xamarin.Forms.Device.RuntimePlatform == "Android" ? "titilliumsemibold.ttf#Titillium-Semibold" : Xamarin.Forms.Device.RuntimePlatform == "UWP" ? "Assets/Fonts/titilliumsemibold.ttf#Titillium" : "Titillium-Semibold";
+        private static readonly string RegularFontFamily = Xamarin.Forms.Device.RuntimePlatform == Device.Android ? "titilliumregular.ttf#Titillium-Regular" : Xamarin.Forms.Device.RuntimePlatform == Device.UWP ? "Assets/Fonts/titilliumregular.ttf#Titillium" : "Titillium-Regular";
+        private static readonly string EmphasisedFontFamily = Xamarin.Forms.Device.RuntimePlatform == Device.Android ? "titilliumsemibold.ttf#Titillium-Semibold" : Xamarin.Forms.Device.RuntimePlatform == Device.UWP ? "Assets/Fonts/titilliumsemibold.ttf#Titillium" : "Titillium-Semibold";
 
         /// <summary>
         /// All styles share the regular font; emphasis only swaps the family when a modifier asks

@@ -8,11 +8,11 @@ namespace Caltalia.XF.Extensions {
     /// </summary>
     public static class ViewCellExtensions
     {
-        public static T AddContextAction<T>(this T d, Fx.MenuItem contextAction) where T : Fx.ViewCell => d.With(a => (a as Fx.Cell).ContextActions.Add(contextAction));
+        public static T AddContextAction<T>(this T d, Fx.MenuItem contextAction) where T : Fx.ViewCell => d.With(a => a.ContextActions.Add(contextAction));
         public static T View<T>(this T d, View v) where T : Fx.ViewCell => d.With(a => a.View = v);
         /// <summary>
         /// Height is set on the base Cell and returns the same cell for chaining.
         /// </summary>
-        public static T Height<T>(this T d, double v) where T : Fx.ViewCell => d.With(a => (a as Fx.Cell).Height = v);
+        public static T Height<T>(this T d, double v) where T : Fx.ViewCell => d.With(a => a.Height = v);
     }
 }

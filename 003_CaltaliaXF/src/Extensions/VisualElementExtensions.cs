@@ -179,16 +179,16 @@ namespace Caltalia.XF.Extensions
         /// </summary>
         public static T AddDataTrigger<T>(this T d, string path, Func<T, Task> action) where T : VisualElement => d.With(element => {
             // The trigger is typed to T so it attaches to the element it was built for.
-            var v = new DataTrigger(typeof(T));
+            var dataTrigger = new DataTrigger(typeof(T));
             // The binding's converter runs the action each time the bound value converts as true.
-            v.Binding = new Binding(path, BindingMode.Default, new Builders.InternalConverter(async () =>
+            dataTrigger.Binding = new Binding(path, BindingMode.Default, new Builders.InternalConverter(async () =>
             {
                 // The awaited task's result is discarded; the converter passes the bound value on.
                 await action(element);
             }), null, null, null);
             // The converted value is the bound value, so the trigger fires when it is true.
-            v.Value = true;
-            element.Triggers.Add(v);
+            dataTrigger.Value = true;
+            element.Triggers.Add(dataTrigger);
         });
 
         #endregion
