@@ -18,14 +18,14 @@ namespace Parent.Android
         // held and nothing else is done with the intent.
         public override void OnReceive(Context context, Intent intent)
         {
-            PowerManager.WakeLock sWakeLock;
+            PowerManager.WakeLock wakeLock;
 
             PowerManager pm = PowerManager.FromContext(context);
 
-            sWakeLock = pm.NewWakeLock(WakeLockFlags.Partial, "GCM Broadcast Reciever Tag");
-            sWakeLock.Acquire();
+            wakeLock = pm.NewWakeLock(WakeLockFlags.Partial, "GCM Broadcast Reciever Tag");
+            wakeLock.Acquire();
 
-            sWakeLock.Release();
+            wakeLock.Release();
         }
 
 

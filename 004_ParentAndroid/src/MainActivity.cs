@@ -62,25 +62,24 @@ namespace Parent.Android
             AppDomain.CurrentDomain.UnhandledException += CurrentDomainOnUnhandledException;
             TaskScheduler.UnobservedTaskException += TaskSchedulerOnUnobservedTaskException;
 
-            Xamarin.Essentials.Platform.Init(this, savedInstanceState); // Bootstrapper Maui: Make sure this line is after base.onCreate
+            Xamarin.Essentials.Platform.Init(this, savedInstanceState); // Make sure this line is after base.OnCreate
 
             Xamarin.Forms.Forms.Init(this, savedInstanceState);
 
-            // Bootstrapper Mobile: Remove the following line if you don't have the PrivacyPolicy.htmlx and .css files in your project
-            // Note that "Assets/Main/PrivacyPolicy"is the location and name of the files without their file extension.  You can change it to match your project.
+            // PrivacyPolicyHelper reads the bundled policy, Assets/CaltaliaChinesePrivacyPolicy.htm, through this AssetManager.
             PrivacyPolicyHelper.AssetManager = Assets;
 
-            // Bootstrapper Mobile: You can remove everything between the lines if you don't want the "Privacy Policy" to show when the app starts or if you don't are not using PrivacyPolicy.htmlx
+            // The consent screen is shown until settings.config holds the acceptance that PrivacyPolicyApp writes.
             string path = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), "settings.config");
-            bool levelAccepted = false;
+            bool policyAccepted = false;
             if (File.Exists(path))
             {
                 string settings = File.ReadAllText(path);
                 // Only a file whose entire content equals this exact text counts as accepted, so
                 // any trailing newline or extra setting shows the policy again.
-                levelAccepted = settings == @"ChinesePrivacyPolicyAccepted=true";
+                policyAccepted = settings == @"ChinesePrivacyPolicyAccepted=true";
             }
-            if(!levelAccepted)
+            if(!policyAccepted)
             {
                 // LoadApp is passed to the policy app instead of being called here, so the main
                 // app is not loaded until that callback runs.
