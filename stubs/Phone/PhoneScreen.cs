@@ -62,6 +62,8 @@ namespace Stubs.Phone
         /// </summary>
         public void Tap(string text)
         {
+            // As a user would, waits for something to tap to show the text: a page may still be on its way.
+            Handset.WaitUntil(() => Items().Any(i => i.Tap != null && Strip(i.Text).Contains(text, StringComparison.OrdinalIgnoreCase)), TimeSpan.FromSeconds(20));
             Handset.Run(() =>
             {
                 var item = Find(Items().Where(i => i.Tap != null).ToList(), text, "Nothing to tap shows");
