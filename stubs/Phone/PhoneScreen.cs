@@ -63,7 +63,7 @@ namespace Stubs.Phone
         public void Tap(string text)
         {
             // As a user would, waits for something to tap to show the text: a page may still be on its way.
-            Handset.WaitUntil(() => Items().Any(i => i.Tap != null && Strip(i.Text).Contains(text, StringComparison.OrdinalIgnoreCase)), TimeSpan.FromSeconds(20));
+            Handset.WaitUntil(() => Match(Items().Where(i => i.Tap != null), text) != null, TimeSpan.FromSeconds(20));
             Handset.Run(() =>
             {
                 var item = Find(Items().Where(i => i.Tap != null).ToList(), text, "Nothing to tap shows");
@@ -159,11 +159,13 @@ namespace Stubs.Phone
             Settle();
         }
 
-        /// <summary>The item whose text equals the given text, else the first that contains it.</summary>
+        /// <summary>The item whose text equals the given text, else the first that contains it; Find throws where none does.</summary>
         private static Item Find(List<Item> items, string text, string none) =>
+            Match(items, text) ?? throw new InvalidOperationException(none + " \"" + text + "\"");
+
+        private static Item Match(IEnumerable<Item> items, string text) =>
             items.FirstOrDefault(i => Strip(i.Text) == text)
-            ?? items.FirstOrDefault(i => Strip(i.Text).Contains(text, StringComparison.OrdinalIgnoreCase))
-            ?? throw new InvalidOperationException(none + " \"" + text + "\"");
+            ?? items.FirstOrDefault(i => Strip(i.Text).Contains(text, StringComparison.OrdinalIgnoreCase));
 
         private static string Strip(string text) => text.Trim().TrimStart('-', ' ').Trim('[', ']');
 
